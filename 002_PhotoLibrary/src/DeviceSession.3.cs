@@ -1,0 +1,713 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Win32;
+using System.IO;
+using System.Threading;
+using Common.Core.Logging;
+using TagLib;
+
+namespace PhotoLibrary
+{
+    public sealed partial class DeviceSession
+    {
+        #region AmDeviceLockdownUnlock
+
+        /// <summary>
+        /// Takes the device sync lock, reference-counted in lastErrorCode: only the first caller
+        /// talks to the device, and later callers just bump the count. Returns true when the lock
+        /// is held or was already held; each true result must be matched by one
+        /// LockdownUnlockInThread call.
+        /// </summary>
+        bool RefreshApplicationsInThread()
+        {
+            bool cl;
+            // A non-zero count means the lock is already held, so nesting skips the device round
+            // trip and reports success.
+            if (lastErrorCode == 0)
+            {
+                try
+                {
+                    ConnectionEvents lockdown_connection = GetNotificationConnection();
+                    if (lockdown_connection != null)
+                    {
+                        // Registers for cancel, suspend and resume requests so the device can
+                        // interrupt the sync while the lock is held; the results are not checked.
+                        bool bl = lockdown_connection.ObserveNotification(
+                            ConnectionEvents.DeviceNotification.SyncCancelRequest);
+
+                        bool ut = lockdown_connection.ObserveNotification(
+                            ConnectionEvents.DeviceNotification.SyncSuspendRequest);
+
+                        bool has_ssc1 = lockdown_connection.ObserveNotification(
+                            ConnectionEvents.DeviceNotification.SyncResumeRequest);
+
+                        // SyncWillStart must be accepted before any lock file is touched; if
+                        // posting fails, cl stays false and nothing else is sent.
+                        cl = lockdown_connection.PostNotification(
+                            ConnectionEvents.SyncNotification.SyncWillStart);
+                        if (cl)
+                        {
+                            bool sps = lockdown_connection.PostNotification(
+                                ConnectionEvents.SyncNotification.SyncLockRequest);
+                            
+                            // Reuses an open AFC session when one is cached, and otherwise opens a
+                            // new one.
+                            const string SyncLockAfcServiceName = "com.apple.afc";
+                            HouseArrestClient sync_lock_afc_client = GetCachedSession(SyncLockAfcServiceName)
+                                ?? OpenSessionCore(SyncLockAfcServiceName);
+
+                            if (sync_lock_afc_client != null)
+                            {
+                                const string SyncLockFilePath = "/com.apple.itunes.lock_sync";
+                                const string AltLockFilePath = "/iTunes_Control/iTunes/iTunesLock";
+
+                                // FileMode.Create with FileShare.None creates the lock file if it
+                                // is absent; Lock(true) then takes the exclusive lock on it. A
+                                // null handle or a failed lock leaves cl false.
+                                AfcFileStream sync_lock_afc_file_handle = sync_lock_afc_client.OpenFile(SyncLockFilePath, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None, FileMode.Create);
+                                cl = sync_lock_afc_file_handle != null && sync_lock_afc_file_handle.Lock(true);
+                                if (cl)
+                                {
+                                    // The second lock file is tried only after the first is
+                                    // locked. If this one fails, the first handle stays open and
+                                    // locked but is not stored, so LockdownUnlockInThread cannot
+                                    // release it.
+                                    AfcFileStream alt_lock_afc_file_handle = sync_lock_afc_client.OpenFile(AltLockFilePath, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None, FileMode.Create);
+                                    cl = alt_lock_afc_file_handle != null && alt_lock_afc_file_handle.Lock(true);
+                                    if (cl)
+                                    {
+                                        // Both handles are kept only when both locks succeed;
+                                        // unlocking uses their presence to decide whether to
+                                        // release files.
+                                        pendingOperation = sync_lock_afc_file_handle;
+                                        currentOperation = alt_lock_afc_file_handle;
+                                    }
+                                }
+                            }
+
+                            // SyncDidStart is posted whenever SyncWillStart was accepted, even if
+                            // the AFC session or a lock failed, and its result does not change cl.
+                            bool lackb = lockdown_connection.PostNotification(
+                                ConnectionEvents.SyncNotification.SyncDidStart);
+                        }
+                    }
+                    else
+                    {
+                        cl = false;
+                    }
+                }
+                catch
+                {
+                    // Any exception while locking is reported as failure and the count is not
+                    // raised.
+                    cl = false;
+                }
+            }
+            else
+            {
+                cl = true;
+            }
+            // The count rises only on success, which keeps it balanced with the decrements in
+            // LockdownUnlockInThread.
+            if (cl)
+            {
+                lastErrorCode++;
+            }
+            return cl;
+        }
+
+        #endregion 
+
+        #region Unlock
+
+        public void LockdownUnlock()
+        {
+            // Device calls are marshalled onto the dispatcher thread, so all changes to the lock
+            // count and handles happen on one thread.
+            InvokeOnDispatcher(new Common.Core.Action(LockdownUnlockInThread));
+        }
+
+        /// <summary>
+        /// Releases one level of the sync lock. Only the call that brings the count from 1 to 0
+        /// releases the files and posts SyncDidFinish; a call made while the count is 0 does
+        /// nothing.
+        /// </summary>
+        public void LockdownUnlockInThread()
+        {
+            if (lastErrorCode > 0)
+            {
+                lastErrorCode--;
+                if (lastErrorCode == 0)
+                {
+                    try
+                    {
+                        ConnectionEvents lockdown_connection;
+                        // The files are released only when both handles exist and are still open;
+                        // otherwise the handles are left as they are, and SyncDidFinish is still
+                        // posted.
+                        if (pendingOperation != null && currentOperation != null)
+                        {
+                            if (!pendingOperation.IsClosed
+                                && !currentOperation.IsClosed)
+                            {
+                                // Unlock results are ignored, so the files are closed and removed
+                                // even if unlocking fails.
+                                bool lfcl = pendingOperation.Unlock();
+                                bool alfcl = currentOperation.Unlock();
+                                const string SyncLockAfcServiceName = "com.apple.afc";
+
+                                // Only a cached AFC session is used here. If none is cached, the
+                                // files are neither closed nor removed, but both handles are still
+                                // cleared below.
+                                HouseArrestClient sync_lock_afc_client = GetCachedSession(SyncLockAfcServiceName);
+                                if (sync_lock_afc_client != null)
+                                {
+                                    sync_lock_afc_client.CloseFile(pendingOperation);
+                                    // Removing the lock files after closing them keeps a later
+                                    // RefreshApplicationsInThread from finding stale files.
+                                    bool cfhcl = sync_lock_afc_client.RemovePath(pendingOperation.Path);
+                                    sync_lock_afc_client.CloseFile(currentOperation);
+                                    cfhcl = sync_lock_afc_client.RemovePath(currentOperation.Path);
+                                }
+
+
+                                pendingOperation = null;
+                                currentOperation = null;
+                            }
+                        }
+                        
+                        // SyncDidFinish pairs with the SyncWillStart posted when the lock was
+                        // taken.
+                        lockdown_connection = GetNotificationConnection();
+                        if (lockdown_connection != null)
+                        {
+                            bool lackb = lockdown_connection.PostNotification(
+                                ConnectionEvents.SyncNotification.SyncDidFinish);
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+            }
+        }
+        #endregion
+
+        #region Applications
+
+        #region ApplicationInstalledEvent
+
+        /// <summary>
+        /// This event is stored in onConnected, and OnApplicationInstalled invokes it synchronously
+        /// on the calling thread.
+        /// </summary>
+        public event Common.Core.Action ApplicationInstalled
+        {
+            add
+            {
+                onConnected += value;
+            }
+            remove
+            {
+                onConnected -= value;
+            }
+        }
+
+        void OnApplicationInstalled()
+        {
+            // The delegate is copied to a local so that an unsubscribe between the null check and
+            // the call cannot cause a NullReferenceException.
+            Common.Core.Action handler = onConnected;
+            if (handler != null)
+            {
+                handler();
+            }
+        }
+        #endregion 
+
+        #region ApplicationUninstalledEvent
+
+        public event Common.Core.Action ApplicationUninstalled
+        {
+            add
+            {
+                onDisconnected += value;
+            }
+            remove
+            {
+                onDisconnected -= value;
+            }
+        }
+
+        void OnApplicationUninstalled()
+        {
+            Common.Core.Action handler = onDisconnected;
+            if (handler != null)
+            {
+                handler();
+            }
+        }
+        #endregion 
+
+        #region ClosedEvent
+
+        public event Common.Core.Action Closed
+        {
+            add
+            {
+                onClose += value;
+            }
+            remove
+            {
+                onClose -= value;
+            }
+        }
+
+        void OnClosed()
+        {
+            Common.Core.Action handler = onClose;
+            if (handler != null)
+            {
+                handler();
+            }
+        }
+        #endregion 
+
+        public Dictionary<string, MobileDevice> GetApplications()
+        {
+            return InvokeOnDispatcher<Dictionary<string, MobileDevice>>(GetApplicationsInThread);
+        }
+
+        /// <summary>
+        /// Builds the user-app map once and then reuses it; later calls return the cached map
+        /// without asking the device again. Returns a copy so callers cannot change the cache, or
+        /// null when the device could not be queried.
+        /// </summary>
+        Dictionary<string, MobileDevice> GetApplicationsInThread()
+        {
+            if (devicePropertyMap == null)
+            {
+                // Subscribes to install, uninstall and list-change notifications before the first
+                // lookup, so changes made after the snapshot can be noticed.
+                ConnectionEvents lockdown_connection = GetNotificationConnection();
+                if (lockdown_connection != null)
+                {
+                    bool cl = lockdown_connection.ObserveNotification(
+                        ConnectionEvents.DeviceNotification.ApplicationInstalled);
+                    cl = lockdown_connection.ObserveNotification(
+                        ConnectionEvents.DeviceNotification.ApplicationUninstalled);
+                    cl = lockdown_connection.ObserveNotification(
+                        ConnectionEvents.DeviceNotification.ApplicationListChanged);
+                }
+
+                if (IsDeviceReadyCore())
+                {
+                    DeviceHandle ptrDevice = ActiveHandle;
+                    // The lookup filter limits results to apps with ApplicationType "User".
+                    IntPtr ptrBundleIds = CoreFoundationNative.CreateCFDictionary(new Dictionary<object, object>()
+                    {
+                        {
+                            "ApplicationType",
+                            "User"
+                        }
+                    });
+
+                    IntPtr ptrResult;
+                    // Zero is the success code. On failure devicePropertyMap stays null, so the
+                    // next call tries the lookup again.
+                    if (AMDeviceLookupApplications(ptrDevice, ptrBundleIds, out ptrResult) == 0)
+                    {
+                        // Entries for which AMDeviceApplicationInfoCreate returns null are
+                        // skipped, so the map can hold fewer entries than the device reported.
+                        Dictionary<string, object> mapResult = CoreFoundationNative.ConvertCFDictionaryToStringKeyed(ptrResult, true);
+                        if (mapResult != null)
+                        {
+                            devicePropertyMap = new Dictionary<string, MobileDevice>(mapResult.Count);
+                            foreach (var vp in mapResult)
+                            {
+                                Dictionary<object, object> mapProperties = vp.Value as Dictionary<object, object>;
+                                MobileDevice ai = AMDeviceApplicationInfoCreate(vp.Key, mapProperties);
+                                if (MobileDevice.IsNotEqual(ai, null))
+                                {
+                                    devicePropertyMap[vp.Key] = ai;
+                                }
+                            }
+                        }
+                    }
+                    // Runs after the device call whether or not the lookup succeeded.
+                    RefreshStateCore();
+                }
+            }
+
+            if (devicePropertyMap != null)
+            {
+                return new Dictionary<string, MobileDevice>(devicePropertyMap);
+            }
+            else
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Builds a MobileDevice only for entries whose ApplicationType is exactly "User"; it
+        /// returns null for a null map, a missing or empty type, or any other type. Missing or
+        /// empty string fields become null instead of empty strings.
+        /// </summary>
+        MobileDevice AMDeviceApplicationInfoCreate(string strBundleId, Dictionary<object, object> mapInfo)
+        {
+            if (mapInfo != null)
+            {
+                object objApplicationType;
+                if (mapInfo.TryGetValue("ApplicationType", out objApplicationType))
+                {
+                    string strApplicationType;
+                    if (string.IsNullOrEmpty(strApplicationType = objApplicationType as string) == false)
+                    {
+                        if (strApplicationType == "User")
+                        {
+                            object objExecutable;
+                            string strExecutable;
+                            if (mapInfo.TryGetValue("CFBundleExecutable", out objExecutable) == false
+                                || string.IsNullOrEmpty(strExecutable = objExecutable as string))
+                            {
+                                strExecutable = null;
+                            }
+
+                            object objName;
+                            string strDisplayName;
+                            // The display name falls back in this order: CFBundleDisplayName, then
+                            // CFBundleName, then the executable, then the bundle id. For example,
+                            // an entry that has only CFBundleExecutable "Foo" gets the title
+                            // "Foo".
+                            if (mapInfo.TryGetValue("CFBundleDisplayName", out objName) == false
+                                || string.IsNullOrEmpty(strDisplayName = objName as string))
+                            {
+                                if (mapInfo.TryGetValue("CFBundleName", out objName) == false || string.IsNullOrEmpty(strDisplayName = objName as string))
+                                {
+                                    if (strExecutable != null)
+                                    {
+                                        strDisplayName = strExecutable;
+                                    }
+                                    else
+                                    {
+                                        strDisplayName = strBundleId;
+                                    }
+                                }
+                            }
+
+                            object objContainer;
+                            string strContainer;
+                            if (mapInfo.TryGetValue("Container", out objContainer) == false
+                                || string.IsNullOrEmpty(strContainer = objContainer as string))
+                            {
+                                strContainer = null;
+                            }
+
+
+                            object objPath;
+                            string strPath;
+                            if (mapInfo.TryGetValue("Path", out objPath) == false
+                                || string.IsNullOrEmpty(strPath = objPath as string))
+                            {
+                                strPath = null;
+                            }
+
+                            object objCFBundleIconFiles;
+                            object[] arrCFBundleIconFiles;
+                            string[] arrIconName;
+                            // Only an object[] is accepted; any other shape gives null. Empty or
+                            // non-string items are dropped, so ["a", "", 5] becomes ["a"].
+                            if (mapInfo.TryGetValue("CFBundleIconFiles", out objCFBundleIconFiles) == false
+                                || (arrCFBundleIconFiles = objCFBundleIconFiles as object[]) == null)
+                            {
+                                arrIconName = null;
+                            }
+                            else
+                            {
+                                List<string> lIconName = new List<string>(arrCFBundleIconFiles.Length);
+                                for (int i = 0; i < arrCFBundleIconFiles.Length; i++)
+                                {
+                                    string strIconFile;
+                                    if (string.IsNullOrEmpty(strIconFile = arrCFBundleIconFiles[i] as string) == false)
+                                    {
+                                        lIconName.Add(strIconFile);
+                                    }
+                                }
+                                arrIconName = lIconName.ToArray();
+                            }
+
+                            // The app fields go into the general-purpose properties: container to
+                            // Artist, path to Album, executable to Genre and icon names to Tags.
+                            return new MobileDevice(
+                                this,
+                                strBundleId)
+                            {
+                                Title = strDisplayName,
+                                Artist = strContainer,
+                                Album = strPath,
+                                Genre = strExecutable,
+                                Tags = arrIconName
+                            };
+                        }
+                    }
+                }
+            }
+            return null;
+        }
+
+        public MobileDevice GetApplication(string strBundleId)
+        {
+            return InvokeOnDispatcher<MobileDevice, string>(GetApplicationInThread, strBundleId);
+        }
+
+        /// <summary>
+        /// Looks the app up in the cached map, filling the cache first if it is empty. Returns null
+        /// for a null or empty id, an unknown id, or a failed lookup.
+        /// </summary>
+        MobileDevice GetApplicationInThread(string strBundleId)
+        {
+            if (string.IsNullOrEmpty(strBundleId) == false)
+            {
+                Dictionary<string, MobileDevice> mapApplications = GetApplicationsInThread();
+                MobileDevice ai;
+                if (mapApplications != null && mapApplications.TryGetValue(strBundleId, out ai))
+                {
+                    return ai;
+                }
+            }
+            return null;
+        }
+
+        bool RefreshApplicationsCache()
+        {
+            return InvokeOnDispatcher<bool>(RefreshApplicationsCacheInThread);
+        }
+
+        /// <summary>
+        /// Compares a fresh device lookup with the cache and raises per-app events for the
+        /// differences. If there is no cache yet, it only builds one and raises no events.
+        /// </summary>
+        bool RefreshApplicationsCacheInThread()
+        {
+            if (devicePropertyMap != null)
+            {
+                bool bResult = false;
+                if (IsDeviceReadyCore())
+                {
+                    DeviceHandle ptrDevice = ActiveHandle;
+                    IntPtr ptrBundleIds = CoreFoundationNative.CreateCFDictionary(new Dictionary<object, object>()
+                    {
+                        {
+                            "ApplicationType",
+                            "User"
+                        }
+                    });
+
+                    IntPtr ptrResult;
+                    if (AMDeviceLookupApplications(ptrDevice, ptrBundleIds, out ptrResult) == 0)
+                    {
+                        Dictionary<string, object> mapResult = CoreFoundationNative.ConvertCFDictionaryToStringKeyed(ptrResult, true);
+                        if (mapResult != null)
+                        {
+                            // Removed apps stay in the map and are marked with MarkPending. The
+                            // IsFinished check makes sure each removal is reported only once
+                            // across refreshes.
+                            foreach (KeyValuePair<string, MobileDevice> vp in devicePropertyMap)
+                            {
+                                if (mapResult.ContainsKey(vp.Key) == false)
+                                {
+                                    if (vp.Value.IsFinished == false)
+                                    {
+                                        vp.Value.MarkPending();
+                                        Logger.Log("AMDevice RefreshApplicationsInThread Found uninstalled app. BundleId: " + vp.Value.DeviceId, LogMessageLevel.Info);
+                                        OnApplicationUninstalledInThread(vp.Value);
+                                    }
+                                }
+                            }
+
+                            foreach (KeyValuePair<string, object> vp in mapResult)
+                            {
+                                // Only bundle ids not yet in the map count as new. An app that was
+                                // removed and then reinstalled keeps its old entry and raises no
+                                // install event.
+                                if (devicePropertyMap.ContainsKey(vp.Key) == false)
+                                {
+                                    Dictionary<object, object> mapProperties = vp.Value as Dictionary<object, object>;
+                                    MobileDevice ai = AMDeviceApplicationInfoCreate(vp.Key, mapProperties);
+                                    if (MobileDevice.IsNotEqual(ai, null))
+                                    {
+                                        devicePropertyMap[vp.Key] = ai;
+                                        Logger.Log("AMDevice RefreshApplicationsInThread Found just installed app. BundleId: " + ai.DeviceId, LogMessageLevel.Info);
+                                        OnApplicationInstalledInThread(ai);
+                                    }
+                                }
+                            }
+
+                            // True means the comparison ran; false means the device was not ready
+                            // or the lookup failed, and the cache was left unchanged.
+                            bResult = true;
+                        }
+                    }
+                    RefreshStateCore();
+                }
+                return bResult;
+            }
+            else
+            {
+                return GetApplicationsInThread() != null;
+            }
+        }
+
+        /// <summary>
+        /// Each handler call runs on a new background thread, so subscribers do not block the
+        /// dispatcher and their order is not fixed. The handler is stored in valueRemovedHandler
+        /// and is exposed as ApplicationInstalledInThread.
+        /// </summary>
+        void OnApplicationInstalledInThread(MobileDevice ai)
+        {
+            Common.Core.Action<DeviceSession, MobileDevice> handler = valueRemovedHandler;
+            if (handler != null)
+            {
+                Thread t = new Thread(() => handler(this, ai));
+                t.IsBackground = true;
+                t.Start();
+            }
+        }
+
+        public event Common.Core.Action<DeviceSession, MobileDevice> ApplicationInstalledInThread
+        {
+            add
+            {
+                valueRemovedHandler += value;
+            }
+            remove
+            {
+                valueRemovedHandler -= value;
+            }
+        }
+
+        /// <summary>
+        /// Runs on a background thread in the same way; the handler is stored in
+        /// valueChangedHandler and is exposed as ApplicationUninstalledInThread.
+        /// </summary>
+        void OnApplicationUninstalledInThread(MobileDevice ai)
+        {
+            Common.Core.Action<DeviceSession, MobileDevice> handler = valueChangedHandler;
+            if (handler != null)
+            {
+                Thread t = new Thread(() => handler(this, ai));
+                t.IsBackground = true;
+                t.Start();
+            }
+        }
+
+        public event Common.Core.Action<DeviceSession, MobileDevice> ApplicationUninstalledInThread
+        {
+            add
+            {
+                valueChangedHandler += value;
+            }
+            remove
+            {
+                valueChangedHandler -= value;
+            }
+        }
+
+        #endregion
+
+        #region Storage
+
+        ProgressNotifier GetStorageInThread()
+        {
+            // The ProgressNotifier is held only through ownerReference.Target, and a new one is
+            // created when Target is null. If the device is not ready or creation throws, null is
+            // stored and returned, and the next call tries again.
+            ProgressNotifier ptrStorage = (ProgressNotifier)ownerReference.Target;
+            if (ptrStorage == null)
+            {
+                try
+                {
+                    if (IsDeviceReadyCore())
+                    {
+                        ptrStorage = ProgressNotifier.Create(this);
+                    }
+                    else
+                    {
+                        ptrStorage = null;
+                    }
+                }
+                catch (Exception)
+                {
+                    ptrStorage = null;
+                }
+                RefreshStateCore();
+                ownerReference.Target = ptrStorage;
+            }
+            return ptrStorage;
+        }
+
+        internal ProgressNotifier GetStorage()
+        {
+            return InvokeOnDispatcher<ProgressNotifier>(GetStorageInThread);
+        }
+
+        internal DeviceMonitor Storage
+        {
+            get
+            {
+                return notificationSink;
+            }
+        }
+        #endregion 
+
+        #region AirTraffic
+
+        public bool StartAirTraffic()
+        {
+            return InvokeOnDispatcher<bool>(StartAirTrafficInThread);
+        }
+
+        /// <summary>
+        /// Returns false without calling notificationSink when air traffic is not supported.
+        /// </summary>
+        bool StartAirTrafficInThread()
+        {
+            if (IsAirTrafficSupportedCore() == true)
+            {
+                return notificationSink.StartAirTraffic(false);
+            }
+            return false;
+        }
+        #endregion
+
+        #region Mount
+
+        public bool MountImage(double dImageSignature, string strImagePath, string strManifestPath)
+        {
+            return InvokeOnDispatcher<bool, double, string, string>(MountImageInThread, dImageSignature, strImagePath, strManifestPath);
+        }
+
+        /// <summary>
+        /// Returns false when the monitor is missing or invalid, and does not call MountImage in
+        /// that case.
+        /// </summary>
+        bool MountImageInThread(double dImageSignature, string strImagePath, string strManifestPath)
+        {
+            if (Storage == null || Storage.IsValid == false)
+            {
+                return false;
+            }
+            else
+            {
+                return Storage.MountImage(dImageSignature, strImagePath, strManifestPath);
+            }
+        }
+
+        public bool CanActivateDevice()
+        {
+            return InvokeOnDispatcher<bool>(CanActivate);
+        }
+        #endregion
+    }
+}

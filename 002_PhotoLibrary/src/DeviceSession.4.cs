@@ -1,0 +1,578 @@
+using System;
+using System.Windows.Threading;
+
+namespace PhotoLibrary
+{
+    public sealed partial class DeviceSession
+    {
+        bool CanActivate()
+        {
+            bool? airTrafficSupported = IsAirTrafficSupported;
+            // A null answer on support counts the same as false. When the primary connection is
+            // present, that alone permits activation, without the session or sink checks below.
+            if ((!airTrafficSupported.HasValue || !airTrafficSupported.Value) && IsPrimaryConnected)
+                return true;
+            // Both the session and the notification sink must be usable; either one missing blocks
+            // activation.
+            return IsSessionActive() && notificationSink.IsAvailable();
+        }
+
+        public void Activate()
+        {
+            // Activation is started on the dispatcher thread, the same thread every device read
+            // below uses, so sink calls are not made concurrently with them.
+            InvokeOnDispatcher(() => ActivateCore());
+        }
+
+        void ActivateCore()
+        {
+            notificationSink.BeginActivation();
+        }
+
+        public bool IsActivated
+        {
+            get { return InvokeOnDispatcher(() => ResolveActivated()); }
+        }
+
+        bool ResolveActivated()
+        {
+            // A value already held in isReady decides the answer, and the device is not asked
+            // again.
+            if (isReady.HasValue)
+                return isReady.Value;
+
+            // With no pending activation request and support not confirmed as true (false or
+            // null), the device is reported as not activated, and DeviceMonitor is not consulted.
+            if (!notificationSink.ActivationRequested && IsAirTrafficSupportedCore() != true)
+                return false;
+
+            return DeviceMonitor.IsActivated;
+        }
+
+        /// <summary>
+        /// Dispatcher exceptions are passed on to ErrorOccurred subscribers. Whether the dispatcher
+        /// then treats them as handled is left to those subscribers.
+        /// </summary>
+        void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+        {
+            RaiseErrorOccurred(e.Exception);
+        }
+
+        public event Action<Exception> ErrorOccurred;
+        void RaiseErrorOccurred(Exception ex)
+        {
+            // The delegate is copied first, so a subscriber removing itself between the null check
+            // and the call cannot cause a null invocation.
+            var handler = ErrorOccurred;
+            if (handler != null)
+                handler(ex);
+        }
+
+        /// <summary>
+        /// Two sessions are equal exactly when their stored hashes match. Their handles are not
+        /// compared directly, so two sessions whose handle values XOR to the same number also
+        /// compare equal.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            var device = obj as DeviceSession;
+            if (device != null)
+                return (device.GetHashCode() == GetHashCode());
+            return false;
+        }
+
+        /// <summary>
+        /// The hash is fixed when this runs and is not refreshed by GetHashCode, so it must run
+        /// again whenever either handle changes. Otherwise equality and dictionary lookups go by
+        /// the old handles. An invalid handle adds nothing, so a session with both handles invalid
+        /// hashes to 0.
+        /// </summary>
+        void ComputeHashCode()
+        {
+            int hash = 0;
+            if (!primaryHandle.IsInvalid)
+                hash = hash ^ primaryHandle.DangerousGetHandle().ToInt64().GetHashCode();
+            if (!secondaryHandleField.IsInvalid)
+                hash = hash ^ secondaryHandleField.DangerousGetHandle().ToInt64().GetHashCode();
+            this.retryAttempts = hash;
+        }
+
+        public override int GetHashCode()
+        {
+            return retryAttempts;
+        }
+
+        public static bool operator ==(DeviceSession device1, DeviceSession device2)
+        {
+            // The casts to object keep these null checks from calling this operator again and
+            // recursing without end.
+            var device1IsNull = ((object)device1) == null;
+            var device2IsNull = ((object)device2) == null;
+            if (device1IsNull && device2IsNull)
+                return true;
+            else if (device1IsNull)
+                return false;
+            return device1.Equals(device2);
+        }
+
+        public static bool operator !=(DeviceSession device1, DeviceSession device2)
+        {
+            // Defined through == so the two operators can never disagree.
+            return !(device1 == device2);
+        }
+
+        public override string ToString()
+        {
+            // Raw handle values are printed even when a handle is invalid, so the output can show
+            // a zero or stale value.
+            return string.Format("{0} USB Handle: {1}, WiFi Handle: {2}", base.ToString(), primaryHandle.DangerousGetHandle(), secondaryHandleField.DangerousGetHandle());
+        }
+
+        public bool MatchesHandle(DeviceHandle handle)
+        {
+            // The handle comparison runs on the dispatcher thread, like the other calls that touch
+            // the handles.
+            return InvokeOnDispatcher((lh) => CompareHandle(lh), handle);
+        }
+
+        /// <summary>
+        /// True when the given handle equals either the USB or the Wi-Fi handle. The raw pointer
+        /// values are compared, so the validity of either side is not checked.
+        /// </summary>
+        public bool CompareHandle(DeviceHandle handle)
+        {
+            var theHandle = handle.DangerousGetHandle();
+            return ((primaryHandle.DangerousGetHandle() == theHandle) || (secondaryHandleField.DangerousGetHandle() == theHandle));
+        }
+
+        public string ActivationPublicKey
+        {
+            get { return InvokeOnDispatcher(() => ReadActivationPublicKey()); }
+        }
+
+        /// <summary>
+        /// Each of the readers below uses the same pattern. A non-empty value is cached in its
+        /// field for the life of the session. A failed call, a null result or an empty string
+        /// leaves the field null, so the device is asked again on the next read. A cached value is
+        /// never refreshed, even if the device later reports something different.
+        /// </summary>
+        string ReadActivationPublicKey()
+        {
+            // The key read here is ActivationPublicKey, and its result is stored in deviceName.
+            if (this.deviceName == null)
+            {
+                string value = null;
+                // Any exception from the native call or the string conversion is swallowed, so
+                // callers see null rather than an error. The true argument is passed to the
+                // conversion for the copied value.
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("ActivationPublicKey")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.deviceName = value;
+            }
+            return this.deviceName;
+        }
+
+        public string ActivationStateAcknowledged
+        {
+            get { return InvokeOnDispatcher(() => ReadActivationStateAcknowledged()); }
+        }
+
+        string ReadActivationStateAcknowledged()
+        {
+            // The key read here is ActivationStateAcknowledged, and its result is stored in
+            // productType.
+            if (this.productType == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("ActivationStateAcknowledged")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.productType = value;
+            }
+            return this.productType;
+        }
+
+        public string BasebandSerialNumber
+        {
+            get { return InvokeOnDispatcher(() => ReadBasebandSerialNumber()); }
+        }
+
+        string ReadBasebandSerialNumber()
+        {
+            // The key read here is BasebandSerialNumber, and its result is stored in
+            // productVersion.
+            if (this.productVersion == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("BasebandSerialNumber")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.productVersion = value;
+            }
+            return this.productVersion;
+        }
+
+        public string DeviceCertificate
+        {
+            get { return InvokeOnDispatcher(() => ReadDeviceCertificate()); }
+        }
+
+        string ReadDeviceCertificate()
+        {
+            // The key read here is DeviceCertificate, and its result is stored in buildVersion.
+            if (this.buildVersion == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("DeviceCertificate")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.buildVersion = value;
+            }
+            return this.buildVersion;
+        }
+
+        public string DevicePublicKey
+        {
+            get { return InvokeOnDispatcher(() => ReadDevicePublicKey()); }
+        }
+
+        string ReadDevicePublicKey()
+        {
+            // The key read here is DevicePublicKey, and its result is stored in serialNumber2.
+            if (this.serialNumber2 == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("DevicePublicKey")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.serialNumber2 = value;
+            }
+            return this.serialNumber2;
+        }
+
+        public string DieID
+        {
+            get { return InvokeOnDispatcher(() => ReadDieID()); }
+        }
+
+        string ReadDieID()
+        {
+            // The key read here is DieID, and its result is stored in uniqueDeviceId.
+            if (this.uniqueDeviceId == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("DieID")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.uniqueDeviceId = value;
+            }
+            return this.uniqueDeviceId;
+        }
+
+        public string HostAttached
+        {
+            get { return InvokeOnDispatcher(() => ReadHostAttached()); }
+        }
+
+        string ReadHostAttached()
+        {
+            // The key read here is HostAttached, and its result is stored in deviceClass.
+            if (this.deviceClass == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("HostAttached")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.deviceClass = value;
+            }
+            return this.deviceClass;
+        }
+
+        public string IMLockdownEverRegisteredKey
+        {
+            get { return InvokeOnDispatcher(() => ReadIMLockdownEverRegisteredKey()); }
+        }
+
+        string ReadIMLockdownEverRegisteredKey()
+        {
+            // The key read here is IMLockdownEverRegisteredKey, and its result is stored in
+            // hardwareModel.
+            if (this.hardwareModel == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("IMLockdownEverRegisteredKey")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.hardwareModel = value;
+            }
+            return this.hardwareModel;
+        }
+
+        public string ITunesHasConnected
+        {
+            get { return InvokeOnDispatcher(() => ReadITunesHasConnected()); }
+        }
+
+        string ReadITunesHasConnected()
+        {
+            // The key read here is iTunesHasConnected, and its result is stored in
+            // cpuArchitecture.
+            if (this.cpuArchitecture == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("iTunesHasConnected")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.cpuArchitecture = value;
+            }
+            return this.cpuArchitecture;
+        }
+
+        public string PasswordProtected
+        {
+            get { return InvokeOnDispatcher(() => ReadPasswordProtected()); }
+        }
+
+        string ReadPasswordProtected()
+        {
+            // The key read here is PasswordProtected, and its result is stored in modelNumber.
+            if (this.modelNumber == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("PasswordProtected")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.modelNumber = value;
+            }
+            return this.modelNumber;
+        }
+
+        public string ProductionSOC
+        {
+            get { return InvokeOnDispatcher(() => ReadProductionSOC()); }
+        }
+
+        string ReadProductionSOC()
+        {
+            // The key read here is ProductionSOC, and its result is stored in regionInfo.
+            if (this.regionInfo == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("ProductionSOC")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.regionInfo = value;
+            }
+            return this.regionInfo;
+        }
+
+        public string ProtocolVersion
+        {
+            get { return InvokeOnDispatcher(() => ReadProtocolVersion()); }
+        }
+
+        string ReadProtocolVersion()
+        {
+            // The key read here is ProtocolVersion, and its result is stored in timeZone.
+            if (this.timeZone == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("ProtocolVersion")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.timeZone = value;
+            }
+            return this.timeZone;
+        }
+
+        public string ProximitySensorCalibration
+        {
+            get { return InvokeOnDispatcher(() => ReadProximitySensorCalibration()); }
+        }
+
+        string ReadProximitySensorCalibration()
+        {
+            // The key read here is ProximitySensorCalibration, and its result is stored in
+            // wifiAddress.
+            if (this.wifiAddress == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("ProximitySensorCalibration")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.wifiAddress = value;
+            }
+            return this.wifiAddress;
+        }
+
+        public string SBLockdownEverRegisteredKey
+        {
+            get { return InvokeOnDispatcher(() => ReadSBLockdownEverRegisteredKey()); }
+        }
+
+        string ReadSBLockdownEverRegisteredKey()
+        {
+            // The key read here is SBLockdownEverRegisteredKey, and its result is stored in
+            // bluetoothAddress.
+            if (this.bluetoothAddress == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("SBLockdownEverRegisteredKey")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.bluetoothAddress = value;
+            }
+            return this.bluetoothAddress;
+        }
+
+        public string SoftwareBehavior
+        {
+            get { return InvokeOnDispatcher(() => ReadSoftwareBehavior()); }
+        }
+
+        string ReadSoftwareBehavior()
+        {
+            // The key read here is SoftwareBehavior, and its result is stored in ethernetAddress.
+            if (this.ethernetAddress == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("SoftwareBehavior")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.ethernetAddress = value;
+            }
+            return this.ethernetAddress;
+        }
+
+        public string SupportedDeviceFamilies
+        {
+            get { return InvokeOnDispatcher(() => ReadSupportedDeviceFamilies()); }
+        }
+
+        string ReadSupportedDeviceFamilies()
+        {
+            // The key read here is SupportedDeviceFamilies, and its result is stored in iccid.
+            if (this.iccid == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("SupportedDeviceFamilies")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.iccid = value;
+            }
+            return this.iccid;
+        }
+
+        public string TelephonyCapability
+        {
+            get { return InvokeOnDispatcher(() => ReadTelephonyCapability()); }
+        }
+
+        string ReadTelephonyCapability()
+        {
+            // The key read here is TelephonyCapability, and its result is stored in imei.
+            if (this.imei == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("TelephonyCapability")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.imei = value;
+            }
+            return this.imei;
+        }
+
+        public string TimeIntervalSince1970
+        {
+            get { return InvokeOnDispatcher(() => ReadTimeIntervalSince1970()); }
+        }
+
+        string ReadTimeIntervalSince1970()
+        {
+            // The key read here is TimeIntervalSince1970, and its result is stored in meid.
+            if (this.meid == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("TimeIntervalSince1970")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.meid = value;
+            }
+            return this.meid;
+        }
+
+        public string TimeZoneOffsetFromUTC
+        {
+            get { return InvokeOnDispatcher(() => ReadTimeZoneOffsetFromUTC()); }
+        }
+
+        string ReadTimeZoneOffsetFromUTC()
+        {
+            // The key read here is TimeZoneOffsetFromUTC, and its result is stored in phoneNumber.
+            if (this.phoneNumber == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("TimeZoneOffsetFromUTC")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.phoneNumber = value;
+            }
+            return this.phoneNumber;
+        }
+
+        public string SyncAgentName
+        {
+            // This property returns the device's TrustedHostAttached value.
+            get { return InvokeOnDispatcher(() => ReadTrustedHostAttached()); }
+        }
+
+        string ReadTrustedHostAttached()
+        {
+            // The key read here is TrustedHostAttached, and its result is stored in carrierBundle.
+            if (this.carrierBundle == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("TrustedHostAttached")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.carrierBundle = value;
+            }
+            return this.carrierBundle;
+        }
+
+        public string UniqueChipID
+        {
+            get { return InvokeOnDispatcher(() => ReadUniqueChipID()); }
+        }
+
+        string ReadUniqueChipID()
+        {
+            // The key read here is UniqueChipID, and its result is stored in bootSessionId.
+            if (this.bootSessionId == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("UniqueChipID")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.bootSessionId = value;
+            }
+            return this.bootSessionId;
+        }
+
+        public string UseActivityURL
+        {
+            get { return InvokeOnDispatcher(() => ReadUseActivityURL()); }
+        }
+
+        string ReadUseActivityURL()
+        {
+            // The key read here is UseActivityURL, and its result is stored in diskUsage.
+            if (this.diskUsage == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("UseActivityURL")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.diskUsage = value;
+            }
+            return this.diskUsage;
+        }
+
+        public string UseRaptorCerts
+        {
+            get { return InvokeOnDispatcher(() => ReadUseRaptorCerts()); }
+        }
+
+        string ReadUseRaptorCerts()
+        {
+            // The key read here is UseRaptorCerts, and its result is stored in passwordProtected.
+            if (this.passwordProtected == null)
+            {
+                string value = null;
+                try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("UseRaptorCerts")), true); }
+                catch { }
+                if (!string.IsNullOrEmpty(value)) this.passwordProtected = value;
+            }
+            return this.passwordProtected;
+        }
+    }
+}

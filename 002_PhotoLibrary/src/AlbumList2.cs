@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using Common.Core.Data;
 namespace PhotoLibrary {
 	internal sealed class AlbumList2
 	{

@@ -4,7 +4,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 
 using Common.Core;
-using Common.Core.Linq;
 using Common.Core.Synchronization;
 
 namespace PhotoLibrary

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using AMDeviceLib.Media;
+using WelteVio.Media;
 namespace PhotoLibrary
 {
 	/// <summary>

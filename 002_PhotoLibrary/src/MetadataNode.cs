@@ -1,5 +1,4 @@
-using AMDeviceLib;
-using AMDeviceLib.Media;
+using WelteVio.Media;
 using Common.Core;
 using System;
 

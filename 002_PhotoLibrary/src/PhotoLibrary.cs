@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 
-using Common.WinInterop;
-using Common.Core.IO;
 using Common.Core;
 
 namespace PhotoLibrary {

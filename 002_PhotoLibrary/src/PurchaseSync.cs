@@ -9,7 +9,7 @@ using Common.WinInterop.Helpers;
 using Common.WinInterop.Compression.Zip;
 using Common.WinInterop.Cryptography;
 
-using AMDeviceLib.Media;
+using WelteVio.Media;
 
 namespace PhotoLibrary
 {

@@ -1,4 +1,4 @@
-using AMDeviceLib.Media;
+using WelteVio.Media;
 
 namespace PhotoLibrary {
     /// <summary>

@@ -149,6 +149,18 @@ return client.DownloadFile(this, stream, bufferSize, closeStream, (Common.Core.S
 public bool ExportTo(Stream stream, int bufferSize = 4096, bool closeStream = true) {
 return client.UploadFile(this, stream, bufferSize, closeStream, (Common.Core.Synchronization.CancelationObject)null);
 }
+/// <summary>
+/// The file's content as a Stream positioned at its start: the device file is read whole into
+/// memory. Null when the download fails.
+/// </summary>
+public virtual Stream CreateStream() {
+MemoryStream content = new MemoryStream();
+if (!ImportFrom(content)) {
+return null;
+}
+content.Position = 0;
+return content;
+}
 public virtual long GetPosition() {
 return client.Device.InvokeOnDispatcher<long>(new Common.Core.Func<long>(GetPositionCore));
 }

@@ -15,10 +15,9 @@ namespace PhotoLibrary {
 		public DeviceHandle() : base(true) { }
 
 		/// <summary>
-		/// Takes ownership of the pointer without calling AMDeviceRetain; disposing releases one
-		/// reference.
+		/// Retains the pointer (a notification only lends it); disposing releases that reference.
 		/// </summary>
-		public DeviceHandle(IntPtr handle) : base(true) { this.handle = handle; }
+		public DeviceHandle(IntPtr handle) : base(true) { AMDeviceRetain(handle); this.handle = handle; }
 
 		protected override bool ReleaseHandle() {
 			if (!this.IsInvalid && !this.IsClosed) {

@@ -64,7 +64,7 @@ namespace PhotoLibrary
 
             try
             {
-                return Device.Device.Invoke<Stream>(createStreamLogic);
+                return Device.Device.InvokeOnDispatcher<Stream>(createStreamLogic);
             }
             catch
             {
@@ -84,7 +84,7 @@ namespace PhotoLibrary
         
         public override bool WriteBytes(byte[] byteBuffer, long writeOffset, uint bytesToWrite)
         {
-            return Device.Device.Invoke(writeLogic, byteBuffer, writeOffset, bytesToWrite);
+            return Device.Device.InvokeOnDispatcher(writeLogic, byteBuffer, writeOffset, bytesToWrite);
         }
 
         private bool writeLogic(byte[] byteBuffer, long writeOffset, uint bytesToWrite)
@@ -101,7 +101,7 @@ namespace PhotoLibrary
 
         public override bool ReadBytes(long readOffset, uint bytesToRead, out byte[] byteBuffer)
         {
-            byteBuffer = Device.Device.Invoke(readBytesLogic, readOffset, bytesToRead);
+            byteBuffer = Device.Device.InvokeOnDispatcher(readBytesLogic, readOffset, bytesToRead);
             return (byteBuffer != null);
         }
 
@@ -322,7 +322,7 @@ namespace PhotoLibrary
 
         public override bool CanFlush()
         {
-            return Device.Device.Invoke(flushLogic);
+            return Device.Device.InvokeOnDispatcher(flushLogic);
         }
 
         private bool flushLogic()
@@ -339,7 +339,7 @@ namespace PhotoLibrary
 
         public override bool SetLength(ulong length)
         {
-            return Device.Device.Invoke(setLengthLogic, length);
+            return Device.Device.InvokeOnDispatcher(setLengthLogic, length);
         }
 
         private bool setLengthLogic(ulong length)
@@ -437,7 +437,7 @@ namespace PhotoLibrary
 
             try
             {
-                Device.Device.Invoke(closeLogic);
+                Device.Device.InvokeOnDispatcher(closeLogic);
             }
             catch { }
         }
@@ -558,7 +558,7 @@ namespace PhotoLibrary
             //If store buffer is full, create cache file for rest of blocks
             if (!hasFileCached)
             {
-                DirectoryInfo directoryInfo = Device.Device.GetServerCacheFolder();
+                DirectoryInfo directoryInfo = Device.Device.GetDeviceDirectory();
                 if (directoryInfo != null)
                 {
                     try
@@ -567,7 +567,7 @@ namespace PhotoLibrary
                         // background copy finishes; the file is presized to it.
                         m_customMaxCacheFrom = m_msContentCached.Length;
                         FileStream fsNew = File.Open(
-                            Path.Combine(directoryInfo.FullName, Guid.NewGuid().ToString()),
+                            System.IO.Path.Combine(directoryInfo.FullName, Guid.NewGuid().ToString()),
                             FileMode.Create, FileAccess.ReadWrite, FileShare.None );
                         fsNew.SetLength(m_customMaxCacheFrom);
 
@@ -647,7 +647,7 @@ namespace PhotoLibrary
             {
                 // Range lists are moved on the device's context, the same one as reads and writes,
                 // so they are not changed under a running read.
-                Device.Device.Invoke(storeOperationFinished);
+                Device.Device.InvokeOnDispatcher(storeOperationFinished);
             }
 			catch (ObjectDisposedException)
 			{

@@ -195,9 +195,10 @@ namespace PhotoLibrary
                 try
                 {
                     int len = CFStringGetLength(handle);
-                    // The buffer is sized from the UTF-16 length (len * 2 + 1). A 3-character
-                    // string gets 7 bytes.
-                    buffer = Marshal.AllocHGlobal(len * 2 + 1);
+                    // The buffer is sized from the UTF-16 length (len * 3 + 1): one UTF-16 unit
+                    // takes at most 3 UTF-8 bytes, so CJK text is not cut. A 3-character string
+                    // gets 10 bytes.
+                    buffer = Marshal.AllocHGlobal(len * 3 + 1);
 
                     int usedBufLen;
 
@@ -211,7 +212,7 @@ namespace PhotoLibrary
                         // '_' is written in place of any character that cannot be converted.
                         // Passing false for the external representation means no byte-order mark
                         // is added.
-                        int bytesCopied = CFStringGetBytes(handle, chars, StringEncoding.Utf8, (byte)'_', false, buffer, (len * 2 + 1), out usedBufLen);
+                        int bytesCopied = CFStringGetBytes(handle, chars, StringEncoding.Utf8, (byte)'_', false, buffer, (len * 3 + 1), out usedBufLen);
 
                         if (bytesCopied > 0)
                         {
@@ -226,7 +227,7 @@ namespace PhotoLibrary
                     else if (PlistReader.CurrentPlatform == Platform.X86)
                     {
                         NativeRange32 chars = new NativeRange32 { Length = len, Location = 0 };
-                        int bytesCopied = CFStringGetBytes(handle, chars, StringEncoding.Utf8, (byte)'_', false, buffer, (len * 2 + 1), out usedBufLen);
+                        int bytesCopied = CFStringGetBytes(handle, chars, StringEncoding.Utf8, (byte)'_', false, buffer, (len * 3 + 1), out usedBufLen);
 
                         if (bytesCopied > 0)
                         {
@@ -980,9 +981,13 @@ namespace PhotoLibrary
                             case NumberType.SInt32:
                             case NumberType.Int:
                             case NumberType.Long:
+                                // C long is 32 bits on Windows, also in a 64-bit process.
+                                retVal = BitConverter.ToInt32(rawData, 0);
+                                break;
                             case NumberType.CFIndex:
                             case NumberType.NSInteger:
-                                retVal = BitConverter.ToInt32(rawData, 0);
+                                // CFIndex and NSInteger are pointer-sized: 8 bytes on x64.
+                                retVal = PlistReader.CurrentPlatform == Platform.X64 ? (object)BitConverter.ToInt64(rawData, 0) : BitConverter.ToInt32(rawData, 0);
                                 break;
                             case NumberType.SInt64:
                             case NumberType.LongLong:

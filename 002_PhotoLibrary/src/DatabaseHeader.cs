@@ -38,8 +38,8 @@ namespace PhotoLibrary
 		}
 
         /// <summary>
-        /// Returns null when the first four characters are not "mhfd". With skip set, header is
-        /// null and ReadBody is called on it, which throws.
+        /// Returns null when the first four characters are not "mhfd". With skip set (a
+        /// compressed file) only the header fields are read, MaxArtworkId among them.
         /// </summary>
         public static DatabaseHeader Read(BinaryReader reader, bool skip)
 		{
@@ -50,8 +50,8 @@ namespace PhotoLibrary
 			}
 			else
 			{
-				header = skip ? null : new DatabaseHeader();
-				header.ReadBody(reader);
+				header = new DatabaseHeader();
+				if (skip) header.ReadHeader(reader); else header.ReadBody(reader);
 			}
 			return header;
 		}

@@ -39,9 +39,6 @@ namespace PhotoLibrary
                     case "MC755":
                     case "MC763":
                     case "MC764":
-                        // Several separate case groups return the same field, such as Field2,
-                        // Field30 and Field67. Moving a code between those groups changes nothing,
-                        // but moving it to another group changes the result.
                         return LibraryField.Field2;
                     case "MC979":
                     case "MC980":
@@ -53,7 +50,7 @@ namespace PhotoLibrary
                     case "MC985":
                     case "MC986":
                     case "MC987":
-                        return LibraryField.Field2;
+                        return LibraryField.Field3;
                     case "MC705":
                     case "MC706":
                     case "MC707":
@@ -275,7 +272,7 @@ namespace PhotoLibrary
                     case "MB717":
                     case "MB716":
                     case "MB718":
-                        return LibraryField.Field30;
+                        return LibraryField.Field31;
                     case "MD126":
                     case "MC318":
                     case "MC319":
@@ -331,7 +328,7 @@ namespace PhotoLibrary
                     case "ME179":
                     case "MD058":
                     case "MD059":
-                        return LibraryField.Field67;
+                        return LibraryField.Field68;
                     case "MD723":
                     case "MD724":
                         return LibraryField.Field69;

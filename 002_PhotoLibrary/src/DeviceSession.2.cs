@@ -606,6 +606,7 @@ namespace PhotoLibrary
                 case ConnectionEvents.DeviceNotification.DeveloperImageMounted:
                 case ConnectionEvents.DeviceNotification.AddressBookPreferenceChanged:
                 case ConnectionEvents.DeviceNotification.LanguageChanged:
+                case ConnectionEvents.DeviceNotification.ApplicationListChanged:
                     this.RefreshDeviceInfo();
                     break;
                 case ConnectionEvents.DeviceNotification.SyncCancelRequest:

@@ -522,6 +522,7 @@ namespace PhotoLibrary
                                         vp.Value.MarkPending();
                                         Logger.Log("AMDevice RefreshApplicationsInThread Found uninstalled app. BundleId: " + vp.Value.DeviceId, LogMessageLevel.Info);
                                         OnApplicationUninstalledInThread(vp.Value);
+                                        OnApplicationUninstalled();
                                     }
                                 }
                             }
@@ -540,6 +541,7 @@ namespace PhotoLibrary
                                         devicePropertyMap[vp.Key] = ai;
                                         Logger.Log("AMDevice RefreshApplicationsInThread Found just installed app. BundleId: " + ai.DeviceId, LogMessageLevel.Info);
                                         OnApplicationInstalledInThread(ai);
+                                        OnApplicationInstalled();
                                     }
                                 }
                             }

@@ -46,6 +46,9 @@ namespace PhotoLibrary
             if (!notificationSink.ActivationRequested && IsAirTrafficSupportedCore() != true)
                 return false;
 
+            // A positive answer is kept: a device does not go back to unactivated.
+            if (DeviceMonitor.IsActivated)
+                isReady = true;
             return DeviceMonitor.IsActivated;
         }
 

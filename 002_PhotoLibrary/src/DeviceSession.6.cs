@@ -22,8 +22,8 @@ namespace PhotoLibrary{
 
 		private enum ConnectionKind : int{
 			None = 0,
-			Active = 1,
-			Pending = 2
+			Primary = 1,
+			Secondary = 2
 		}
 
 		/// <summary>

@@ -180,8 +180,8 @@ namespace PhotoLibrary
 
         /// <summary>
         /// Runs the delegate on the operations thread and returns its result. On a disposed session
-        /// it returns null without running anything, and the typed wrappers then cast that null to
-        /// their result type.
+        /// it returns null without running anything, and the typed wrappers then return their
+        /// result type's default (null, false, 0).
         /// </summary>
         public object InvokeOnDispatcher(Delegate method, params object[] args)
         {
@@ -233,32 +233,32 @@ namespace PhotoLibrary
 
         public TResult InvokeOnDispatcher<TResult>(Common.Core.Func<TResult> method)
         {
-            return (TResult)InvokeOnDispatcher((Delegate)method, new object[0]);
+            return (TResult)(InvokeOnDispatcher((Delegate)method, new object[0]) ?? default(TResult));
         }
 
         public TResult InvokeOnDispatcher<TResult, T>(Common.Core.Func<TResult, T> method, T arg)
         {
-            return (TResult)InvokeOnDispatcher((Delegate)method, new object[] { arg });
+            return (TResult)(InvokeOnDispatcher((Delegate)method, new object[] { arg }) ?? default(TResult));
         }
 
         public TResult InvokeOnDispatcher<TResult, T1, T2>(Common.Core.Func<TResult, T1, T2> method, T1 arg1, T2 arg2)
         {
-            return (TResult)InvokeOnDispatcher((Delegate)method, new object[] { arg1, arg2 });
+            return (TResult)(InvokeOnDispatcher((Delegate)method, new object[] { arg1, arg2 }) ?? default(TResult));
         }
 
         public TResult InvokeOnDispatcher<TResult, T1, T2, T3>(Common.Core.Func<TResult, T1, T2, T3> method, T1 arg1, T2 arg2, T3 arg3)
         {
-            return (TResult)InvokeOnDispatcher((Delegate)method, new object[] { arg1, arg2, arg3 });
+            return (TResult)(InvokeOnDispatcher((Delegate)method, new object[] { arg1, arg2, arg3 }) ?? default(TResult));
         }
 
         public TResult InvokeOnDispatcher<TResult, T1, T2, T3, T4>(Common.Core.Func<TResult, T1, T2, T3, T4> method, T1 arg1, T2 arg2, T3 arg3, T4 arg4)
         {
-            return (TResult)InvokeOnDispatcher((Delegate)method, new object[] { arg1, arg2, arg3, arg4 });
+            return (TResult)(InvokeOnDispatcher((Delegate)method, new object[] { arg1, arg2, arg3, arg4 }) ?? default(TResult));
         }
 
         public TResult InvokeOnDispatcher<TResult, T1, T2, T3, T4, T5>(Common.Core.Func<TResult, T1, T2, T3, T4, T5> method, T1 arg1, T2 arg2, T3 arg3, T4 arg4, T5 arg5)
         {
-            return (TResult)InvokeOnDispatcher((Delegate)method, new object[] { arg1, arg2, arg3, arg4, arg5 });
+            return (TResult)(InvokeOnDispatcher((Delegate)method, new object[] { arg1, arg2, arg3, arg4, arg5 }) ?? default(TResult));
         }
 
         public DeviceHandle SecondaryHandle

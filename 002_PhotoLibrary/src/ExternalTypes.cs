@@ -189,6 +189,8 @@ namespace PhotoLibrary {
             lock (this) {
                 if (!isPending) {
                     if (!isFinished) {
+                        // Pending until RunUninstall ends, so a second call does not start another.
+                        isPending = true;
                         // A background thread does not keep the process alive, so an uninstall
                         // still running at exit is cut off.
                         Thread thread = new Thread(RunUninstall);
@@ -226,7 +228,7 @@ namespace PhotoLibrary {
         /// failed uninstall.
         /// </summary>
         private bool PerformUninstall() {
-            ProgressNotifier notifier = library.GetInstallationProxy();
+            ProgressNotifier notifier = library.GetStorage();
             if (notifier != null) {
                 bool result = notifier.Uninstall(bundleId, new ProgressNotifier.ProgressCallback(OnUninstallProgress));
                 return result;
@@ -257,7 +259,9 @@ namespace PhotoLibrary {
                     status = "Processing";
                 }
                 string text;
-                if (!dictionary.TryGetValue("PercentComplete", out object percentValue) || (text = percentValue as string) == null || !double.TryParse(text, out double num))
+                // The device sends a CF number, which arrives boxed (int, long or double); it is
+                // turned into text in the current culture, which TryParse reads back.
+                if (!dictionary.TryGetValue("PercentComplete", out object percentValue) || (text = Convert.ToString(percentValue)) == null || !double.TryParse(text, out double num))
                 {
                     num = 0.0;
                 }

@@ -966,8 +966,9 @@ namespace PhotoLibrary
 					{
                         byte[] buffer;
 						// offset advances by the bytes actually returned, not by the bytes
-						// requested.
-						if (file.ReadBytes(offset, (uint)length, out buffer))
+						// requested. An empty read before the promised size would never advance
+						// it, so it ends the loop as a failed download.
+						if (file.ReadBytes(offset, (uint)length, out buffer) && buffer.Length > 0)
 						{
 							destination.Write(buffer, 0, buffer.Length);
 							offset += buffer.Length;

@@ -357,7 +357,7 @@ namespace PhotoLibrary
 
             private void FindComposer()
             {
-                if (!library._composers.TryGetValue(item.GenreId, out composer))
+                if (!library._composers.TryGetValue(item.ComposerPid, out composer))
                 {
                     composer = null;
                 }
@@ -656,6 +656,12 @@ namespace PhotoLibrary
 
             public TrackInfo GetDetails()
             {
+                // An item without an item_stats row has no details.
+                if (itemStats == null)
+                {
+                    return null;
+                }
+
                 return new TrackInfo
                 {
                     Rating = itemStats.BookmarkTimeMs,

@@ -284,7 +284,7 @@ namespace PhotoLibrary
 			TrackMetadata md = file.Metadata;
 			string itemPath = file.PathInLibrary;
 			bool hasArtwork = file.Artwork != null;
-			bool hasVideo = file.Track.HasVideo;
+			bool hasVideo = file.Track.IsVideo;
 
 			DatabaseHeader2 mediaDb = db.Snapshot();
 
@@ -480,8 +480,9 @@ namespace PhotoLibrary
 
 		/// <summary>
 		/// Reads the source into memory, lets the header patch its maximum artwork id into that
-		/// copy, and writes the result to the target; returns false when any argument is null or
-		/// any step throws.
+		/// copy, and writes the result to the target; returns false when any argument is null, the
+		/// download or the upload fails (nothing is uploaded after a failed download), or any step
+		/// throws.
 		/// </summary>
 		internal static bool SaveCdbDatabase(AfcFileStream source, AfcFileStream target, DatabaseHeader cdb)
 		{
@@ -498,9 +499,9 @@ namespace PhotoLibrary
 						using (BinaryWriter writer = new BinaryWriter(ms))
 						{
 							cdb.UpdateMaxArtworkId(writer);
-							bool ret2 = target.ExportTo(ms, 4096, true);
+							bool ret2 = ret && target.ExportTo(ms, 4096, true);
 							bool ret3 = target.CanFlush();
-							success = true;
+							success = ret2;
 						}
 					}
 					catch (Exception)
@@ -526,7 +527,7 @@ namespace PhotoLibrary
 			{
 				try
 				{
-					string deviceKey = file.Device.Info.FirewireGuid;
+					string deviceKey = file.Device.Device.FirewireGuid;
 					byte[] key = new byte[deviceKey.Length / 2];
 					for (int n = 0; n < key.Length; n++)
 					{
@@ -538,9 +539,8 @@ namespace PhotoLibrary
 						// The hash is computed while writing, so the whole database is serialized
 						// with the key before anything is exported.
 						mediaDb.WriteWithHash(writer, key, hashGenerator, out fileKeyError);
-						bool ret = file.ExportTo(ms, 4096, true);
+						success = file.ExportTo(ms, 4096, true);
 					}
-					success = true;
 				}
 				catch
 				{

@@ -34,7 +34,7 @@ namespace PhotoLibrary
                     || client.CreateDirectory(PurchasesPath)))
             {
                 // The cache is keyed by the device's unique id.
-                var cache = new PageCache(client.Device.UniqueId);
+                var cache = new PageCache(client.Device.ClientIdentifier);
 
                 AfcFileStream plistStream;
                 if ((plistStream = client.OpenFile(PurchasesPlistPath, FileAccess.Read, FileShare.ReadWrite, FileMode.Open)) != null)
@@ -598,10 +598,13 @@ namespace PhotoLibrary
 
             AfcFileStream stream;
             // The list is written to a temporary file and then renamed over the plist, so a failed
-            // write leaves the previous list in place.
-            if ((stream = client.OpenFile(PurchasesPlistPath + ".tmp", FileAccess.Write, FileShare.ReadWrite, FileMode.Open)) != null)
+            // write leaves the previous list in place. Create truncates a leftover .tmp, and the
+            // file is closed before the rename.
+            if ((stream = client.OpenFile(PurchasesPlistPath + ".tmp", FileAccess.Write, FileShare.ReadWrite, FileMode.Create)) != null)
             {
-                return CoreFoundationNative.WritePropertyListToStream(stream, plist, false) &&
+                bool written = CoreFoundationNative.WritePropertyListToStream(stream, plist, false);
+                client.CloseFile(stream);
+                return written &&
                        client.RenamePath(PurchasesPlistPath + ".tmp", PurchasesPlistPath);
             }
 

@@ -47,7 +47,9 @@ namespace PhotoLibrary
                 string tagComposerSort = SanitizeTagString(file.Tag.FirstComposerSort, encoding);
                 string tagGenre = SanitizeTagString(file.Tag.FirstGenre, encoding);
                 string tagComment = SanitizeTagString(file.Tag.Comment, encoding);
-                title = string.IsNullOrEmpty(file.Tag.Title) ? source.title : tagTitle;
+                // The title is the one field where a usable tag value beats the source: a standalone
+                // item's own title is only its file name.
+                title = string.IsNullOrEmpty(tagTitle) ? source.title : tagTitle;
                 // Sort names are chosen from the source's own name and sort plus the sanitized tag
                 // values. The priority order lives in MakeSortName(string, string, string,
                 // string).

@@ -13,6 +13,17 @@ namespace PhotoLibrary
 
 		private bool leaveOpen;
 
+		/// <summary>
+		/// No device handle is held: every operation goes to the given stream, which Close closes
+		/// unless leaveOpen is set.
+		/// </summary>
+		public WrappedStream(HouseArrestClient client, string path, Stream stream, FileShare share, bool leaveOpen = false)
+			: base(client, path, IntPtr.Zero, stream.CanRead, stream.CanWrite, share)
+		{
+			this.stream = stream;
+			this.leaveOpen = leaveOpen;
+		}
+
 		public Stream BaseStream
 		{
 			get

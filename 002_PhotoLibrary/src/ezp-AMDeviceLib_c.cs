@@ -97,12 +97,6 @@ namespace PhotoLibrary {
    TotalLength = data.Length +
     HeaderLength;
    base.WriteBody(writer);
-  }
-  protected override void WriteHeader(BinaryWriter
-   writer) {
-   base.WriteHeader(writer);
-   // The data goes out right after the base header fields, so it follows the header within
-   // TotalLength.
    writer.Write(data);
   }
  }

@@ -87,50 +87,31 @@ namespace PhotoLibrary
 
         public long FirstId
         {
-            get
-            {
-                for (int i = 0; i < sources.Length; i++)
-                {
-                    if (sources[i].FirstId != -1)
-                    {
-                        return sources[i].FirstId;
-                    }
-                }
-
-                return -1;
-            }
+            get { return FirstReported(source => source.FirstId); }
         }
 
         public long LastId
         {
-            get
-            {
-                for (int i = 0; i < sources.Length; i++)
-                {
-                    if (sources[i].LastId != -1)
-                    {
-                        return sources[i].LastId;
-                    }
-                }
-
-                return -1;
-            }
+            get { return FirstReported(source => source.LastId); }
         }
 
         public long TotalCount
         {
-            get
-            {
-                for (int i = 0; i < sources.Length; i++)
-                {
-                    if (sources[i].TotalCount != -1)
-                    {
-                        return sources[i].TotalCount;
-                    }
-                }
+            get { return FirstReported(source => source.TotalCount); }
+        }
 
-                return -1;
+        private long FirstReported(Func<IRecordIndex, long> read)
+        {
+            for (int i = 0; i < sources.Length; i++)
+            {
+                long value = read(sources[i]);
+                if (value != -1)
+                {
+                    return value;
+                }
             }
+
+            return -1;
         }
 
         /// <summary>

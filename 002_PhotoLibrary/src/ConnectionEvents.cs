@@ -142,12 +142,8 @@ namespace PhotoLibrary
         /// </summary>
         public static ConnectionEvents Create(DeviceSession device)
         {
-            IntPtr serviceName = CoreFoundationNative.CreateCFStringFromString(NotificationProxyServiceName);
             IntPtr serviceConnection;
-            int result = SecureStartService(device.ActiveHandle, serviceName, 0, out serviceConnection);
-            CoreFoundationNative.ReleaseCFObject(serviceName);
-            // A zero socket means the service started but gave nothing to talk over.
-            int socket = result == 0 ? GetServiceSocket(serviceConnection) : 0;
+            int socket = StartServiceSocket(device, NotificationProxyServiceName, out serviceConnection);
             if (socket == 0)
                 return null;
 

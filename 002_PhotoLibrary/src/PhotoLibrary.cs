@@ -48,6 +48,17 @@ namespace PhotoLibrary {
 
         protected IntPtr ConnectionHandle = IntPtr.Zero;
 
+        /// <summary>
+        /// Starts the named service on the device and returns the socket to talk to it over; 0
+        /// when the service does not start or gives no socket.
+        /// </summary>
+        protected static int StartServiceSocket(DeviceSession device, string name, out IntPtr serviceConnection) {
+            IntPtr serviceName = CoreFoundationNative.CreateCFStringFromString(name);
+            int result = SecureStartService(device.ActiveHandle, serviceName, 0, out serviceConnection);
+            CoreFoundationNative.ReleaseCFObject(serviceName);
+            return result == 0 ? GetServiceSocket(serviceConnection) : 0;
+        }
+
         protected DeviceConnection(DeviceSession attachedDevice, IntPtr connectionHandle) {
             this.AttachedDevice = attachedDevice;
             this.ConnectionHandle = connectionHandle;

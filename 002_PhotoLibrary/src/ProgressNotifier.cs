@@ -36,11 +36,8 @@ namespace PhotoLibrary
         /// </summary>
         public static ProgressNotifier Create(DeviceSession device)
         {
-            nint serviceName = CoreFoundationNative.CreateCFStringFromString(InstallationProxyServiceName);
             nint serviceConnection;
-            int result = SecureStartService(device.ActiveHandle, serviceName, 0, out serviceConnection);
-            CoreFoundationNative.ReleaseCFObject(serviceName);
-            int socket = result == 0 ? GetServiceSocket(serviceConnection) : 0;
+            int socket = StartServiceSocket(device, InstallationProxyServiceName, out serviceConnection);
             if (socket == 0)
                 return null;
             return new ProgressNotifier(device, serviceConnection, socket);

@@ -494,9 +494,11 @@ namespace PhotoLibrary
                         if (flag)
                         {
                             // After a successful extraction the book takes the stream returned by
-                            // the extractor, and FileSize follows that stream's length, which
+                            // the extractor, whose entries are read from the device through the
+                            // book's reader, and FileSize follows that stream's length, which
                             // fires Progress.
                             this.ContentStream = stream;
+                            this.ContentReader = PurchaseSync.CreateContentReader(operation);
                             this.FileSize = stream.Length;
                         }
                     }

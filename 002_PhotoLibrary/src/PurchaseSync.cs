@@ -117,6 +117,7 @@ namespace PhotoLibrary
                                                         // a sample.
                                                         var bookFile = new BookFile(name, packageHash, (book.TryGetValue("isSample", out sampleValue) && (isSample = sampleValue as bool?).HasValue) ? isSample.Value : false, bookPath, size, modified, book);
                                                         bookFile.ContentStream = manifest;
+                                                        bookFile.ContentReader = CreateContentReader(client);
                                                         cache.AddItem(bookFile);
                                                     }
                                                 }
@@ -197,6 +198,7 @@ namespace PhotoLibrary
                                 {
                                     BookFile entry = new FileEntry(name, packageHash, track.FilePath, size, modified, track);
                                     entry.ContentStream = manifest;
+                                    entry.ContentReader = CreateContentReader(client);
                                     cache.AddItem(entry);
                                 }
                             }
@@ -577,6 +579,30 @@ namespace PhotoLibrary
             // Marked finished whether or not the download succeeded.
             cancelation.SetFinished();
             return hash;
+        }
+
+        /// <summary>
+        /// Reads a range of a book's device file. The session that loaded the book may be closed
+        /// before the book is read, so each read takes the AFC session of the book's device at
+        /// that time: the cached one, or one that it opens.
+        /// </summary>
+        internal static Common.Core.Func<byte[], string, uint, uint> CreateContentReader(HouseArrestClient client)
+        {
+            DeviceSession device = client.Device;
+            string serviceName = client.BundleId;
+            return delegate(string path, uint offset, uint length)
+            {
+                HouseArrestClient session;
+                AfcFileStream file;
+                byte[] data = null;
+                if ((session = device.OpenSession(serviceName)) != null
+                    && (file = session.OpenFile(path, FileAccess.Read, FileShare.ReadWrite, FileMode.Open)) != null)
+                {
+                    file.ReadBytes(offset, length, out data);
+                    session.CloseFile(file);
+                }
+                return data;
+            };
         }
 
         internal static string StripPurchasesPrefix(string path)

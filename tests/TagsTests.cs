@@ -106,6 +106,7 @@ namespace Tests
 
       TrackMetadata m = item.CreateTagData();
       Assert.Equal( "The Song", m.Title );           // the tag beats the item's own name, "my file"
+      Assert.Equal( "Song, The", m.TitleSort );      // made from the kept title
       Assert.Equal( "A Record", m.Album );
       Assert.Equal( "The Band", m.Performer );
       Assert.Equal( TracksSectionType.Audio, m.MediaSection );

@@ -20,7 +20,7 @@ namespace PhotoLibrary {
 		public DeviceHandle(IntPtr handle) : base(true) { AMDeviceRetain(handle); this.handle = handle; }
 
 		protected override bool ReleaseHandle() {
-			if (!this.IsInvalid && !this.IsClosed) {
+			if (!this.IsInvalid) {
 				try {
 					// Native errors during release are swallowed because ReleaseHandle may run on
 					// the finalizer thread.

@@ -98,7 +98,8 @@ namespace PhotoLibrary
 
         /// <summary>
         /// Target of Detach. The slot that holds the handle is emptied, and the notification
-        /// connection made over that link goes with it. When no link is left the session ends:
+        /// connection and the AFC sessions cached over that link (persistent for the primary,
+        /// transient for the secondary) are closed with it. When no link is left the session ends:
         /// its AFC sessions are closed, Closed is raised and the operations thread stops, and
         /// every later call returns without running.
         /// </summary>
@@ -109,11 +110,15 @@ namespace PhotoLibrary
             {
                 primaryHandle = new DeviceHandle();
                 connectedHandler = null;
+                foreach (string name in new List<string>(applicationsByName.Keys))
+                    RemoveFromPersistentCache(name);
             }
             else if (secondaryHandleField.DangerousGetHandle() == value)
             {
                 secondaryHandleField = new DeviceHandle();
                 disconnectedHandler = null;
+                foreach (string name in new List<string>(applicationsByBundle.Keys))
+                    RemoveFromTransientCache(name);
             }
             else
             {

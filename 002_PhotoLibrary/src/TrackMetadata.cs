@@ -50,10 +50,10 @@ namespace PhotoLibrary
                 // The title is the one field where a usable tag value beats the source: a standalone
                 // item's own title is only its file name.
                 title = string.IsNullOrEmpty(tagTitle) ? source.title : tagTitle;
-                // Sort names are chosen from the source's own name and sort plus the sanitized tag
+                // Sort names are chosen from the kept name, the source's sort and the sanitized tag
                 // values. The priority order lives in MakeSortName(string, string, string,
                 // string).
-                titleSort = MakeSortName(source.title, source.titleSort, tagTitle, tagTitleSort);
+                titleSort = MakeSortName(title, source.titleSort, tagTitle, tagTitleSort);
                 // Only null falls through to the tag, so an empty string in the source is kept as
                 // it is.
                 album = source.album ?? tagAlbum;

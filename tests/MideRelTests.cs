@@ -36,5 +36,19 @@ namespace Tests
       installer.RemoveSetupFiles();
       Assert.False( Directory.Exists( dir ) );
     }
+
+    [Fact]
+    public void FailedExtractionIsReportedAndReleasesTheWaitingInstaller()
+    {
+      // No 7za.exe here, so the extraction step fails. InstallDownloadedDriver itself needs WPF, so
+      // the step is run alone: it reports a critical error and signals the installer's wait.
+      var installer = new Installer( new CommonData() );
+      bool critical = false;
+      installer.ExceptionOccurs += ( errors, exception, isCritical, canRetry ) => critical = isCritical;
+      typeof( Installer ).GetMethod( "UnzipExistedFiles", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( installer, null );
+      var wait = (System.Threading.WaitHandle)typeof( Installer ).GetField( "_installationResetEvent", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( installer );
+      Assert.True( critical );
+      Assert.True( wait.WaitOne( 0 ) );
+    }
   }
 }

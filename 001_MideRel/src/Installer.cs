@@ -50,6 +50,8 @@ namespace MideRel
 
         readonly ManualResetEvent _installationResetEvent = new ManualResetEvent(false);
 
+        volatile bool _installationFailed;
+
         #region Constractor
         internal Installer(CommonData data)
             : base(data)
@@ -118,15 +120,17 @@ namespace MideRel
             catch (Exception ex)
             {
                 successfull = false;
+                _installationFailed = true;
                 RaiseExceptionOccurs(new List<Error> { this.CommonData.ErrorsHolder[ErrorCode.CompatibilityManagerDriversInstallationProcessError] }, ex, true, false);
             }
             finally
             {
+                // Set before DriversExtractingFinished is raised, so the waiting installer
+                // thread may continue while handlers are still running. A failure sets it too,
+                // and the installer then stops.
+                _installationResetEvent.Set();
                 if (successfull)
                 {
-                    // Set before DriversExtractingFinished is raised, so the waiting installer
-                    // thread may continue while handlers are still running.
-                    _installationResetEvent.Set();
                     RaiseDriversExtractingFinished(true);
                 }
                 if (unzipExistedFilesProcess != null)
@@ -177,18 +181,19 @@ namespace MideRel
                 catch (Exception ex)
                 {
                     successfull = false;
+                    _installationFailed = true;
                     RaiseExceptionOccurs(new List<Error> { this.CommonData.ErrorsHolder[ErrorCode.CompatibilityManagerDriversInstallationProcessError] }, ex, true, false);
                     return false;
                 }
                 finally
                 {
-                    // On failure the wait handle is not signalled, so a waiting
-                    // InstallDownloadedDriver loop does not advance.
+                    // On failure the wait handle is signalled too, and the waiting
+                    // InstallDownloadedDriver loop stops.
                     if (successfull)
                     {
                         RaiseMsIinstallinFinished(Path.GetFileName(sMsiPath));
-                        _installationResetEvent.Set();
                     }
+                    _installationResetEvent.Set();
                     if (installationProcess != null)
                     {
                         installationProcess.Close();
@@ -229,11 +234,12 @@ namespace MideRel
         internal void InstallDownloadedDriver()
         {
             UnzipExistedFilesAsync();
-            // Blocks until extraction signals. The event is set only when extraction succeeds, so
-            // a failed unzip leaves this call waiting. Reset rearms the event so the next install
-            // waits for its own signal.
+            // Blocks until extraction signals. A failed step signals too and ends this call; it has
+            // reported a critical error. Reset rearms the event so the next install waits for its
+            // own signal.
             _installationResetEvent.WaitOne();
             _installationResetEvent.Reset();
+            if (_installationFailed) return;
 
             // Packages install strictly one at a time and in group order: application, then
             // mobile-device, then network-discovery. Each WaitOne/Reset pair holds the loop until
@@ -245,6 +251,7 @@ namespace MideRel
                 RunInstallMsiAsync(Path.Combine(this.CommonData.DriversInstallCacheDir, name), true, true);
                 _installationResetEvent.WaitOne();
                 _installationResetEvent.Reset();
+                if (_installationFailed) return;
             }
 
             foreach (var name in this.FindComponentByName(this.CommonData.MobileDeviceSupportNames))
@@ -252,6 +259,7 @@ namespace MideRel
                 RunInstallMsiAsync(Path.Combine(this.CommonData.DriversInstallCacheDir, name), true, true);
                 _installationResetEvent.WaitOne();
                 _installationResetEvent.Reset();
+                if (_installationFailed) return;
             }
 
             foreach (var name in this.FindComponentByName(this.CommonData.BonjourSupportNames))
@@ -259,6 +267,7 @@ namespace MideRel
                 RunInstallMsiAsync(Path.Combine(this.CommonData.DriversInstallCacheDir, name), true, true);
                 _installationResetEvent.WaitOne();
                 _installationResetEvent.Reset();
+                if (_installationFailed) return;
             }
 
             RemoveSetupFiles();

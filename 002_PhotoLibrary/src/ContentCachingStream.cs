@@ -188,17 +188,18 @@ namespace PhotoLibrary
             for (int intContCounter = 0; intContCounter < rngCached.Count; intContCounter++)
             {
                 Int64Range rngTemp = rngCached[intContCounter];
-                //If ranges overlaps...
-                if (rngTemp.Overlaps(oRngReq))
+                //If ranges overlaps what is still to read...
+                if (rngTemp.Overlaps(oRngReq) && rngTemp.To > oIntCounter)
                 {
                     //Read from cache
                     lock (fsContentCached)
                     {                    
                        
-                        // Start of the overlap between the cached range and the request; bytes
-                        // between the cursor and this point are a gap that must come from the
-                        // device.
-                        long intMaxFrom = Math.Max(rngTemp.From, oRngReq.From);
+                        // Start of the overlap between the cached range and the rest of the
+                        // request; bytes between the cursor and this point are a gap that must
+                        // come from the device. Bytes below the cursor are filled already, by an
+                        // earlier range or the memory pass, and are not read again.
+                        long intMaxFrom = Math.Max(rngTemp.From, oIntCounter);
                         if (intMaxFrom > oIntCounter)
                         {
                             byte[] seqInBytes;
@@ -290,9 +291,13 @@ namespace PhotoLibrary
             long storeFrom = blkInput.Span.From;
             // Extends the stream so writing past its current end leaves a defined zero-filled gap
             // instead of failing.
-            if (m_fsContentCached.Length < storeFrom)
+            // Locked like the writes, since the background copy may be writing the same stream.
+            lock (m_fsContentCached)
             {
-                m_fsContentCached.SetLength(storeFrom);
+                if (m_fsContentCached.Length < storeFrom)
+                {
+                    m_fsContentCached.SetLength(storeFrom);
+                }
             }
 
             if (hasFileCached)

@@ -42,7 +42,7 @@ namespace PhotoLibrary
         private static extern bool CFStringGetCString(IntPtr str, IntPtr buffer, int bufferSize, StringEncoding encoding);
 
         [DllImport("CoreFoundation.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int CFStringGetBytes(IntPtr theString, NativeRange64 range, StringEncoding encoding, byte lossByte, bool isExternalRepresentation, IntPtr buffer, int maxBufLen, out int usedBufLen);
+        private static extern long CFStringGetBytes(IntPtr theString, NativeRange64 range, StringEncoding encoding, byte lossByte, bool isExternalRepresentation, IntPtr buffer, long maxBufLen, out long usedBufLen);
 
         [DllImport("CoreFoundation.dll", CallingConvention = CallingConvention.Cdecl)]
         private static extern int CFStringGetBytes(IntPtr theString, NativeRange32 range, StringEncoding encoding, byte lossByte, bool isExternalRepresentation, IntPtr buffer, int maxBufLen, out int usedBufLen);
@@ -212,14 +212,16 @@ namespace PhotoLibrary
                         // '_' is written in place of any character that cannot be converted.
                         // Passing false for the external representation means no byte-order mark
                         // is added.
-                        int bytesCopied = CFStringGetBytes(handle, chars, StringEncoding.Utf8, (byte)'_', false, buffer, (len * 3 + 1), out usedBufLen);
+                        // The length and count are CFIndex, 8 bytes wide here.
+                        long usedBufLen64;
+                        long bytesCopied = CFStringGetBytes(handle, chars, StringEncoding.Utf8, (byte)'_', false, buffer, (len * 3 + 1), out usedBufLen64);
 
                         if (bytesCopied > 0)
                         {
                             // usedBufLen is the number of UTF-8 bytes written, which can differ
                             // from the character count, so it sets the copy size.
-                            byte[] unmarshalledBytes = new byte[usedBufLen];
-                            Marshal.Copy(buffer, unmarshalledBytes, 0, usedBufLen);
+                            byte[] unmarshalledBytes = new byte[usedBufLen64];
+                            Marshal.Copy(buffer, unmarshalledBytes, 0, (int)usedBufLen64);
 
                             retVal = System.Text.Encoding.UTF8.GetString(unmarshalledBytes);
                         }
@@ -274,7 +276,8 @@ namespace PhotoLibrary
                 IntPtr buffer = IntPtr.Zero;
                 try
                 {
-                    int len = CFStringGetLength(handle) * 2 + 1;
+                    // One UTF-16 unit takes at most 3 UTF-8 bytes, plus the terminator.
+                    int len = CFStringGetLength(handle) * 3 + 1;
                     buffer = Marshal.AllocHGlobal(len);
 
                     if (CFStringGetCString(handle, buffer, len, StringEncoding.Utf8))
@@ -328,9 +331,9 @@ namespace PhotoLibrary
                 try
                 {
                     int len = CFStringGetLength(handle);
-                    buffer = Marshal.AllocHGlobal(len * 2 + 1);
+                    buffer = Marshal.AllocHGlobal(len * 3 + 1);
 
-                    if (CFStringGetCString(handle, buffer, len * 2 + 1, StringEncoding.Utf8))
+                    if (CFStringGetCString(handle, buffer, len * 3 + 1, StringEncoding.Utf8))
                     {
                         retVal = ReadNativeString(buffer);
                     }
@@ -592,6 +595,10 @@ namespace PhotoLibrary
                             keys.Add(k);
                             values.Add(v);
                         }
+                        else
+                        {
+                            ReleaseCFObject(k);
+                        }
                     }
                 }
 
@@ -615,6 +622,10 @@ namespace PhotoLibrary
                         GetAddressOfConstant("kCFTypeDictionaryKeyCallBacks"),
                         GetAddressOfConstant("kCFTypeDictionaryValueCallBacks"));
                 }
+
+                // The dictionary retains its keys and values, so the references made above go.
+                keys.ForEach(ReleaseCFObject);
+                values.ForEach(ReleaseCFObject);
             }
             else
             {
@@ -898,6 +909,8 @@ namespace PhotoLibrary
                         objs.Count, 
                         GetAddressOfConstant("kCFTypeArrayCallBacks")
                     );
+                    // The array retains its elements, so the references made above go.
+                    objs.ForEach(ReleaseCFObject);
                 }
                 else
                 {

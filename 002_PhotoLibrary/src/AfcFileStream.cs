@@ -171,8 +171,10 @@ long position = -1;
 IntPtr operation = CreateGetPositionOperation(handle, IntPtr.Zero);
 if (operation != IntPtr.Zero) {
 if (client.IsOperationSuccessful(operation)) {
-position = Convert.ToInt64(CoreFoundationNative.ConvertCFNumberToObject(client.GetResultObject(operation), true));
+// The result belongs to the operation, which is released once it has been read.
+position = Convert.ToInt64(CoreFoundationNative.ConvertCFNumberToObject(client.GetResultObject(operation), false));
 }
+CoreFoundationNative.ReleaseCFObject(operation);
 }
 return position;
 }
@@ -224,8 +226,9 @@ if (buffer != IntPtr.Zero) {
 IntPtr operation = CreateReadOperation(handle, buffer, CoreFoundationNative.GetCFAllocatorNull(), count, IntPtr.Zero);
 if (operation != IntPtr.Zero) {
 if (client.IsOperationSuccessful(operation)) {
-data = CoreFoundationNative.ConvertCFDataToBytes(client.GetResultObject(operation), true);
+data = CoreFoundationNative.ConvertCFDataToBytes(client.GetResultObject(operation), false);
 }
+CoreFoundationNative.ReleaseCFObject(operation);
 }
 Marshal.FreeHGlobal(buffer);
 }

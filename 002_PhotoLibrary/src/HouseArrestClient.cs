@@ -415,7 +415,7 @@ namespace PhotoLibrary
 			{
 				if (IsOperationSuccessful(operation))
 				{
-                    Dictionary<object, object> values = CoreFoundationNative.ConvertCFDictionaryToObjectKeyed(AFCOperationGetResultObject(operation), true);
+                    Dictionary<object, object> values = CoreFoundationNative.ConvertCFDictionaryToObjectKeyed(AFCOperationGetResultObject(operation), false);
 					if (values != null)
 					{
 						result = new Dictionary<string, string>();
@@ -430,6 +430,7 @@ namespace PhotoLibrary
 						}
 					}
 				}
+				CoreFoundationNative.ReleaseCFObject(operation);
 			}
 			return result;
 		}
@@ -457,7 +458,7 @@ namespace PhotoLibrary
 			{
 				if (IsOperationSuccessful(operation))
 				{
-                    object[] entries = CoreFoundationNative.ConvertCFArrayToObjects(AFCOperationGetResultObject(operation), true);
+                    object[] entries = CoreFoundationNative.ConvertCFArrayToObjects(AFCOperationGetResultObject(operation), false);
 					if (entries != null)
 					{
                         result = new List<string>();
@@ -480,6 +481,7 @@ namespace PhotoLibrary
 						}
 					}
 				}
+				CoreFoundationNative.ReleaseCFObject(operation);
 				CoreFoundationNative.ReleaseCFObject(pathRef);
 			}
 			return result;
@@ -497,6 +499,11 @@ namespace PhotoLibrary
 			return AttachedDevice.InvokeOnDispatcher<Dictionary<string, string>, string>(GetFileInfoCore, path);
 		}
 
+		private const int MaxLinkDepth = 32;
+
+		// Links followed so far by the running GetFileInfoCore; it runs on the dispatcher thread.
+		private int linkDepth;
+
 		/// <summary>
 		/// Returns null when the path does not exist or the query fails. Values stay strings, for
 		/// example st_size holds a byte count in decimal text.
@@ -510,7 +517,7 @@ namespace PhotoLibrary
 			{
 				if (IsOperationSuccessful(operation))
 				{
-					Dictionary<object, object> values = CoreFoundationNative.ConvertCFDictionaryToObjectKeyed(AFCOperationGetResultObject(operation), true);
+					Dictionary<object, object> values = CoreFoundationNative.ConvertCFDictionaryToObjectKeyed(AFCOperationGetResultObject(operation), false);
 					if (values != null)
 					{
 						result = new Dictionary<string, string>();
@@ -535,8 +542,21 @@ namespace PhotoLibrary
                                 if (result.TryGetValue("LinkTarget", out linkTarget))
                                 {
                                     // If the target does not exist, the whole result becomes null
-                                    // even though the link itself exists.
-                                    result = GetFileInfoCore(linkTarget);
+                                    // even though the link itself exists. So does a loop of links,
+                                    // cut after MaxLinkDepth of them.
+                                    result = null;
+                                    if (linkDepth < MaxLinkDepth)
+                                    {
+                                        linkDepth++;
+                                        try
+                                        {
+                                            result = GetFileInfoCore(linkTarget);
+                                        }
+                                        finally
+                                        {
+                                            linkDepth--;
+                                        }
+                                    }
                                     if (result != null)
                                     {
                                         // RealPath is added only when absent. With chained links,
@@ -552,6 +572,8 @@ namespace PhotoLibrary
                         }
 					}
 				}
+				// The result object belongs to the operation, so it goes with it.
+				CoreFoundationNative.ReleaseCFObject(operation);
 				CoreFoundationNative.ReleaseCFObject(pathRef);
 			}
 			return result;
@@ -709,12 +731,13 @@ namespace PhotoLibrary
 					Dictionary<string, string> entryInfo = GetFileInfoCore(entryPath);
 					// Entries that are neither directories nor regular files are skipped. If any
 					// remain, the final removal of the directory itself fails and the result is
-					// false.
-					if (IsDirectory(entryInfo))
+					// false. A link to a directory (its info has RealPath) is removed itself, not
+					// emptied, since its target lies outside the tree.
+					if (IsDirectory(entryInfo) && !entryInfo.ContainsKey("RealPath"))
 					{
 						result &= RemovePathRecursiveCore(entryPath);
 					}
-					else if (IsRegularFile(entryInfo))
+					else if (IsDirectory(entryInfo) || IsRegularFile(entryInfo))
 					{
 						result &= RemovePathCore(entryPath);
 					}

@@ -10,7 +10,12 @@ namespace PhotoLibrary
     {
         private bool FileExists(string path)
         {
-            return this.OpenSessionCore("com.apple.afc")?.OpenFile(path, FileAccess.Read, FileShare.ReadWrite, FileMode.Open) != null;
+            // The file is opened only to see that it is there, so it is closed again at once.
+            HouseArrestClient afc = this.OpenSessionCore("com.apple.afc");
+            AfcFileStream file = afc?.OpenFile(path, FileAccess.Read, FileShare.ReadWrite, FileMode.Open);
+            if (file != null)
+                afc.CloseFile(file);
+            return file != null;
         }
 
         public Dictionary<object, object> ReadPropertyList2(string path)
@@ -20,11 +25,19 @@ namespace PhotoLibrary
 
         private Dictionary<object, object> ReadPropertyList(string path)
         {
-            AfcFileStream stream = this.OpenSessionCore("com.apple.afc")?.OpenFile(path, FileAccess.Read, FileShare.ReadWrite, FileMode.Open);
+            HouseArrestClient afc = this.OpenSessionCore("com.apple.afc");
+            AfcFileStream stream = afc?.OpenFile(path, FileAccess.Read, FileShare.ReadWrite, FileMode.Open);
             if (stream == null)
                 return null;
 
-            return CoreFoundationNative.ConvertCFPropertyListFromStream(stream) as Dictionary<object, object>;
+            try
+            {
+                return CoreFoundationNative.ConvertCFPropertyListFromStream(stream) as Dictionary<object, object>;
+            }
+            finally
+            {
+                afc.CloseFile(stream);
+            }
         }
 
         public Library LoadMusicLibrary()
@@ -58,6 +71,10 @@ namespace PhotoLibrary
                     }
                     else
                     {
+                        // An empty compact database that was opened is closed before its handle
+                        // is replaced, and so is an empty classic one below.
+                        if (itunesCDB != null)
+                            afc.CloseFile(itunesCDB);
                         itunesCDB = afc.OpenFile("iTunes_Control/iTunes/iTunesDB", FileAccess.Read, FileShare.ReadWrite, FileMode.Open);
                         // A classic database counts only when it holds at least one byte; if it is
                         // missing or empty, a blank compact database is written in its place.
@@ -66,6 +83,8 @@ namespace PhotoLibrary
                         if (!iTunesDBAlreadyPresent)
                         {
                             // Provision the device.
+                            if (itunesCDB != null)
+                                afc.CloseFile(itunesCDB);
                             itunesCDB = afc.OpenFile("iTunes_Control/iTunes/iTunesCDB", FileAccess.ReadWrite, FileShare.None, FileMode.Create);
                             try
                             {

@@ -69,9 +69,8 @@ namespace PhotoLibrary
                                 if (cl)
                                 {
                                     // The second lock file is tried only after the first is
-                                    // locked. If this one fails, the first handle stays open and
-                                    // locked but is not stored, so LockdownUnlockInThread cannot
-                                    // release it.
+                                    // locked. If this one fails, the first is unlocked and both
+                                    // are closed, since LockdownUnlockInThread never sees them.
                                     AfcFileStream alt_lock_afc_file_handle = sync_lock_afc_client.OpenFile(AltLockFilePath, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None, FileMode.Create);
                                     cl = alt_lock_afc_file_handle != null && alt_lock_afc_file_handle.Lock(true);
                                     if (cl)
@@ -82,7 +81,23 @@ namespace PhotoLibrary
                                         pendingOperation = sync_lock_afc_file_handle;
                                         currentOperation = alt_lock_afc_file_handle;
                                     }
+                                    else
+                                    {
+                                        if (alt_lock_afc_file_handle != null)
+                                            sync_lock_afc_client.CloseFile(alt_lock_afc_file_handle);
+                                        sync_lock_afc_file_handle.Unlock();
+                                        sync_lock_afc_client.CloseFile(sync_lock_afc_file_handle);
+                                    }
                                 }
+                                else if (sync_lock_afc_file_handle != null)
+                                {
+                                    sync_lock_afc_client.CloseFile(sync_lock_afc_file_handle);
+                                }
+                            }
+                            else
+                            {
+                                // No file session, so no lock file is locked.
+                                cl = false;
                             }
 
                             // SyncDidStart is posted whenever SyncWillStart was accepted, even if
@@ -529,10 +544,10 @@ namespace PhotoLibrary
 
                             foreach (KeyValuePair<string, object> vp in mapResult)
                             {
-                                // Only bundle ids not yet in the map count as new. An app that was
-                                // removed and then reinstalled keeps its old entry and raises no
-                                // install event.
-                                if (devicePropertyMap.ContainsKey(vp.Key) == false)
+                                // Bundle ids not yet in the map count as new, and so does an app
+                                // that was removed and then reinstalled: its finished entry is
+                                // replaced.
+                                if (devicePropertyMap.ContainsKey(vp.Key) == false || devicePropertyMap[vp.Key].IsFinished)
                                 {
                                     Dictionary<object, object> mapProperties = vp.Value as Dictionary<object, object>;
                                     MobileDevice ai = AMDeviceApplicationInfoCreate(vp.Key, mapProperties);

@@ -53,11 +53,13 @@ namespace PhotoLibrary
         }
 
         /// <summary>
-        /// Dispatcher exceptions are passed on to ErrorOccurred subscribers. Whether the dispatcher
-        /// then treats them as handled is left to those subscribers.
+        /// Dispatcher exceptions are passed on to ErrorOccurred subscribers. One that reached a
+        /// subscriber counts as handled, so the operations thread goes on; with none it stays
+        /// unhandled.
         /// </summary>
         void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
+            e.Handled = ErrorOccurred != null;
             RaiseErrorOccurred(e.Exception);
         }
 

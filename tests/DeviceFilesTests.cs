@@ -19,6 +19,27 @@ namespace Tests
 
 
 
+    // A stream without a position, such as a network stream.
+    sealed class ForwardOnlyStream : MemoryStream
+    {
+      public override bool CanSeek { get { return false; } }
+      public override long Position { get { throw new System.NotSupportedException(); } set { throw new System.NotSupportedException(); } }
+    }
+
+
+
+    [Fact]
+    public void ForwardOnlyStreamTakesSequentialWrites()
+    {
+      var target = new ForwardOnlyStream();
+      var file = new WrappedStream( null, "/out", target, FileShare.None );
+      Assert.True( file.WriteBytes( new byte[] { 1, 2 }, 0, 2 ) );
+      Assert.True( file.WriteBytes( new byte[] { 3 }, 2, 1 ) );
+      Assert.Equal( new byte[] { 1, 2, 3 }, target.ToArray() );
+    }
+
+
+
     [Fact]
     public void DownloadOfAFileThatComesUpShortEndsAsFailed()
     {

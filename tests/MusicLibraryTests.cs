@@ -103,6 +103,20 @@ namespace Tests
 
 
     [Fact]
+    public void TotalCountIsTheLargestArtworkCacheId()
+    {
+      IRecordIndex media = OpenIndex( c =>
+      {
+        CreateStandardDb( c );
+        foreach ( string id in new[] { "12", "abc", "7" } )
+          Insert( c, "artwork_info", "cache_id", id );
+      } );
+      Assert.Equal( 12, media.TotalCount );
+    }
+
+
+
+    [Fact]
     public void ItemWithoutStatsIsStillRead()
     {
       Library library = OpenLibrary( c =>
@@ -195,7 +209,7 @@ namespace Tests
 
 
     /// <summary>
-    /// The twelve tables MediaLibrary.Open reads, with the columns its items use, and three items:
+    /// The thirteen tables MediaLibrary.Open reads, with the columns its items use, and three items:
     /// two songs of one album and one audiobook chapter.
     /// </summary>
     private static void CreateStandardDb( SQLiteConnection c )
@@ -212,6 +226,7 @@ namespace Tests
       Execute( c, "CREATE TABLE container (container_pid INTEGER PRIMARY KEY)" );
       Execute( c, "CREATE TABLE entity_revision (revision INTEGER PRIMARY KEY, entity_pid INTEGER, deleted INTEGER, class INTEGER)" );
       Execute( c, "CREATE TABLE item_stats (item_pid INTEGER PRIMARY KEY, play_count_user INTEGER)" );
+      Execute( c, "CREATE TABLE artwork_info (cache_id TEXT)" );
 
       Insert( c, "db_info", "db_pid", 100L, "primary_container_pid", 101L );
       Insert( c, "base_location", "base_location_id", 1L, "path", "iTunes_Control/Music/F00" );

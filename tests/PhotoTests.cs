@@ -111,6 +111,13 @@ namespace Tests
       Assert.Equal( new long?[] { 1, 2 }, library.Albums["TRIP"].Photos.Select( p => p.RecordId ) );
       Assert.Equal( new long?[] { 4 }, library.RootPhotos.Select( p => p.RecordId ) );
       Assert.True( library.Albums["Unknown Album"].UsesDefaultName );
+
+      // A removed photo leaves its albums too.
+      Photo beach = library.Photos.First( p => p.RecordId == 1 );
+      Assert.True( library.RemovePhoto( beach ) );
+      Assert.Equal( new long?[] { 2 }, library.Albums["Trip"].Photos.Select( p => p.RecordId ) );
+      Assert.Equal( 2000, library.Albums["Trip"].TotalSize );
+      Assert.Empty( beach.Albums );
       File.Delete( path );
     }
 
@@ -126,6 +133,18 @@ namespace Tests
 
       string noLinks = MakeDatabase( "Z_16ASSETS", "Z_16ALBUMS", "Z_23ASSETS", withLinks: false );
       Assert.Null( PhotoLibraryFactory.CreateLibrary( noLinks, new Version( "8.4" ), "u" ) );
+
+      // A row that fails to read gives null too, and leaves the file free for others to write.
+      using ( var c = new SQLiteConnection( "Data Source=" + path + ";Default Timeout=1" ) )
+      {
+        c.Open();
+        Table( c, "ZBAD", "Z_PK", new[] { new object[] { "x" } } );
+        using ( var cmd = new SQLiteCommand( "DROP TABLE ZGENERICASSET; ALTER TABLE ZBAD RENAME TO ZGENERICASSET", c ) )
+          cmd.ExecuteNonQuery();
+        Assert.Null( PhotoLibraryFactory.CreateLibrary( path, new Version( "8.4" ), "u" ) );
+        using ( var cmd = new SQLiteCommand( "DELETE FROM ZGENERICASSET", c ) )
+          Assert.Equal( 1, cmd.ExecuteNonQuery() );
+      }
       File.Delete( path );
       File.Delete( noLinks );
     }

@@ -143,7 +143,7 @@ namespace PhotoLibrary
       Dictionary<long, PhotoRecord> dictionary = new Dictionary<long, PhotoRecord>();
       using (DbCommand command = database.CreateCommand("SELECT * FROM Photo", connection, transaction))
       {
-        DbDataReader dbDataReader = command.ExecuteReader();
+        using DbDataReader dbDataReader = command.ExecuteReader();
         // Ordinals are looked up once, before the loop, so each row is read by position rather
         // than by name. A negative ordinal skips that column and leaves its field at the default.
         int primaryKeyOrdinal = dbDataReader.GetOrdinal("primaryKey");

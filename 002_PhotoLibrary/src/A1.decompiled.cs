@@ -42,7 +42,7 @@ namespace PhotoLibrary
       Dictionary<long, GlobalRecord> dictionary = new Dictionary<long, GlobalRecord>();
       using (DbCommand command = database.CreateCommand("SELECT * FROM Globals", connection, transaction))
       {
-        DbDataReader dbDataReader = command.ExecuteReader();
+        using DbDataReader dbDataReader = command.ExecuteReader();
         int primaryKeyOrdinal = dbDataReader.GetOrdinal("primaryKey");
         int identifierOrdinal = dbDataReader.GetOrdinal("identifier");
         int valueOrdinal = dbDataReader.GetOrdinal("value");

@@ -61,7 +61,7 @@ namespace PhotoLibrary
       Dictionary<long, PhotoExtraRecord> dictionary = new Dictionary<long, PhotoExtraRecord>();
       using (DbCommand command = database.CreateCommand("SELECT * FROM PhotoExtras", connection, transaction))
       {
-        DbDataReader dbDataReader = command.ExecuteReader();
+        using DbDataReader dbDataReader = command.ExecuteReader();
         int primaryKeyOrdinal = dbDataReader.GetOrdinal("primaryKey");
         int foreignKeyOrdinal = dbDataReader.GetOrdinal("foreignKey");
         int identifierOrdinal = dbDataReader.GetOrdinal("identifier");

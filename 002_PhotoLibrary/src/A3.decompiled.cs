@@ -33,7 +33,7 @@ namespace PhotoLibrary
       Dictionary<long, KeywordRecord> dictionary = new Dictionary<long, KeywordRecord>();
       using (DbCommand command = database.CreateCommand("SELECT * FROM Keyword", connection, transaction))
       {
-        DbDataReader dbDataReader = command.ExecuteReader();
+        using DbDataReader dbDataReader = command.ExecuteReader();
         int primaryKeyOrdinal = dbDataReader.GetOrdinal("primaryKey");
         int titleOrdinal = dbDataReader.GetOrdinal("title");
         while (dbDataReader.Read())

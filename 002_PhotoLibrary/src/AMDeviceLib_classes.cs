@@ -85,7 +85,7 @@ namespace PhotoLibrary {
         internal static System.Collections.Generic.Dictionary<long, GeniusConfig> LoadAll(SqliteDatabase2 database, System.Data.Common.DbConnection connection, System.Data.Common.DbTransaction transaction = null) {
             System.Collections.Generic.Dictionary<long, GeniusConfig> result = new System.Collections.Generic.Dictionary<long, GeniusConfig>();
             using (System.Data.Common.DbCommand command = database.CreateCommand("SELECT * FROM genius_config", connection, transaction)) {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 int idOrdinal = reader.GetOrdinal("id");
                 int versionOrdinal = reader.GetOrdinal("version");
                 int defaultNumResultsOrdinal = reader.GetOrdinal("default_num_results");
@@ -198,7 +198,7 @@ namespace PhotoLibrary {
         internal static System.Collections.Generic.Dictionary<long, ItemArtist> LoadAll(SqliteDatabase2 database, System.Data.Common.DbConnection connection, System.Data.Common.DbTransaction transaction = null) {
             System.Collections.Generic.Dictionary<long, ItemArtist> result = new System.Collections.Generic.Dictionary<long, ItemArtist>();
             using (System.Data.Common.DbCommand command = database.CreateCommand("SELECT * FROM item_artist", connection, transaction)) {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 int itemArtistPidOrdinal = reader.GetOrdinal("item_artist_pid");
                 int itemArtistOrdinal = reader.GetOrdinal("item_artist");
                 int sortItemArtistOrdinal = reader.GetOrdinal("sort_item_artist");
@@ -282,7 +282,7 @@ namespace PhotoLibrary {
         internal static System.Collections.Generic.Dictionary<long, Lyrics> LoadAll(SqliteDatabase2 database, System.Data.Common.DbConnection connection, System.Data.Common.DbTransaction transaction = null) {
             System.Collections.Generic.Dictionary<long, Lyrics> result = new System.Collections.Generic.Dictionary<long, Lyrics>();
             using (System.Data.Common.DbCommand command = database.CreateCommand("SELECT * FROM lyrics", connection, transaction)) {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 int itemPidOrdinal = reader.GetOrdinal("item_pid");
                 int checksumOrdinal = reader.GetOrdinal("checksum");
                 int lyricsOrdinal = reader.GetOrdinal("lyrics");
@@ -335,7 +335,7 @@ namespace PhotoLibrary {
         internal static System.Collections.Generic.Dictionary<long, LocationKind> LoadAll(SqliteDatabase2 database, System.Data.Common.DbConnection connection, System.Data.Common.DbTransaction transaction = null) {
             System.Collections.Generic.Dictionary<long, LocationKind> result = new System.Collections.Generic.Dictionary<long, LocationKind>();
             using (System.Data.Common.DbCommand command = database.CreateCommand("SELECT * FROM location_kind", connection, transaction)) {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 int locationKindIdOrdinal = reader.GetOrdinal("location_kind_id");
                 int kindOrdinal = reader.GetOrdinal("kind");
                 while (reader.Read()) {
@@ -410,7 +410,7 @@ namespace PhotoLibrary {
         internal static System.Collections.Generic.Dictionary<long, Composer> LoadAll(SqliteDatabase2 database, System.Data.Common.DbConnection connection, System.Data.Common.DbTransaction transaction = null) {
             System.Collections.Generic.Dictionary<long, Composer> result = new System.Collections.Generic.Dictionary<long, Composer>();
             using (System.Data.Common.DbCommand command = database.CreateCommand("SELECT * FROM composer", connection, transaction)) {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 int composerPidOrdinal = reader.GetOrdinal("composer_pid");
                 int composerOrdinal = reader.GetOrdinal("composer");
                 int sortComposerOrdinal = reader.GetOrdinal("sort_composer");
@@ -517,7 +517,7 @@ namespace PhotoLibrary {
         internal static System.Collections.Generic.Dictionary<long, DbInfo> LoadAll(SqliteDatabase2 database, System.Data.Common.DbConnection connection, System.Data.Common.DbTransaction transaction = null) {
             System.Collections.Generic.Dictionary<long, DbInfo> result = new System.Collections.Generic.Dictionary<long, DbInfo>();
             using (System.Data.Common.DbCommand command = database.CreateCommand("SELECT * FROM db_info", connection, transaction)) {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 int dbPidOrdinal = reader.GetOrdinal("db_pid");
                 int primaryContainerPidOrdinal = reader.GetOrdinal("primary_container_pid");
                 int mediaFolderUrlOrdinal = reader.GetOrdinal("media_folder_url");
@@ -591,7 +591,7 @@ namespace PhotoLibrary {
         internal static System.Collections.Generic.Dictionary<long, ArtworkFreeEntry> LoadAll(SqliteDatabase2 database, System.Data.Common.DbConnection connection, System.Data.Common.DbTransaction transaction = null) {
             System.Collections.Generic.Dictionary<long, ArtworkFreeEntry> result = new System.Collections.Generic.Dictionary<long, ArtworkFreeEntry>();
             using (System.Data.Common.DbCommand command = database.CreateCommand("SELECT * FROM artwork_free_list", connection, transaction)) {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 int offsetOrdinal = reader.GetOrdinal("offset");
                 int lengthOrdinal = reader.GetOrdinal("length");
                 while (reader.Read()) {

@@ -43,7 +43,7 @@ namespace PhotoLibrary {
 			using (var command = database.CreateCommand("SELECT * FROM ZADDITIONALASSETATTRIBUTES", connection, transaction)) {
 				// Every ordinal is resolved once from this reader before the loop and then reused
 				// for each row.
-				var reader = command.ExecuteReader();
+				using var reader = command.ExecuteReader();
 
 				var primaryKeyOrdinal = reader.GetOrdinal("Z_PK");
 				var entityIdOrdinal = reader.GetOrdinal("Z_ENT");

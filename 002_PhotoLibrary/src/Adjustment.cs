@@ -113,7 +113,7 @@ namespace PhotoLibrary {
 			Dictionary<long, Adjustment> zadjustments = new Dictionary<long, Adjustment>();
 			using (DbCommand command = database.CreateCommand("SELECT * FROM ZADJUSTMENT", connection, transaction))
 			{
-				DbDataReader reader = command.ExecuteReader();
+				using DbDataReader reader = command.ExecuteReader();
 				// A column whose ordinal is negative is skipped below, and its field keeps its
 				// default: 0 for the key, null for the rest.
 				int ord_Z_PK = reader.GetOrdinal("Z_PK");

@@ -92,7 +92,7 @@ namespace PhotoLibrary
             Dictionary<long, Adjustment2> adjustments = new Dictionary<long, Adjustment2>();
             using (DbCommand command = database.CreateCommand(@"SELECT * FROM ZADJUSTMENT", connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 // A column is read only when its ordinal is zero or more. For a negative ordinal
                 // the field keeps its default.
                 int primaryKeyOrdinal = reader.GetOrdinal(@"Z_PK");

@@ -153,7 +153,7 @@ namespace PhotoLibrary {
             using (System.Data.Common.DbCommand cmd = database.CreateCommand(@"SELECT * FROM ZGENERICALBUM", connection, transaction)) {
                 // Ordinals are resolved once before the loop, so a renamed column is noticed here
                 // rather than partway through the rows.
-                System.Data.Common.DbDataReader rdr = cmd.ExecuteReader();
+                using System.Data.Common.DbDataReader rdr = cmd.ExecuteReader();
                 int i_Z_PK = rdr.GetOrdinal("Z_PK");
                 int i_Z_ENT = rdr.GetOrdinal("Z_ENT");
                 int i_Z_OPT = rdr.GetOrdinal("Z_OPT");

@@ -52,9 +52,8 @@ namespace PhotoLibrary
             var albums = new Dictionary<long, Album2>();
             using (DbCommand command = database.CreateCommand("SELECT * FROM album", connection, transaction))
             {
-                // The reader is not disposed here; it stays open until the command is disposed at
-                // the end of the using block.
-                DbDataReader reader = command.ExecuteReader();
+                // The reader is disposed at the end of the using block, before the command.
+                using DbDataReader reader = command.ExecuteReader();
                 int albumPidIndex = reader.GetOrdinal("album_pid");
                 int albumIndex = reader.GetOrdinal("album");
                 int sortAlbumIndex = reader.GetOrdinal("sort_album");

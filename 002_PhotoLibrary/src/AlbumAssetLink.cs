@@ -44,7 +44,7 @@ namespace PhotoLibrary {
             System.Collections.Generic.List<AlbumAssetLink> ret = new System.Collections.Generic.List<AlbumAssetLink>();
             
             using (System.Data.Common.DbCommand cmd = database.CreateCommand(@"SELECT * FROM Z_6ASSETS", connection, transaction)) {
-                System.Data.Common.DbDataReader rdr = cmd.ExecuteReader();
+                using System.Data.Common.DbDataReader rdr = cmd.ExecuteReader();
                 int i_Z_6ALBUMS = rdr.GetOrdinal("Z_6ALBUMS");
                 int i_Z_11ASSETS = rdr.GetOrdinal("Z_11ASSETS");
                 int i_Z_FOK_11ASSETS = rdr.GetOrdinal("Z_FOK_11ASSETS");

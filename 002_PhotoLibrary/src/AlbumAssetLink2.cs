@@ -33,7 +33,7 @@ namespace PhotoLibrary
             List<AlbumAssetLink2> list = new List<AlbumAssetLink2>();
             using (DbCommand command = database.CreateCommand("SELECT * FROM Z_8ASSETS", connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 int albumIdOrdinal = reader.GetOrdinal("Z_8ALBUMS");
                 int assetIdOrdinal = reader.GetOrdinal("Z_14ASSETS");
                 int fokAssetIdOrdinal = reader.GetOrdinal("Z_FOK_14ASSETS");

@@ -20,7 +20,7 @@ namespace PhotoLibrary {
 
 			using (var command = database.CreateCommand("SELECT * FROM Z_11ASSETS", connection, transaction)) {
 				// Ordinals are looked up once before reading and reused for every row.
-				var reader = command.ExecuteReader();
+				using var reader = command.ExecuteReader();
 
 				var albumIdOrdinal = reader.GetOrdinal("Z_11ALBUMS");
 				var assetIdOrdinal = reader.GetOrdinal("Z_17ASSETS");

@@ -66,7 +66,7 @@ namespace PhotoLibrary
             Dictionary<long, AlbumList> albumLists = new Dictionary<long, AlbumList>();
             using (DbCommand command = database.CreateCommand(@"SELECT * FROM ZALBUMLIST", connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 int primaryKeyOrdinal = reader.GetOrdinal(@"Z_PK");
                 int entityTypeOrdinal = reader.GetOrdinal(@"Z_ENT");
                 int optionVersionOrdinal = reader.GetOrdinal(@"Z_OPT");

@@ -71,7 +71,7 @@ namespace PhotoLibrary {
 			Dictionary<long, AlbumList2> zalbumlists = new Dictionary<long, AlbumList2>();
 			using (DbCommand command = database.CreateCommand("SELECT * FROM ZALBUMLIST", connection, transaction))
 			{
-				DbDataReader reader = command.ExecuteReader();
+				using DbDataReader reader = command.ExecuteReader();
 				// Ordinals are looked up once, before the loop. A negative ordinal makes the
 				// matching field keep its default for every row.
 				int ord_Z_PK = reader.GetOrdinal("Z_PK");

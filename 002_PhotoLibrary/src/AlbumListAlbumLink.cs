@@ -20,7 +20,7 @@ namespace PhotoLibrary {
 
 			using (var command = database.CreateCommand("SELECT * FROM Z_10ALBUMLISTS", connection, transaction)) {
 				// Ordinals are resolved once on this reader and reused for every row.
-				var reader = command.ExecuteReader();
+				using var reader = command.ExecuteReader();
 
 				var albumIdOrdinal = reader.GetOrdinal("Z_10ALBUMS");
 				var albumListIdOrdinal = reader.GetOrdinal("Z_3ALBUMLISTS");

@@ -45,7 +45,7 @@ namespace PhotoLibrary {
             System.Collections.Generic.List<AlbumListLink> ret = new System.Collections.Generic.List<AlbumListLink>();
             
             using (System.Data.Common.DbCommand cmd = database.CreateCommand(@"SELECT * FROM Z_5ALBUMLISTS", connection, transaction)) {
-                System.Data.Common.DbDataReader rdr = cmd.ExecuteReader();
+                using System.Data.Common.DbDataReader rdr = cmd.ExecuteReader();
                 int i_Z_5ALBUMS = rdr.GetOrdinal("Z_5ALBUMS");
                 int i_Z_3ALBUMLISTS = rdr.GetOrdinal("Z_3ALBUMLISTS");
                 int i_Z_FOK_5ALBUMS = rdr.GetOrdinal("Z_FOK_5ALBUMS");

@@ -33,7 +33,7 @@ namespace PhotoLibrary
             List<AlbumListLink3> list = new List<AlbumListLink3>();
             using (DbCommand command = database.CreateCommand("SELECT * FROM Z_7ALBUMLISTS", connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 int albumIdOrdinal = reader.GetOrdinal("Z_7ALBUMS");
                 int albumListIdOrdinal = reader.GetOrdinal("Z_3ALBUMLISTS");
                 int fokAlbumIdOrdinal = reader.GetOrdinal("Z_FOK_7ALBUMS");

@@ -262,7 +262,7 @@ namespace PhotoLibrary
 			using (DbCommand dbCommand = database.CreateCommand("SELECT * FROM ZGENERICASSET", connection, transaction))
 			{
 				// All ordinals are resolved once, before the loop, and reused for every row.
-				DbDataReader dbDataReader = dbCommand.ExecuteReader();
+				using DbDataReader dbDataReader = dbCommand.ExecuteReader();
 				int ordinal = dbDataReader.GetOrdinal("Z_PK");
 				int ordinal2 = dbDataReader.GetOrdinal("Z_ENT");
 				int ordinal3 = dbDataReader.GetOrdinal("Z_OPT");
@@ -461,7 +461,7 @@ namespace PhotoLibrary
 			Dictionary<long, Keyword> dictionary = new Dictionary<long, Keyword>();
 			using (DbCommand dbCommand = database.CreateCommand("SELECT * FROM ZKEYWORD", connection, transaction))
 			{
-				DbDataReader dbDataReader = dbCommand.ExecuteReader();
+				using DbDataReader dbDataReader = dbCommand.ExecuteReader();
 				int ordinal = dbDataReader.GetOrdinal("Z_PK");
 				int ordinal2 = dbDataReader.GetOrdinal("Z_ENT");
 				int ordinal3 = dbDataReader.GetOrdinal("Z_OPT");
@@ -536,7 +536,7 @@ namespace PhotoLibrary
 			Dictionary<long, Metadata2> dictionary = new Dictionary<long, Metadata2>();
 			using (DbCommand dbCommand = database.CreateCommand("SELECT * FROM Z_METADATA", connection, transaction))
 			{
-				DbDataReader dbDataReader = dbCommand.ExecuteReader();
+				using DbDataReader dbDataReader = dbCommand.ExecuteReader();
 				int ordinal = dbDataReader.GetOrdinal("Z_VERSION");
 				int ordinal2 = dbDataReader.GetOrdinal("Z_UUID");
 				int ordinal3 = dbDataReader.GetOrdinal("Z_PLIST");
@@ -619,7 +619,7 @@ namespace PhotoLibrary
 			Dictionary<long, PrimaryKey> dictionary = new Dictionary<long, PrimaryKey>();
 			using (DbCommand dbCommand = database.CreateCommand("SELECT * FROM Z_PRIMARYKEY", connection, transaction))
 			{
-				DbDataReader dbDataReader = dbCommand.ExecuteReader();
+				using DbDataReader dbDataReader = dbCommand.ExecuteReader();
 				int ordinal = dbDataReader.GetOrdinal("Z_ENT");
 				int ordinal2 = dbDataReader.GetOrdinal("Z_NAME");
 				int ordinal3 = dbDataReader.GetOrdinal("Z_SUPER");

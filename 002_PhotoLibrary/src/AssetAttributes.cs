@@ -89,7 +89,7 @@ namespace PhotoLibrary
             Dictionary<long, AssetAttributes> dictionary = new Dictionary<long, AssetAttributes>();
             using (DbCommand command = database.CreateCommand("SELECT * FROM ZADDITIONALASSETATTRIBUTES", connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 int idOrdinal = reader.GetOrdinal("Z_PK");
                 int entityIdOrdinal = reader.GetOrdinal("Z_ENT");
                 int versionOrdinal = reader.GetOrdinal("Z_OPT");

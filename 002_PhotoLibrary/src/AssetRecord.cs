@@ -242,7 +242,7 @@ namespace PhotoLibrary {
             // the table does not matter.
             using (System.Data.Common.DbCommand command = factory.CreateCommand("SELECT * FROM ZGENERICASSET" , connection, transaction))
             {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 // Ordinals are looked up once, before the loop, so each row only reads by index.
                 System.Int32 indexZ_PK = reader.GetOrdinal("Z_PK");
                 System.Int32 indexZ_ENT = reader.GetOrdinal("Z_ENT");

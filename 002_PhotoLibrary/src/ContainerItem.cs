@@ -34,7 +34,7 @@ sealed internal class ContainerItem {
 
         Dictionary<long, ContainerItem> rows = new Dictionary<long, ContainerItem>();
         using (DbCommand cmd = database.CreateCommand("SELECT * FROM container_items", connection, transaction)) {
-            DbDataReader reader = cmd.ExecuteReader();
+            using DbDataReader reader = cmd.ExecuteReader();
 
             int container_pid_ordinal = reader.GetOrdinal("container_pid");
             // Despite the variable name, this ordinal is for the blob column item_pid_data.

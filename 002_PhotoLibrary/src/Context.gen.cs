@@ -33,7 +33,7 @@ sealed class Adjustment3
         Dictionary<long, Adjustment3> result = new Dictionary<long, Adjustment3>();
         using (DbCommand command = database.CreateCommand("SELECT * FROM ZADJUSTMENT", connection, transaction))
         {
-            DbDataReader reader = command.ExecuteReader();
+            using DbDataReader reader = command.ExecuteReader();
             // Ordinals are resolved once from the result schema, before any row is read. SELECT *
             // means column order is not fixed, so fields are always matched by name, never by
             // position.
@@ -128,7 +128,7 @@ sealed class AlbumList3
         Dictionary<long, AlbumList3> result = new Dictionary<long, AlbumList3>();
         using (DbCommand command = database.CreateCommand("SELECT * FROM ZALBUMLIST", connection, transaction))
         {
-            DbDataReader reader = command.ExecuteReader();
+            using DbDataReader reader = command.ExecuteReader();
             int pkIndex = reader.GetOrdinal("Z_PK");
             int entIndex = reader.GetOrdinal("Z_ENT");
             int optIndex = reader.GetOrdinal("Z_OPT");
@@ -195,7 +195,7 @@ sealed class Face2
         Dictionary<long, Face2> result = new Dictionary<long, Face2>();
         using (DbCommand command = database.CreateCommand("SELECT * FROM ZFACE", connection, transaction))
         {
-            DbDataReader reader = command.ExecuteReader();
+            using DbDataReader reader = command.ExecuteReader();
             int pkIndex = reader.GetOrdinal("Z_PK");
             int entIndex = reader.GetOrdinal("Z_ENT");
             int optIndex = reader.GetOrdinal("Z_OPT");
@@ -294,7 +294,7 @@ sealed class GenericAlbum
         Dictionary<long, GenericAlbum> result = new Dictionary<long, GenericAlbum>();
         using (DbCommand command = database.CreateCommand("SELECT * FROM ZGENERICALBUM", connection, transaction))
         {
-            DbDataReader reader = command.ExecuteReader();
+            using DbDataReader reader = command.ExecuteReader();
             int pkIndex = reader.GetOrdinal("Z_PK");
             int entIndex = reader.GetOrdinal("Z_ENT");
             int optIndex = reader.GetOrdinal("Z_OPT");

@@ -33,7 +33,7 @@ namespace PhotoLibrary
             Dictionary<string, DatabaseProperty> dictionary = new Dictionary<string, DatabaseProperty>();
             using (DbCommand command = database.CreateCommand("SELECT * FROM _MLDatabaseProperties", connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 int ordinal = reader.GetOrdinal("key");
                 int valueOrdinal = reader.GetOrdinal("value");
                 while (reader.Read())

@@ -43,7 +43,7 @@ sealed internal class EntityRevision {
 
         Dictionary<long, EntityRevision> rows = new Dictionary<long, EntityRevision>();
         using (DbCommand cmd = database.CreateCommand("SELECT * FROM entity_revision", connection, transaction)) {
-            DbDataReader reader = cmd.ExecuteReader();
+            using DbDataReader reader = cmd.ExecuteReader();
 
             int revision_ordinal = reader.GetOrdinal("revision");
             int entity_pid_ordinal = reader.GetOrdinal("entity_pid");

@@ -101,7 +101,7 @@ namespace PhotoLibrary {
 			Dictionary<long, Face> zfaces = new Dictionary<long, Face>();
 			using (DbCommand command = database.CreateCommand("SELECT * FROM ZFACE", connection, transaction))
 			{
-				DbDataReader reader = command.ExecuteReader();
+				using DbDataReader reader = command.ExecuteReader();
 				// Each ordinal is checked against zero before use, so a negative ordinal leaves
 				// that field at its default instead of reading.
 				int ord_Z_PK = reader.GetOrdinal("Z_PK");

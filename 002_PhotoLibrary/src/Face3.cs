@@ -87,7 +87,7 @@ namespace PhotoLibrary
             Dictionary<long, Face3> faces = new Dictionary<long, Face3>();
             using (DbCommand command = database.CreateCommand(@"SELECT * FROM ZFACE", connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 int primaryKeyOrdinal = reader.GetOrdinal(@"Z_PK");
                 int entityTypeOrdinal = reader.GetOrdinal(@"Z_ENT");
                 int optionVersionOrdinal = reader.GetOrdinal(@"Z_OPT");

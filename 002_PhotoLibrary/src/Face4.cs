@@ -88,7 +88,7 @@ namespace PhotoLibrary {
             using (System.Data.Common.DbCommand cmd = database.CreateCommand(@"SELECT * FROM ZFACE", connection, transaction)) {
                 // Column ordinals are looked up once here, so each row is read by index rather
                 // than by name.
-                System.Data.Common.DbDataReader rdr = cmd.ExecuteReader();
+                using System.Data.Common.DbDataReader rdr = cmd.ExecuteReader();
                 int i_Z_PK = rdr.GetOrdinal("Z_PK");
                 int i_Z_ENT = rdr.GetOrdinal("Z_ENT");
                 int i_Z_OPT = rdr.GetOrdinal("Z_OPT");

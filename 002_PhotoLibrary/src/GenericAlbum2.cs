@@ -188,7 +188,7 @@ namespace PhotoLibrary {
 			Dictionary<long, GenericAlbum2> zgenericalbums = new Dictionary<long, GenericAlbum2>();
 			using (DbCommand command = database.CreateCommand("SELECT * FROM ZGENERICALBUM", connection, transaction))
 			{
-				DbDataReader reader = command.ExecuteReader();
+				using DbDataReader reader = command.ExecuteReader();
 				// All sixteen ordinals are resolved before reading. Any negative ordinal is
 				// skipped per row, and its field stays at 0 for the key or null otherwise.
 				int ord_Z_PK = reader.GetOrdinal("Z_PK");

@@ -146,7 +146,7 @@ namespace PhotoLibrary
             Dictionary<long, GenericAlbum3> albums = new Dictionary<long, GenericAlbum3>();
             using (DbCommand command = database.CreateCommand(@"SELECT * FROM ZGENERICALBUM", connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 // All sixteen ordinals are resolved once before the loop. A negative one turns off
                 // that field for every row.
                 int primaryKeyOrdinal = reader.GetOrdinal(@"Z_PK");

@@ -240,7 +240,7 @@ namespace PhotoLibrary
             // by name below, and extra columns in the table are ignored.
             using (DbCommand command = database.CreateCommand("SELECT * FROM ZGENERICASSET" , connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 // Column positions are resolved once, before the loop, so each row costs no name
                 // lookups. A negative position skips that field, leaving it at its default: zero
                 // for the key, null for the rest.

@@ -411,10 +411,9 @@ namespace PhotoLibrary
             // when one is missing.
             using (DbCommand command = database.CreateCommand("SELECT * FROM ZGENERICASSET", connection, transaction))
             {
-                // The reader is not wrapped in its own using block, so it is released only through
-                // disposal of the command and connection; a second command on the same connection
-                // may need this reader closed first.
-                DbDataReader reader = command.ExecuteReader();
+                // The reader is disposed with the block, before the command, so it leaves no open
+                // statement on the connection, also when a row read throws.
+                using DbDataReader reader = command.ExecuteReader();
                 // Ordinals are looked up once before the loop rather than per row; every field
                 // below is guarded by a non-negative ordinal, so a column that is not reported
                 // leaves its field at the default value.

@@ -48,7 +48,7 @@ sealed internal class GeniusMetadata {
 
         Dictionary<long, GeniusMetadata> rows = new Dictionary<long, GeniusMetadata>();
         using (DbCommand cmd = database.CreateCommand("SELECT * FROM genius_metadata", connection, transaction)) {
-            DbDataReader reader = cmd.ExecuteReader();
+            using DbDataReader reader = cmd.ExecuteReader();
 
             int genius_id_ordinal = reader.GetOrdinal("genius_id");
             int revision_level_ordinal = reader.GetOrdinal("revision_level");

@@ -34,7 +34,7 @@ sealed internal class GeniusSimilarity {
 
         Dictionary<long, GeniusSimilarity> rows = new Dictionary<long, GeniusSimilarity>();
         using (DbCommand cmd = database.CreateCommand("SELECT * FROM genius_similarities", connection, transaction)) {
-            DbDataReader reader = cmd.ExecuteReader();
+            using DbDataReader reader = cmd.ExecuteReader();
 
             int genius_id_ordinal = reader.GetOrdinal("genius_id");
             int data_ordinal = reader.GetOrdinal("data");

@@ -43,7 +43,7 @@ namespace PhotoLibrary
 
             using (DbCommand cmd = manager.CreateCommand("SELECT * FROM Z_PRIMARYKEY", conn, tran))
             {
-                DbDataReader reader = cmd.ExecuteReader();
+                using DbDataReader reader = cmd.ExecuteReader();
                 int o_ZEnt = reader.GetOrdinal("Z_ENT");
                 int o_ZName = reader.GetOrdinal("Z_NAME");
                 int o_ZSuper = reader.GetOrdinal("Z_SUPER");
@@ -101,7 +101,7 @@ namespace PhotoLibrary
 
             using (DbCommand cmd = manager.CreateCommand("SELECT * FROM Z_METADATA", conn, tran))
             {
-                DbDataReader reader = cmd.ExecuteReader();
+                using DbDataReader reader = cmd.ExecuteReader();
                 int o_ZVersion = reader.GetOrdinal("Z_VERSION");
                 int o_ZUuid = reader.GetOrdinal("Z_UUID");
                 int o_ZPlist = reader.GetOrdinal("Z_PLIST");
@@ -157,7 +157,7 @@ namespace PhotoLibrary
 
             using (DbCommand cmd = manager.CreateCommand("SELECT * FROM Z_15ALBUMLISTS", conn, tran))
             {
-                DbDataReader reader = cmd.ExecuteReader();
+                using DbDataReader reader = cmd.ExecuteReader();
                 int o_ZSub15Albums = reader.GetOrdinal("Z_15ALBUMS");
                 int o_ZSub3AlbumLists = reader.GetOrdinal("Z_3ALBUMLISTS");
                 int o_ZFokSub15Albums = reader.GetOrdinal("Z_FOK_15ALBUMS");
@@ -212,7 +212,7 @@ namespace PhotoLibrary
 
             using (DbCommand cmd = manager.CreateCommand("SELECT * FROM Z_16ASSETS", conn, tran))
             {
-                DbDataReader reader = cmd.ExecuteReader();
+                using DbDataReader reader = cmd.ExecuteReader();
                 int o_ZSub16Albums = reader.GetOrdinal("Z_16ALBUMS");
                 int o_ZSub23Assets = reader.GetOrdinal("Z_23ASSETS");
                 int o_ZFokSub23Assets = reader.GetOrdinal("Z_FOK_23ASSETS");
@@ -354,7 +354,7 @@ namespace PhotoLibrary
             // not null.
             using (DbCommand cmd = manager.CreateCommand("SELECT * FROM ZADDITIONALASSETATTRIBUTES", conn, tran))
             {
-                DbDataReader reader = cmd.ExecuteReader();
+                using DbDataReader reader = cmd.ExecuteReader();
                 // All ordinals are looked up by column name once, before the loop. Because of
                 // that, SELECT * works whatever order the table's columns are in, and each row
                 // only reads by index.

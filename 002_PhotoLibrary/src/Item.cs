@@ -125,7 +125,7 @@ namespace PhotoLibrary
             var items = new Dictionary<long, Item>();
             using (DbCommand command = database.CreateCommand("SELECT * FROM item", connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 // Every ordinal is resolved once before the loop, so no column name is looked up
                 // again for each row.
                 int itemPidIndex = reader.GetOrdinal("item_pid");

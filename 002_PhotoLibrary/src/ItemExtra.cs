@@ -541,7 +541,7 @@ namespace PhotoLibrary
             // by position.
             using (DbCommand cmd = iProperties.CreateCommand("SELECT * FROM item_extra", connection, transaction))
             {
-                DbDataReader reader = cmd.ExecuteReader();
+                using DbDataReader reader = cmd.ExecuteReader();
                 // Column positions are looked up once, before the loop, and reused for every row.
                 // Adding a column means adding both an ordinal here and a matching block inside
                 // the loop.

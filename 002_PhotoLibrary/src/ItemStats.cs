@@ -80,7 +80,7 @@ sealed internal class ItemStats {
 
         Dictionary<long, ItemStats> rows = new Dictionary<long, ItemStats>();
         using (DbCommand cmd = database.CreateCommand("SELECT * FROM item_stats", connection, transaction)) {
-            DbDataReader reader = cmd.ExecuteReader();
+            using DbDataReader reader = cmd.ExecuteReader();
 
             // Every field assignment below checks its ordinal for >= 0. A negative ordinal leaves
             // that field at its initial value instead of reading a column.

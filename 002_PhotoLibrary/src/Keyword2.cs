@@ -58,7 +58,7 @@ namespace PhotoLibrary
             Dictionary<long, Keyword2> selectResult = new Dictionary<long, Keyword2>();
             using (DbCommand command = database.CreateCommand("SELECT * FROM ZKEYWORD" , connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 int ordinal = reader.GetOrdinal("Z_PK");
                 int num2 = reader.GetOrdinal("Z_ENT");
                 int num3 = reader.GetOrdinal("Z_OPT");

@@ -88,9 +88,8 @@ namespace PhotoLibrary
             Dictionary < long, Keyword3> result = new Dictionary<long, Keyword3>();
             using (DbCommand command = database.CreateCommand("SELECT * FROM ZKEYWORD", connection, transaction))
             {
-                // The reader is released only through disposal of the command and connection,
-                // since it has no using block of its own.
-                DbDataReader reader = command.ExecuteReader();
+                // The reader is disposed at the end of the block, before the command.
+                using DbDataReader reader = command.ExecuteReader();
                 int idOrdinal = reader.GetOrdinal("Z_PK");
                 int entityIdOrdinal = reader.GetOrdinal("Z_ENT");
                 int versionOrdinal = reader.GetOrdinal("Z_OPT");

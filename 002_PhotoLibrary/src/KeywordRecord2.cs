@@ -58,7 +58,7 @@ namespace PhotoLibrary {
             System.Collections.Generic.Dictionary<long, KeywordRecord2> result = new System.Collections.Generic.Dictionary<long, KeywordRecord2>();
             using (System.Data.Common.DbCommand command = factory.CreateCommand("SELECT * FROM ZKEYWORD" , connection, transaction))
             {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 System.Int32 indexZ_PK = reader.GetOrdinal("Z_PK");
                 System.Int32 indexZ_ENT = reader.GetOrdinal("Z_ENT");
                 System.Int32 indexZ_OPT = reader.GetOrdinal("Z_OPT");

@@ -389,7 +389,7 @@ namespace PhotoLibrary
 
             using (System.Data.Common.DbCommand command = database.CreateCommand("SELECT * FROM PhotoAlbum", connection, transaction))
             {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
 
                 int primaryKeyOrdinal = reader.GetOrdinal("primaryKey");
                 int kindOrdinal = reader.GetOrdinal("kind");
@@ -471,7 +471,7 @@ namespace PhotoLibrary
 
             using (System.Data.Common.DbCommand command = database.CreateCommand("SELECT * FROM PhotoAlbumToPhotoJoin", connection, transaction))
             {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
 
                 int primaryKeyOrdinal = reader.GetOrdinal("primaryKey");
                 int leftOrdinal = reader.GetOrdinal("left");

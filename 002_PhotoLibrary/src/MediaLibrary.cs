@@ -103,6 +103,7 @@ namespace PhotoLibrary
                         _containers = Container.LoadContainers(_database, dbConnection, transaction);
                         _entityRevisions = EntityRevision.Load(_database, dbConnection, transaction);
                         _itemStats = ItemStats.Load(_database, dbConnection, transaction);
+                        _artworkInfos = ArtworkInfo.LoadArtworkInfos(_database, dbConnection, transaction);
 
                         // Commit and the success flag come only after every table has loaded. If
                         // any loader throws, the catch rolls back and LoadTables returns false, so

@@ -72,7 +72,7 @@ namespace PhotoLibrary
             Dictionary < long, Metadata> result = new Dictionary<long, Metadata>();
             using (DbCommand command = database.CreateCommand("SELECT * FROM Z_METADATA", connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 int versionOrdinal = reader.GetOrdinal("Z_VERSION");
                 int uuidOrdinal = reader.GetOrdinal("Z_UUID");
                 int propertyListOrdinal = reader.GetOrdinal("Z_PLIST");

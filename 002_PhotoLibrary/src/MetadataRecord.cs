@@ -49,7 +49,7 @@ namespace PhotoLibrary {
             System.Collections.Generic.Dictionary<long, MetadataRecord> result = new System.Collections.Generic.Dictionary<long, MetadataRecord>();
             using (System.Data.Common.DbCommand command = factory.CreateCommand("SELECT * FROM Z_METADATA" , connection, transaction))
             {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 System.Int32 indexZ_VERSION = reader.GetOrdinal("Z_VERSION");
                 System.Int32 indexZ_UUID = reader.GetOrdinal("Z_UUID");
                 System.Int32 indexZ_PLIST = reader.GetOrdinal("Z_PLIST");

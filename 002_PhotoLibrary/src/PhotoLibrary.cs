@@ -180,14 +180,15 @@ namespace PhotoLibrary {
 
 
         /// <summary>
-        /// A photo is only detached from its albums when the library really held it. This clears
-        /// the photo's own album list.
+        /// A photo is only detached from its albums when the library really held it. It leaves
+        /// each album, so the albums' lists and sizes drop it too, and its own list is cleared.
         /// </summary>
         internal override bool RemovePhoto(Photo photo) {
             lock (PhotoItems) {
                 Boolean removed = base.RemovePhoto(photo);
                 if (removed) {
-                    photo.ClearAlbums();
+                    foreach (UnknownAlbum album in photo.Albums.ToList())
+                        photo.RemoveFromAlbum(album);
                 }
                 return removed;
             }

@@ -87,9 +87,8 @@ namespace PhotoLibrary
             // caller can look up an entity's counter row from a loaded record's EntityId.
             using (DbCommand command = database.CreateCommand("SELECT * FROM Z_PRIMARYKEY", connection, transaction))
             {
-                // The reader is released only through disposal of the command and connection,
-                // since it has no using block of its own.
-                DbDataReader reader = command.ExecuteReader();
+                // The reader is disposed at the end of the block, before the command.
+                using DbDataReader reader = command.ExecuteReader();
                 int entityIdOrdinal = reader.GetOrdinal("Z_ENT");
                 int nameOrdinal = reader.GetOrdinal("Z_NAME");
                 int superEntityOrdinal = reader.GetOrdinal("Z_SUPER");

@@ -60,7 +60,7 @@ namespace PhotoLibrary {
             System.Collections.Generic.Dictionary<long, PrimaryKeyRecord> result = new System.Collections.Generic.Dictionary<long, PrimaryKeyRecord>();
             using (System.Data.Common.DbCommand command = factory.CreateCommand("SELECT * FROM Z_PRIMARYKEY" , connection, transaction))
             {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 System.Int32 indexZ_ENT = reader.GetOrdinal("Z_ENT");
                 System.Int32 indexZ_NAME = reader.GetOrdinal("Z_NAME");
                 System.Int32 indexZ_SUPER = reader.GetOrdinal("Z_SUPER");

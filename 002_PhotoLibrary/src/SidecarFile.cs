@@ -64,7 +64,7 @@ namespace PhotoLibrary
             // does not matter.
             using (DbCommand command = database.CreateCommand("SELECT * FROM ZSIDECARFILE", connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 // Ordinals are looked up once before the loop rather than per row. The checks
                 // inside the loop skip any column whose ordinal comes back negative, leaving that
                 // field at its default.

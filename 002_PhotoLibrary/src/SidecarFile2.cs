@@ -131,7 +131,7 @@ namespace PhotoLibrary
             Dictionary<long, SidecarFile2> selectResult = new Dictionary<long, SidecarFile2>();
             using (DbCommand command = database.CreateCommand("SELECT * FROM ZSIDECARFILE" , connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 // Positions are resolved by column name once before reading rows. A negative
                 // position leaves the matching field at zero for the key or null otherwise.
                 int ordinal = reader.GetOrdinal("Z_PK");

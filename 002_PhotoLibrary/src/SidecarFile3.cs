@@ -37,7 +37,7 @@ namespace PhotoLibrary {
 			using (var command = database.CreateCommand("SELECT * FROM ZSIDECARFILE", connection, transaction)) {
 				// The reader must stay open until the loop ends, because the ordinals below are
 				// looked up on it first and then reused for every row.
-				var reader = command.ExecuteReader();
+				using var reader = command.ExecuteReader();
 
 				// Ordinals are resolved once, before any row is read, so each column lookup by
 				// name is not repeated per row.

@@ -57,7 +57,7 @@ namespace PhotoLibrary
             Dictionary<long, SidecarFile4> result = new Dictionary<long, SidecarFile4>();
             using (DbCommand command = database.CreateCommand("SELECT * FROM ZSIDECARFILE", connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 int primaryKeyOrdinal = reader.GetOrdinal("Z_PK");
                 int entityOrdinal = reader.GetOrdinal("Z_ENT");
                 int optionOrdinal = reader.GetOrdinal("Z_OPT");

@@ -33,7 +33,7 @@ namespace PhotoLibrary
             Dictionary<long, StoreLink> dictionary = new Dictionary<long, StoreLink>();
             using (DbCommand command = database.CreateCommand("SELECT * FROM store_link", connection, transaction))
             {
-                DbDataReader reader = command.ExecuteReader();
+                using DbDataReader reader = command.ExecuteReader();
                 int ordinal = reader.GetOrdinal("store_link_id");
                 int urlOrdinal = reader.GetOrdinal("url");
                 while (reader.Read())

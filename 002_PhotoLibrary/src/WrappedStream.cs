@@ -104,9 +104,10 @@ namespace PhotoLibrary
 			try
 			{
 				byte[] buffer = new byte[(int)count];
-				// Seeks only when the current position differs; a non-seekable stream still works
-				// for strictly sequential reads and writes at the current position.
-				if (this.GetPosition() != offset && !this.Seek(offset, SeekOrigin.Begin))
+				// Seeks only when the current position differs; a non-seekable stream, which has no
+				// position, still works for strictly sequential reads and writes at the current
+				// position.
+				if (this.stream.CanSeek && this.GetPosition() != offset && !this.Seek(offset, SeekOrigin.Begin))
 				{
 					data = null;
 					return false;
@@ -129,7 +130,7 @@ namespace PhotoLibrary
 		{
 			try
 			{
-				if (this.GetPosition() != offset && !this.Seek(offset, SeekOrigin.Begin))
+				if (this.stream.CanSeek && this.GetPosition() != offset && !this.Seek(offset, SeekOrigin.Begin))
 				{
 					return false;
 				}

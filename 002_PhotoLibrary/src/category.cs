@@ -34,7 +34,7 @@ sealed internal class Category {
 
         Dictionary<long, Category> rows = new Dictionary<long, Category>();
         using (DbCommand cmd = database.CreateCommand("SELECT * FROM category", connection, transaction)) {
-            DbDataReader reader = cmd.ExecuteReader();
+            using DbDataReader reader = cmd.ExecuteReader();
 
             int category_id_ordinal = reader.GetOrdinal("category_id");
             int category_ordinal = reader.GetOrdinal("category");

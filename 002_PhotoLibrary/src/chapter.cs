@@ -34,7 +34,7 @@ sealed internal class Chapter {
 
         Dictionary<long, Chapter> rows = new Dictionary<long, Chapter>();
         using (DbCommand cmd = database.CreateCommand("SELECT * FROM chapter", connection, transaction)) {
-            DbDataReader reader = cmd.ExecuteReader();
+            using DbDataReader reader = cmd.ExecuteReader();
 
             int item_pid_ordinal = reader.GetOrdinal("item_pid");
             int chapter_data_ordinal = reader.GetOrdinal("chapter_data");

@@ -35,7 +35,7 @@ namespace PhotoLibrary {
         internal static System.Collections.Generic.Dictionary<long, BaseLocation> LoadBaseLocations(SqliteDatabase2 database, System.Data.Common.DbConnection connection, System.Data.Common.DbTransaction transaction = null) {
             System.Collections.Generic.Dictionary<long, BaseLocation> result = new System.Collections.Generic.Dictionary<long, BaseLocation>();
             using (System.Data.Common.DbCommand command = database.CreateCommand("SELECT * FROM base_location", connection, transaction)) {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 int baseLocationIdOrdinal = reader.GetOrdinal("base_location_id");
                 int pathOrdinal = reader.GetOrdinal("path");
                 while (reader.Read()) {

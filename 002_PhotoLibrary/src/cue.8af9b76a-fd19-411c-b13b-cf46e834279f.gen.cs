@@ -51,7 +51,7 @@ namespace PhotoLibrary {
         internal static System.Collections.Generic.List<SortMapEntry> LoadSortMap(SqliteDatabase2 database, System.Data.Common.DbConnection connection, System.Data.Common.DbTransaction transaction = null) {
             System.Collections.Generic.List<SortMapEntry> result = new System.Collections.Generic.List<SortMapEntry>();
             using (System.Data.Common.DbCommand command = database.CreateCommand("SELECT * FROM sort_map", connection, transaction)) {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 int nameOrdinal = reader.GetOrdinal("name");
                 int nameOrderOrdinal = reader.GetOrdinal("name_order");
                 int nameSectionOrdinal = reader.GetOrdinal("name_section");

@@ -48,7 +48,7 @@ namespace PhotoLibrary {
         internal static System.Collections.Generic.List<ContainerSeed> LoadContainerSeeds(SqliteDatabase2 database, System.Data.Common.DbConnection connection, System.Data.Common.DbTransaction transaction = null) {
             System.Collections.Generic.List<ContainerSeed> result = new System.Collections.Generic.List<ContainerSeed>();
             using (System.Data.Common.DbCommand command = database.CreateCommand("SELECT * FROM container_seed", connection, transaction)) {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 int containerPidOrdinal = reader.GetOrdinal("container_pid");
                 int itemPidOrdinal = reader.GetOrdinal("item_pid");
                 int seedOrderOrdinal = reader.GetOrdinal("seed_order");

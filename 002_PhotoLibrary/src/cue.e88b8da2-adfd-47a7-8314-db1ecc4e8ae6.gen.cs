@@ -94,7 +94,7 @@ namespace PhotoLibrary {
         internal static System.Collections.Generic.List<ArtworkInfo> LoadArtworkInfos(SqliteDatabase2 database, System.Data.Common.DbConnection connection, System.Data.Common.DbTransaction transaction = null) {
             System.Collections.Generic.List<ArtworkInfo> result = new System.Collections.Generic.List<ArtworkInfo>();
             using (System.Data.Common.DbCommand command = database.CreateCommand("SELECT * FROM artwork_info", connection, transaction)) {
-                System.Data.Common.DbDataReader reader = command.ExecuteReader();
+                using System.Data.Common.DbDataReader reader = command.ExecuteReader();
                 int cacheIdOrdinal = reader.GetOrdinal("cache_id");
                 int formatIdOrdinal = reader.GetOrdinal("format_id");
                 int lengthOrdinal = reader.GetOrdinal("length");

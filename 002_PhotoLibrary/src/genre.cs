@@ -47,7 +47,7 @@ sealed internal class Genre {
 
         Dictionary<long, Genre> rows = new Dictionary<long, Genre>();
         using (DbCommand cmd = database.CreateCommand("SELECT * FROM genre", connection, transaction)) {
-            DbDataReader reader = cmd.ExecuteReader();
+            using DbDataReader reader = cmd.ExecuteReader();
 
             int genre_id_ordinal = reader.GetOrdinal("genre_id");
             int genre_ordinal = reader.GetOrdinal("genre");

@@ -40,6 +40,8 @@ namespace PhotoLibrary
                 if ((plistStream = client.OpenFile(PurchasesPlistPath, FileAccess.Read, FileShare.ReadWrite, FileMode.Open)) != null)
                 {
                     var plist = CoreFoundationNative.ConvertCFPropertyListFromStream(plistStream) as Dictionary<object, object>;
+                    // The list is in memory now, so the device file is closed before it is saved over.
+                    client.CloseFile(plistStream);
                     if (plist != null)
                     {
                         object booksValue;

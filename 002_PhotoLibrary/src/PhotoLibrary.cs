@@ -332,9 +332,6 @@ namespace PhotoLibrary {
                 }
             }
         }
-        internal void ClearAlbums() {
-            albums.Clear();
-        }
 
         private List<String> keywords = new List<String>();
 

@@ -44,7 +44,7 @@ namespace MideRel
             StringBuilder szPath = new StringBuilder(MAX_PATH);
             // The HRESULT is not checked. On failure the returned string is whatever the buffer
             // holds.
-            int result = SHGetFolderPath(IntPtr.Zero, CSIDL_COMMON_DESKTOPDIRECTORY, IntPtr.Zero, 0, szPath);
+            SHGetFolderPath(IntPtr.Zero, CSIDL_COMMON_DESKTOPDIRECTORY, IntPtr.Zero, 0, szPath);
             return szPath.ToString();
         }
 
@@ -52,7 +52,7 @@ namespace MideRel
 
         volatile bool _installationFailed;
 
-        #region Constractor
+        #region Constructor
         internal Installer(CommonData data)
             : base(data)
         {
@@ -60,22 +60,22 @@ namespace MideRel
         }
         #endregion
 
-        public event Action<string> MsIinstallinStarted;
+        public event Action<string> MsiInstallingStarted;
 
-        void RaiseMsIinstallinStarted(string appName)
+        void RaiseMsiInstallingStarted(string appName)
         {
-            Action<string> handler = MsIinstallinStarted;
+            Action<string> handler = MsiInstallingStarted;
             if (handler != null)
             {
                 handler(appName);
             }
         }
 
-        public event Action<string> MsIinstallinFinished;
+        public event Action<string> MsiInstallingFinished;
 
-        void RaiseMsIinstallinFinished(string appName)
+        void RaiseMsiInstallingFinished(string appName)
         {
-            Action<string> handler = MsIinstallinFinished;
+            Action<string> handler = MsiInstallingFinished;
             if (handler != null)
             {
                 handler(appName);
@@ -90,7 +90,7 @@ namespace MideRel
 
         private void UnzipExistedFiles()
         {
-            var successfull = true;
+            var successful = true;
             Process unzipExistedFilesProcess = null;
             try
             {
@@ -119,7 +119,7 @@ namespace MideRel
             }
             catch (Exception ex)
             {
-                successfull = false;
+                successful = false;
                 _installationFailed = true;
                 RaiseExceptionOccurs(new List<Error> { this.CommonData.ErrorsHolder[ErrorCode.CompatibilityManagerDriversInstallationProcessError] }, ex, true, false);
             }
@@ -129,7 +129,7 @@ namespace MideRel
                 // thread may continue while handlers are still running. A failure sets it too,
                 // and the installer then stops.
                 _installationResetEvent.Set();
-                if (successfull)
+                if (successful)
                 {
                     RaiseDriversExtractingFinished(true);
                 }
@@ -147,14 +147,14 @@ namespace MideRel
 
         private bool RunInstallMsiInternal(string sMsiPath, bool quiet = true, bool writeEntryToRegistry = false)
         {
-            var successfull = true;
+            var successful = true;
 
             if (!string.IsNullOrEmpty(sMsiPath))
             {
                 Process installationProcess = null;
                 try
                 {
-                    RaiseMsIinstallinStarted(Path.GetFileName(sMsiPath));
+                    RaiseMsiInstallingStarted(Path.GetFileName(sMsiPath));
                     installationProcess = new Process
                     {
                         StartInfo =
@@ -180,7 +180,7 @@ namespace MideRel
                 }
                 catch (Exception ex)
                 {
-                    successfull = false;
+                    successful = false;
                     _installationFailed = true;
                     RaiseExceptionOccurs(new List<Error> { this.CommonData.ErrorsHolder[ErrorCode.CompatibilityManagerDriversInstallationProcessError] }, ex, true, false);
                     return false;
@@ -189,9 +189,9 @@ namespace MideRel
                 {
                     // On failure the wait handle is signalled too, and the waiting
                     // InstallDownloadedDriver loop stops.
-                    if (successfull)
+                    if (successful)
                     {
-                        RaiseMsIinstallinFinished(Path.GetFileName(sMsiPath));
+                        RaiseMsiInstallingFinished(Path.GetFileName(sMsiPath));
                     }
                     _installationResetEvent.Set();
                     if (installationProcess != null)

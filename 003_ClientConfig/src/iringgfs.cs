@@ -80,7 +80,7 @@ namespace ClientConfig
     {
       WorkDirectoryPath = Path.Combine(
         Environment.GetFolderPath( Environment.SpecialFolder.CommonApplicationData ),
-        Path.Combine( "Dratedex", "iRingg" ) );
+        Path.Combine( AppConstants.CompanyName, AppConstants.ProductName ) );
 
       // The static constructor runs once per AppDomain, so if creation fails here the folder stays
       // missing until GetWorkDirectory or TryEnsureWorkDirectory is called with create set to
@@ -93,7 +93,7 @@ namespace ClientConfig
       // keep throwing it.
       try
       {
-        DirectoryInfo dirInfo = Directory.CreateDirectory( WorkDirectoryPath );
+        Directory.CreateDirectory( WorkDirectoryPath );
       }
       catch ( Exception )
       { }
@@ -118,11 +118,11 @@ namespace ClientConfig
 
 
     /// <summary>
-    /// Returns a <see cref="DirectoryInfo"/> object that corresponds to the directory specoffed by <paramref name="path"/>
+    /// Returns a <see cref="DirectoryInfo"/> object that corresponds to the directory specified by <paramref name="path"/>
     /// </summary>
     /// <param name="path">a relative path of the directory</param>
     /// <param name="create">shows whether need to create a directory (in case it does not exist).</param>
-    /// <returns>a <see cref="DirectoryInfo"/> object that corresponds to the directory specoffed by <paramref name="path"/></returns>
+    /// <returns>a <see cref="DirectoryInfo"/> object that corresponds to the directory specified by <paramref name="path"/></returns>
     public static DirectoryInfo GetWorkSubdirectory( string path, bool create = true )
     {
       return GetDirectory(ResolveWorkPath(path), create );
@@ -160,9 +160,9 @@ namespace ClientConfig
 
 
     /// <summary>
-    /// Checks if directory specoffed by <see cref="WorkDirectoryPath"/> exists. If it does not, creates the directory.
+    /// Checks if directory specified by <see cref="WorkDirectoryPath"/> exists. If it does not, creates the directory.
     /// </summary>
-    /// <returns>Indicates whether directory specoffed by <see cref="WorkDirectoryPath"/> exists (or has been successfully created).</returns>
+    /// <returns>Indicates whether directory specified by <see cref="WorkDirectoryPath"/> exists (or has been successfully created).</returns>
     public static bool TryEnsureWorkDirectory( bool create = true )
     {
       try
@@ -174,7 +174,7 @@ namespace ClientConfig
         {
           // The returned DirectoryInfo is not needed; success is signalled by reaching the return
           // without an exception.
-          DirectoryInfo dirInfo = Directory.CreateDirectory( WorkDirectoryPath );
+          Directory.CreateDirectory( WorkDirectoryPath );
           return true;
         }
 
@@ -227,7 +227,7 @@ namespace ClientConfig
     #region Constructors
 
     /// <summary>
-    /// Cosntructor.
+    /// Constructor.
     /// </summary>
     public ServiceEndpoint()
     { }
@@ -264,7 +264,7 @@ namespace ClientConfig
     /// <exception cref="NotImplementedException">Setter is not implemented.</exception>
     public override string Domain
     {
-      get { return "Dratedex"; }
+      get { return AppConstants.CompanyName; }
       // The value is fixed, so any assignment, including one made by a serializer, throws.
       set { throw new NotImplementedException(); }
     }   // Domain
@@ -272,12 +272,12 @@ namespace ClientConfig
 
 
     /// <summary>
-    /// Returns the folder name, which should be used for forming all the endpoint uri addreses.
+    /// Returns the folder name, which should be used for forming all the endpoint uri addresses.
     /// </summary>
     /// <exception cref="NotImplementedException">Setter is not implemented.</exception>
     public override string BaseUriStaticPart
     {
-      get { return "iRingg"; }
+      get { return AppConstants.ProductName; }
       set { throw new NotImplementedException(); }
     }   // BaseUriStaticPart
     #endregion WCFUriBase implementation
@@ -289,7 +289,7 @@ namespace ClientConfig
     /// Creates an instance of the <see cref="ServiceEndpoint"/> class with
     /// the suffix and <see cref="CurrentUserHash"/> set to correct values.
     /// </summary>
-    /// <param name="suffix">a value for the suffix propoerty.</param>
+    /// <param name="suffix">a value for the suffix property.</param>
     /// <returns>An instance of the <see cref="ServiceEndpoint"/> class.</returns>
     public static ServiceEndpoint CreateUserEndpoint( string suffix )
     {
@@ -334,7 +334,7 @@ namespace ClientConfig
   public static class AppConstants
   {
     public const string CompanyName = "Dratedex";
-    public const string ProductName = @"iRingg";
+    public const string ProductName = "iRingg";
     public const string ProductExecutable = "iRingg.exe";
     public const string CompatibilityManagerExecutable = "CompatibilityManager.exe";
   }   // class AppConstants

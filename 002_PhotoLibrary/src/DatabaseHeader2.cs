@@ -8,7 +8,7 @@ namespace PhotoLibrary
     /// <summary>
     /// Root of the device's music database (mhbd). The data sets follow the header; in an
     /// iTunesCDB they are zlib-compressed (CompressedChunk). The tracks of the Tracks set are the
-    /// records of the index, keyed by the row id that TrackChunk keeps in Duration.
+    /// records of the index, keyed by the row id that TrackChunk keeps in RowId.
     /// </summary>
     internal class DatabaseHeader2 : DataChunk, IRecordIndex
     {
@@ -161,7 +161,7 @@ namespace PhotoLibrary
             if (tracks != null)
             {
                 for (int i = 0; i < tracks.Entries.Count; i++)
-                    records[tracks.Entries[i].Duration] = new TrackRecord(tracks.Entries[i]);
+                    records[tracks.Entries[i].RowId] = new TrackRecord(tracks.Entries[i]);
             }
 
             return records;
@@ -173,7 +173,7 @@ namespace PhotoLibrary
         public ITrackMetadata FindRecord(long id)
         {
             ItemListing tracks = FindTracks();
-            TrackChunk track = tracks == null ? null : tracks.Entries.Find(delegate(TrackChunk p) { return p.Duration == id; });
+            TrackChunk track = tracks == null ? null : tracks.Entries.Find(delegate(TrackChunk p) { return p.RowId == id; });
             return track == null ? null : new TrackRecord(track);
         }
 
@@ -244,23 +244,23 @@ namespace PhotoLibrary
             {
                 return new TrackInfo
                 {
-                    FileSize = track.Value1,
+                    FileSize = track.FileSize,
                     FilePath = SortName(),
                     PlayCount = track.PlayCount,
                     SkipCount = track.SkipCount,
-                    LengthMs = track.Value2,
+                    LengthMs = track.LengthMs,
                     BitRate = track.Bitrate,
-                    SampleRate = track.Value7,
-                    TrackNumber = track.Value3,
-                    DiscNumber = track.Value8,
-                    Year = track.Value5,
+                    SampleRate = track.SampleRate,
+                    TrackNumber = track.TrackNumber,
+                    DiscNumber = track.DiscNumber,
+                    Year = track.Year,
                     Rating = track.Rating
                 };
             }
 
             public long FileSize()
             {
-                return track.Duration;
+                return track.RowId;
             }
 
             /// <summary>
@@ -338,7 +338,7 @@ namespace PhotoLibrary
 
             public int Rating()
             {
-                return (int)track.Value5;
+                return (int)track.Year;
             }
 
             /// <summary>
@@ -388,12 +388,12 @@ namespace PhotoLibrary
 
             public long Duration()
             {
-                return track.Value1;
+                return track.FileSize;
             }
 
             public DateTime DateAdded()
             {
-                return track.ModifiedDate;
+                return track.DateAdded;
             }
 
             #endregion

@@ -298,19 +298,17 @@ namespace PhotoLibrary
 				if (tracks != null)
 				{
 					TrackChunk pi = new TrackChunk();
-					pi.Value5 = md.Year;
-					pi.Value3 = md.Track;
-					pi.Value4 = md.TrackCount;
-					pi.Value8 = md.Disc;
-					pi.Value9 = md.DiscCount;
+					pi.Year = md.Year;
+					pi.TrackNumber = md.Track;
+					pi.TrackCount = md.TrackCount;
+					pi.DiscNumber = md.Disc;
+					pi.DiscCount = md.DiscCount;
 					// Milliseconds are cast to uint, so the fractional part is dropped and a
 					// negative duration wraps to a large value.
-					pi.Value2 = (uint)md.Duration.TotalMilliseconds;
-					pi.Value7 = (uint)md.SampleRate;
+					pi.LengthMs = (uint)md.Duration.TotalMilliseconds;
+					pi.SampleRate = (uint)md.SampleRate;
 					pi.Flag10 = md.IsVideo.HasValue ? md.IsVideo.Value ? (byte)1 : (byte)0 : (byte)0;
-					// The artwork flag is written into the field named SampleRate while the real
-					// sample rate goes into Value7; keep these two assignments paired.
-					pi.SampleRate = (ushort)(hasArtwork ? 1 : 0);
+					pi.ArtworkFlag = (ushort)(hasArtwork ? 1 : 0);
 					// Artwork is encoded as 1 and no artwork as 2, not 0.
 					pi.Flag5 = (byte)(hasArtwork ? 1 : 2);
 					pi.Flag8 = (byte)(md.MediaSection == TracksSectionType.Podcast || md.MediaSection == TracksSectionType.VideoPodcast ? 1 : 0);
@@ -319,11 +317,11 @@ namespace PhotoLibrary
 					// a null or empty FileExtension throws here, and the whole add fails. ".mp3"
 					// gives "MP3".
 					pi.FourCc = md.FileExtension.Substring(1).ToUpper();
-					pi.Value1 = (uint)md.PlaybackPosition;
-					// The row id is stored in the Duration field, and later lookups (FindRecord,
+					pi.FileSize = (uint)md.PlaybackPosition;
+					// The row id is stored in the RowId field, and later lookups (FindRecord,
 					// RemoveTrackById, UpdateTrackTitle) match tracks by this field, so it must
-					// stay the row id and not a real duration.
-					pi.Duration = rowID;
+					// stay the row id.
+					pi.RowId = rowID;
 					// Starting the running maximum at 1 means the first track ever added gets id
 					// 2, and any later track gets one more than the highest existing id, e.g. ids
 					// 5 and 9 present gives 10.
@@ -334,8 +332,8 @@ namespace PhotoLibrary
 							i = tracks.Entries[n].TrackId;
 					}
 					pi.TrackId = i + 1;
-					// The created and modified timestamps both start at the date added.
-					pi.ModifiedDate = pi.CreatedAt = md.DateAdded;
+					// The created timestamp starts at the date added as well.
+					pi.DateAdded = pi.CreatedAt = md.DateAdded;
 					switch (md.MediaSection)
 					{
 						case TracksSectionType.Audio:
@@ -410,8 +408,8 @@ namespace PhotoLibrary
 					{
 						PlaylistItem pip = new PlaylistItem();
 						pip.GroupId = pi.TrackId;
-						pip.Offset = pi.Duration;
-						pip.Timestamp = pi.ModifiedDate;
+						pip.Offset = pi.RowId;
+						pip.Timestamp = pi.DateAdded;
 						// The new entry is placed after the highest position already in the
 						// playlist; items without a position value are ignored, and an empty
 						// playlist gives position 1.
@@ -440,7 +438,7 @@ namespace PhotoLibrary
 
 					// The metadata comes back from the index, so it reflects the snapshot only if
 					// the snapshot is the live data the index reads.
-					return db.FindRecord(pi.Duration);
+					return db.FindRecord(pi.RowId);
 				}
 				else
 					return null;
@@ -569,7 +567,7 @@ namespace PhotoLibrary
 				ItemListing tracks = mediaDb.ChildBlocks.Find(delegate(DataSetChunk p) { return p.BlockType == DataSetChunk.ListBlockType.Tracks; }).Content as ItemListing;
 				if (tracks != null)
 				{
-					TrackChunk pi = tracks.Entries.Find(delegate(TrackChunk p) { return p.Duration == rowID; });
+					TrackChunk pi = tracks.Entries.Find(delegate(TrackChunk p) { return p.RowId == rowID; });
 
 					if (pi != null)
 					{
@@ -607,7 +605,7 @@ namespace PhotoLibrary
 							PlaylistItem item = playlist.PlaylistItems[i];
 							// Entries are matched either by row id or by track id, so an entry
 							// with a stale value in one field is still removed.
-							if (item.Offset == track.Duration || item.GroupId == track.TrackId)
+							if (item.Offset == track.RowId || item.GroupId == track.TrackId)
 								playlist.PlaylistItems.RemoveAt(i);
 						}
 					}
@@ -627,9 +625,9 @@ namespace PhotoLibrary
 				ItemListing tracks = mediaDb.ChildBlocks.Find(delegate(DataSetChunk p) { return p.BlockType == DataSetChunk.ListBlockType.Tracks; }).Content as ItemListing;
 				if (tracks != null)
 				{
-					// Looks up the track by row id, held in the Duration field as when it was
+					// Looks up the track by row id, held in the RowId field as when it was
 					// added.
-					TrackChunk pi = tracks.Entries.Find(delegate(TrackChunk p) { return p.Duration == file.Id; });
+					TrackChunk pi = tracks.Entries.Find(delegate(TrackChunk p) { return p.RowId == file.Id; });
 					if (pi != null)
 					{
 						RemoveDataObject(pi.Entries, DataObject.DataObjectType.Title);
@@ -637,7 +635,7 @@ namespace PhotoLibrary
 						AddDataObject(pi.Entries, DataObject.DataObjectType.Title, file.Metadata.Title);
 						AddDataObject(pi.Entries, DataObject.DataObjectType.TitleSort, file.Metadata.TitleSort, file.Metadata.Title);
 
-						return db.FindRecord(pi.Duration);
+						return db.FindRecord(pi.RowId);
 					}
 					else
 						return null;

@@ -25,29 +25,29 @@ namespace PhotoLibrary
 
         protected DateTime Created;
 
-        private uint _value1;
-        private uint _value2;
-        private uint _value3;
-        private uint _value4;
-        private uint _value5;
+        private uint _fileSize;
+        private uint _lengthMs;
+        private uint _trackNumber;
+        private uint _trackCount;
+        private uint _year;
         private uint _value6;
-        private uint _value7;
+        private uint _sampleRate;
 
         protected byte[] Padding1;
 
-        private uint _value8;
-        private uint _value9;
+        private uint _discNumber;
+        private uint _discCount;
         private int _sampleCount;
 
-        private DateTime _modifiedDate;
+        private DateTime _dateAdded;
 
         private uint _size;
-        private long _duration;
+        private long _rowId;
 
         private byte _rating;
         private byte _unknownByte;
         private ushort _bitrate;
-        private ushort _sampleRate;
+        private ushort _artworkFlag;
 
         protected byte[] Padding2;
 
@@ -132,34 +132,34 @@ namespace PhotoLibrary
             set { Created = value; }
         }
 
-        public uint Value1
+        public uint FileSize
         {
-            get { return _value1; }
-            set { _value1 = value; }
+            get { return _fileSize; }
+            set { _fileSize = value; }
         }
 
-        public uint Value2
+        public uint LengthMs
         {
-            get { return _value2; }
-            set { _value2 = value; }
+            get { return _lengthMs; }
+            set { _lengthMs = value; }
         }
 
-        public uint Value3
+        public uint TrackNumber
         {
-            get { return _value3; }
-            set { _value3 = value; }
+            get { return _trackNumber; }
+            set { _trackNumber = value; }
         }
 
-        public uint Value4
+        public uint TrackCount
         {
-            get { return _value4; }
-            set { _value4 = value; }
+            get { return _trackCount; }
+            set { _trackCount = value; }
         }
 
-        public uint Value5
+        public uint Year
         {
-            get { return _value5; }
-            set { _value5 = value; }
+            get { return _year; }
+            set { _year = value; }
         }
 
         public uint Value6
@@ -168,22 +168,22 @@ namespace PhotoLibrary
             set { _value6 = value; }
         }
 
-        public uint Value7
+        public uint SampleRate
         {
-            get { return _value7; }
-            set { _value7 = value; }
+            get { return _sampleRate; }
+            set { _sampleRate = value; }
         }
 
-        public uint Value8
+        public uint DiscNumber
         {
-            get { return _value8; }
-            set { _value8 = value; }
+            get { return _discNumber; }
+            set { _discNumber = value; }
         }
 
-        public uint Value9
+        public uint DiscCount
         {
-            get { return _value9; }
-            set { _value9 = value; }
+            get { return _discCount; }
+            set { _discCount = value; }
         }
 
         public int SampleCount
@@ -191,10 +191,10 @@ namespace PhotoLibrary
             get { return _sampleCount; }
         }
 
-        public DateTime ModifiedDate
+        public DateTime DateAdded
         {
-            get { return _modifiedDate; }
-            set { _modifiedDate = value; }
+            get { return _dateAdded; }
+            set { _dateAdded = value; }
         }
 
         public uint Size
@@ -202,10 +202,10 @@ namespace PhotoLibrary
             get { return _size; }
         }
 
-        public long Duration
+        public long RowId
         {
-            get { return _duration; }
-            set { _duration = value; }
+            get { return _rowId; }
+            set { _rowId = value; }
         }
 
         public byte Rating
@@ -220,10 +220,10 @@ namespace PhotoLibrary
             set { _bitrate = value; }
         }
 
-        public ushort SampleRate
+        public ushort ArtworkFlag
         {
-            get { return _sampleRate; }
-            set { _sampleRate = value; }
+            get { return _artworkFlag; }
+            set { _artworkFlag = value; }
         }
 
         public byte Flag5
@@ -331,33 +331,33 @@ namespace PhotoLibrary
             // 1904.
             Created = new DateTime(1904, 1, 1).AddSeconds(created);
 
-            _value1 = br.ReadUInt32();
-            _value2 = br.ReadUInt32();
-            _value3 = br.ReadUInt32();
-            _value4 = br.ReadUInt32();
-            _value5 = br.ReadUInt32();
+            _fileSize = br.ReadUInt32();
+            _lengthMs = br.ReadUInt32();
+            _trackNumber = br.ReadUInt32();
+            _trackCount = br.ReadUInt32();
+            _year = br.ReadUInt32();
             _value6 = br.ReadUInt32();
             // Only the upper 16 bits are kept; WriteHeader shifts back by 16, so any low 16 bits
             // read here are written back as zero.
-            _value7 = br.ReadUInt32() >> 16;
+            _sampleRate = br.ReadUInt32() >> 16;
 
             // Unparsed bytes are kept exactly as read so a round trip writes them back unchanged.
             Padding1 = br.ReadBytes(28);
 
-            _value8 = br.ReadUInt32();
-            _value9 = br.ReadUInt32();
+            _discNumber = br.ReadUInt32();
+            _discCount = br.ReadUInt32();
             _sampleCount = br.ReadInt32();
 
-            uint modified = br.ReadUInt32();
-            _modifiedDate = new DateTime(1904, 1, 1).AddSeconds(modified);
+            uint added = br.ReadUInt32();
+            _dateAdded = new DateTime(1904, 1, 1).AddSeconds(added);
 
             _size = br.ReadUInt32();
-            _duration = br.ReadInt64();
+            _rowId = br.ReadInt64();
 
             _rating = br.ReadByte();
             _unknownByte = br.ReadByte();
             _bitrate = br.ReadUInt16();
-            _sampleRate = br.ReadUInt16();
+            _artworkFlag = br.ReadUInt16();
 
             Padding2 = br.ReadBytes(38);
 
@@ -440,7 +440,7 @@ namespace PhotoLibrary
                 Padding1 = new byte[28];
             }
 
-            uint modified = (uint) (_modifiedDate - new DateTime(1904, 1, 1)).TotalSeconds;
+            uint added = (uint) (_dateAdded - new DateTime(1904, 1, 1)).TotalSeconds;
 
             if (Padding2 == null)
             {
@@ -473,28 +473,28 @@ namespace PhotoLibrary
             bw.Write(_flag3);
             bw.Write(_flag4);
             bw.Write(created);
-            bw.Write(_value1);
-            bw.Write(_value2);
-            bw.Write(_value3);
-            bw.Write(_value4);
-            bw.Write(_value5);
+            bw.Write(_fileSize);
+            bw.Write(_lengthMs);
+            bw.Write(_trackNumber);
+            bw.Write(_trackCount);
+            bw.Write(_year);
             bw.Write(_value6);
             // Shifting back into the upper 16 bits mirrors the read; values above 0xFFFF lose
             // their high bits here.
-            bw.Write(_value7 << 16);
+            bw.Write(_sampleRate << 16);
             bw.Write(Padding1);
-            bw.Write(_value8);
-            bw.Write(_value9);
+            bw.Write(_discNumber);
+            bw.Write(_discCount);
             bw.Write(_sampleCount);
-            bw.Write(modified);
+            bw.Write(added);
             bw.Write(_size);
-            bw.Write(_duration);
+            bw.Write(_rowId);
 
             bw.Write(_rating);
             bw.Write(_unknownByte);
 
             bw.Write(_bitrate);
-            bw.Write(_sampleRate);
+            bw.Write(_artworkFlag);
 
             bw.Write(Padding2);
 

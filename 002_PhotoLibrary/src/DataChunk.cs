@@ -182,9 +182,9 @@ namespace PhotoLibrary
         protected override void WriteChildren(BinaryWriter writer)
         {
             MemoryStream memoryStream = new MemoryStream();
-            using (BinaryWriter uncompressedDataStream = new BinaryWriter(memoryStream))
+            using (BinaryWriter uncompressedDataWriter = new BinaryWriter(memoryStream))
             {
-                base.WriteChildren(uncompressedDataStream);
+                base.WriteChildren(uncompressedDataWriter);
 
                 // The deflater is disposed before returning so its final compressed bytes are
                 // flushed into the outer stream, which stays open.
@@ -199,19 +199,19 @@ namespace PhotoLibrary
 
     internal sealed class TextHelper
     {
-        public static bool CharsEqual(char[] array1, string array2)
+        public static bool CharsEqual(char[] chars, string text)
         {
             bool value;
 
-            if (array1 == null)
+            if (chars == null)
             {
-                if (array2 == null)
+                if (text == null)
                     value = true;
                 else
                     value = false;
             }
-            else if (array1 != null && array2 != null)
-                value = new string(array1).Equals(array2);
+            else if (chars != null && text != null)
+                value = new string(chars).Equals(text);
             else
                 value = false;
 
@@ -225,18 +225,18 @@ namespace PhotoLibrary
 
     internal sealed class DatabaseHeader3 : DataChunk
     {
-        private int unknown1;
-        private int unknown2;
+        private int dataObjectCount;
+        private int playlistItemCount;
         private byte revision;
         private byte[] unknown3;
         private DateTime createdAt;
-        private ulong unknown4;
+        private ulong persistentId;
         private byte[] unknown5;
         private short unknown6;
-        private short unknown7;
+        private short sortOrder;
         private int unknown8;
         private byte[] unknown9;
-        private byte unknown10;
+        private byte flag;
         private List<DataObject> childrenDbDataBlocks = new List<DataObject>();
         private List<PlaylistItem> childrenPlaylistDataBlocks = new List<PlaylistItem>();
 
@@ -246,11 +246,11 @@ namespace PhotoLibrary
 
         public DateTime CreatedAt { get { return createdAt; } }
 
-        public ulong PersistentId { get { return unknown4; } }
+        public ulong PersistentId { get { return persistentId; } }
 
-        public short SortOrder { get { return unknown7; } }
+        public short SortOrder { get { return sortOrder; } }
 
-        public byte Flag { get { return unknown10; } }
+        public byte Flag { get { return flag; } }
 
         public List<DataObject> DataItems { get { return childrenDbDataBlocks; } }
 
@@ -263,14 +263,14 @@ namespace PhotoLibrary
             // The two counts from the header give how many data objects and then how many playlist
             // items follow, in that order. A child of another type is read, consuming its bytes,
             // but dropped.
-            for (int i = 0; i < unknown1; i++)
+            for (int i = 0; i < dataObjectCount; i++)
             {
                 DataObject block = DataChunk.ReadNext(reader) as DataObject;
                 if (block != null)
                     childrenDbDataBlocks.Add(block);
             }
 
-            for (int i = 0; i < unknown2; i++)
+            for (int i = 0; i < playlistItemCount; i++)
             {
                 PlaylistItem block = DataChunk.ReadNext(reader) as PlaylistItem;
                 if (block != null)
@@ -282,21 +282,21 @@ namespace PhotoLibrary
         {
             base.ReadHeader(reader);
 
-            unknown1 = reader.ReadInt32();
-            unknown2 = reader.ReadInt32();
+            dataObjectCount = reader.ReadInt32();
+            playlistItemCount = reader.ReadInt32();
             revision = reader.ReadByte();
             unknown3 = reader.ReadBytes(3);
             uint createdAtSeconds = reader.ReadUInt32();
             // Creation time is stored as unsigned seconds since 1904-01-01; for example 86400
             // means 1904-01-02.
             createdAt = new DateTime(1904, 1, 1).AddSeconds(createdAtSeconds);
-            unknown4 = reader.ReadUInt64();
+            persistentId = reader.ReadUInt64();
             unknown5 = reader.ReadBytes(4);
             unknown6 = reader.ReadInt16();
-            unknown7 = reader.ReadInt16();
+            sortOrder = reader.ReadInt16();
             unknown8 = reader.ReadInt32();
             unknown9 = reader.ReadBytes(34);
-            unknown10 = reader.ReadByte();
+            flag = reader.ReadByte();
         }
 
         protected override void WriteBody(BinaryWriter writer)
@@ -329,8 +329,8 @@ namespace PhotoLibrary
 
             // The counts are always taken from the lists, so entries added or removed before
             // saving are reflected in the file.
-            unknown1 = childrenDbDataBlocks.Count;
-            unknown2 = childrenPlaylistDataBlocks.Count;
+            dataObjectCount = childrenDbDataBlocks.Count;
+            playlistItemCount = childrenPlaylistDataBlocks.Count;
 
             // Null unknown fields come from blocks never read from a file; they are zero-filled at
             // their fixed sizes so the header layout stays the same.
@@ -352,24 +352,24 @@ namespace PhotoLibrary
             if (unknown9 == null)
                 unknown9 = new byte[34];
 
-            writer.Write(unknown1);
-            writer.Write(unknown2);
+            writer.Write(dataObjectCount);
+            writer.Write(playlistItemCount);
             writer.Write(this.revision);
             writer.Write(unknown3);
             writer.Write(createdAtSeconds);
-            writer.Write(unknown4);
+            writer.Write(persistentId);
             writer.Write(unknown5);
             writer.Write(unknown6);
-            writer.Write(unknown7);
+            writer.Write(sortOrder);
             writer.Write(unknown8);
             writer.Write(unknown9);
-            writer.Write(unknown10);
+            writer.Write(flag);
         }
     }
 
     internal sealed class DataSetChunk : DataChunk
     {
-        private int unknown1;
+        private int rawBlockType;
         protected ListBlockType blockType;
         protected ListChunk content;
         protected byte[] rawContent;
@@ -404,11 +404,11 @@ namespace PhotoLibrary
         {
             base.ReadHeader(reader);
 
-            unknown1 = reader.ReadInt32();
-            // Values outside the enum map to Unknown, but the raw number stays in unknown1 and is
+            rawBlockType = reader.ReadInt32();
+            // Values outside the enum map to Unknown, but the raw number stays in rawBlockType and is
             // written back unchanged.
-            if (Enum.IsDefined(typeof(ListBlockType), unknown1))
-                blockType = (ListBlockType)unknown1;
+            if (Enum.IsDefined(typeof(ListBlockType), rawBlockType))
+                blockType = (ListBlockType)rawBlockType;
             else
                 blockType = ListBlockType.Unknown;
         }
@@ -426,7 +426,7 @@ namespace PhotoLibrary
                 HeaderLength = 96;
 
             // Example: a 1000-byte child with a 96-byte header gives TotalLength 1096.
-            this.TotalLength = (int)(childBlockData.Length + this.HeaderLength);
+            this.TotalLength = childBlockData.Length + this.HeaderLength;
 
             base.WriteBody(writer);
             writer.Write(childBlockData);
@@ -437,9 +437,9 @@ namespace PhotoLibrary
             base.WriteHeader(writer);
 
             if (blockType != ListBlockType.Unknown)
-                unknown1 = (int)blockType;
+                rawBlockType = (int)blockType;
 
-            writer.Write(unknown1);
+            writer.Write(rawBlockType);
         }
 
         public enum ListBlockType

@@ -78,7 +78,7 @@ namespace PhotoLibrary
             this.itemCount = reader.ReadInt32();
             // MaxArtworkId always sits at absolute offset 28 of the stream, whatever the header
             // length, so the file header must begin at offset 0.
-            long position = reader.BaseStream.Seek(28L, SeekOrigin.Begin);
+            reader.BaseStream.Seek(28L, SeekOrigin.Begin);
             this.MaxArtworkId = reader.ReadUInt32();
 			}
 
@@ -92,7 +92,7 @@ namespace PhotoLibrary
             {
                 return;
             }
-            long position = output.Seek(28, SeekOrigin.Begin);
+            output.Seek(28, SeekOrigin.Begin);
             output.Write(this.MaxArtworkId);
         }
 

@@ -41,7 +41,6 @@ namespace PhotoLibrary {
    using(BinaryWriter body = new BinaryWriter(new MemoryStream())) {
     for(int i = 0; i < items.Count; i++) {
      body.Write(DataChunk.ToBytes(
-      (DataChunk)
       items[i]));
     }
     if(HeaderLength <= 0) {
@@ -448,7 +447,7 @@ namespace PhotoLibrary {
    uint hash = default(uint);
    // null gives 0, while an empty string gives the offset basis 2166136261.
    if(text != null) {
-    hash = (uint)2166136261;
+    hash = 2166136261;
     for(int i = 0; i < text.Length; i++) {
      // The multiply wraps modulo 2^32 under the default unchecked context.
      hash = ((uint)text[i] ^ hash) * 16777619U;

@@ -13,7 +13,7 @@ namespace PhotoLibrary
         private string _assetIdStr;
         private Action<byte[], ushort> _sendArtworkCallback;
         private Func<bool, string, string, string> _writeFilesCallback;
-        private Func<bool, SyncItem> _someNewMethod;
+        private Func<bool, SyncItem> _sendCallback;
         public SyncItem
             (
             string dataClassName, LibraryItem trackUpdateInfo, string assetIdStr, List<LibraryItem> sentFiles, Func<bool, SyncItem> sendCallback, Func<bool, string, string, string> writeFiles, Action<byte[], ushort> sendArtwork
@@ -33,7 +33,7 @@ namespace PhotoLibrary
         public string AssetIdStr { get { return _assetIdStr; } set { _assetIdStr = value; } }
         public Action<byte[], ushort> SendArtworkCallback { get { return _sendArtworkCallback; } private set { _sendArtworkCallback = value; } }
         public Func<bool, string, string, string> writeFilesCallback { get { return _writeFilesCallback; } private set { _writeFilesCallback = value; } }
-        public Func<bool, SyncItem> someNewMethod { get { return _someNewMethod; } private set { _someNewMethod = value; } }
+        public Func<bool, SyncItem> someNewMethod { get { return _sendCallback; } private set { _sendCallback = value; } }
     }
     public sealed class ThrottledSender
     {
@@ -49,7 +49,7 @@ namespace PhotoLibrary
             // Starting at zero and releasing the full count leaves every slot free. A maxThreads
             // of zero makes the Semaphore constructor throw.
             semaphore = new Semaphore(0, maxConcurrent);
-            int release = semaphore.Release(maxConcurrent);
+            semaphore.Release(maxConcurrent);
         }
         public void PropagateAssetIds(SyncItem[] updatedItems)
         {
@@ -78,30 +78,30 @@ namespace PhotoLibrary
             for (int i = 0; i < itemsToSend.Length; i++)
                 StartJob(itemsToSend[i]);
             for (int i = 0; i < doneEvents.Count; i++)
-            { bool wait = doneEvents[i].WaitOne(); }
+            { doneEvents[i].WaitOne(); }
         }
         private void StartJob(SyncItem item)
         {
             // Every job gets its own event, which SendAll waits on in turn. Waiting on each handle
             // separately avoids the 64-handle limit of WaitAll.
-            var ThreadIsDoneEvent = new AutoResetEvent(false);
-            doneEvents.Add(ThreadIsDoneEvent);
+            var doneEvent = new AutoResetEvent(false);
+            doneEvents.Add(doneEvent);
             // Blocks the calling thread until a slot is free, so at most maxConcurrent jobs run at
             // once and SendAll starts items one by one in array order.
-            bool wait = semaphore.WaitOne();
+            semaphore.WaitOne();
             var threadStart = new ThreadStart
                 (
                 delegate
                 {
-                    bool Wat = item.someNewMethod.Invoke(item);
+                    item.someNewMethod.Invoke(item);
 
                     // The slot is released before the done event is set. If the callback throws,
                     // neither happens, so SendAll waits forever and the slot stays taken.
-                    int released = semaphore.Release(); bool isThreadDone = ThreadIsDoneEvent.Set();
+                    semaphore.Release(); doneEvent.Set();
                 }
                 );
-            Thread someThread = new Thread(threadStart);
-            someThread.Start();
+            Thread thread = new Thread(threadStart);
+            thread.Start();
         }
     }
 }

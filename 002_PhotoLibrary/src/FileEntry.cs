@@ -7,8 +7,8 @@ namespace PhotoLibrary {
         /// <summary>
         /// Passes false as the base's third argument; every other value goes to BookFile unchanged.
         /// </summary>
-        internal FileEntry(string path, string name, string kind, long size, Nullable<DateTime> modified, MediaItem mediaItem) : 
-                base(path, name, false, kind, size, modified, mediaItem) {
+        internal FileEntry(string name, string packageHash, string path, long size, Nullable<DateTime> modified, MediaItem mediaItem) : 
+                base(name, packageHash, false, path, size, modified, mediaItem) {
         }
         
         /// <summary>

@@ -310,14 +310,14 @@ namespace PhotoLibrary
                 this.fileName = null;
                 return;
             }
-            string text = this.name;
+            string safeName = this.name;
             for (int i = 0; i < BookFile.invalidFileNameChars.Length; i++)
             {
-                text = text.Replace(BookFile.invalidFileNameChars[i], '_');
+                safeName = safeName.Replace(BookFile.invalidFileNameChars[i], '_');
             }
             // For example name "a/b", sample, path "p/q.pdf" gives "[SAMPLE] a_b.pdf". Invalid
             // characters are replaced one at a time with '_'.
-            this.fileName = ((!this.isSample) ? "" : "[SAMPLE] ") + text + System.IO.Path.GetExtension(this.path);
+            this.fileName = ((!this.isSample) ? "" : "[SAMPLE] ") + safeName + System.IO.Path.GetExtension(this.path);
         }
 
         public static BookFile Open(string fileName)
@@ -383,20 +383,20 @@ namespace PhotoLibrary
 
         private byte[] ReadContent(string entryName, uint offset, uint length)
         {
-            string arg;
+            string entryPath;
             if (this.format == AvailabilityState.Option2)
             {
                 // EPUB content is stored on the device as a folder, so each entry is addressed
                 // below the book path. PDF is a single file, so the entry name is ignored.
-                arg = this.path + "/" + entryName;
+                entryPath = this.path + "/" + entryName;
             }
             else
             {
-                arg = this.path;
+                entryPath = this.path;
             }
             if (this.contentReader != null)
             {
-                return this.contentReader(arg, offset, length);
+                return this.contentReader(entryPath, offset, length);
             }
             // With no reader attached, every read returns null.
             return null;
@@ -427,7 +427,7 @@ namespace PhotoLibrary
             remove
             {
                 // Removing a validator that was never added is silently ignored.
-                bool flag = this.validators.Remove(value);
+                this.validators.Remove(value);
             }
         }
 
@@ -467,31 +467,31 @@ namespace PhotoLibrary
         private void SaveCore(HouseArrestClient operation, CancelationObject cancelation, string packageHash)
         {
             this.OnOpened();
-            bool flag;
-            string text;
+            bool success;
+            string hash;
             Stream stream;
             if (this.isDeleted)
             {
                 // The result of clearing the device path is ignored; deletion always counts as
                 // success, and the metadata and open stream are dropped.
-                bool flag2 = PurchaseSync.ClearPurchasePath(this.path, operation, cancelation.CreateNested());
+                PurchaseSync.ClearPurchasePath(this.path, operation, cancelation.CreateNested());
                 this.metadata = null;
                 if (this.contentStream != null)
                 {
                     this.contentStream.Close();
                     this.contentStream = null;
                 }
-                flag = true;
+                success = true;
             }
             else
             {
-                flag = true;
+                success = true;
                 if (this.needsSave)
                 {
                     if (this.format == AvailabilityState.Option2)
                     {
-                        flag = PurchaseSync.ExtractEpub(this.contentStream, this.path, operation, cancelation.CreateNested(), new System.Action<ulong>(this.OnBytesWritten), new System.Action<byte[]>(this.OnContentReceived), out text, out stream);
-                        if (flag)
+                        success = PurchaseSync.ExtractEpub(this.contentStream, this.path, operation, cancelation.CreateNested(), new System.Action<ulong>(this.OnBytesWritten), new System.Action<byte[]>(this.OnContentReceived), out hash, out stream);
+                        if (success)
                         {
                             // After a successful extraction the book takes the stream returned by
                             // the extractor, whose entries are read from the device through the
@@ -508,22 +508,22 @@ namespace PhotoLibrary
                         // from the file on the device. A null result fails the save.
                         if (!string.IsNullOrEmpty(packageHash))
                         {
-                            text = packageHash;
+                            hash = packageHash;
                         }
                         else
                         {
-                            text = PurchaseSync.ComputeFileHash(this.path, operation, cancelation.CreateNested());
+                            hash = PurchaseSync.ComputeFileHash(this.path, operation, cancelation.CreateNested());
                         }
-                        flag = (text != null);
+                        success = (hash != null);
                     }
-                    if (flag)
+                    if (success)
                     {
                         // The hash is replaced only on success, so a failed save keeps the earlier
                         // or generated value.
-                        this.packageHash = text;
+                        this.packageHash = hash;
                     }
                 }
-                if (flag)
+                if (success)
                 {
                     // Metadata is also rebuilt when nothing needed saving, so a rename reaches the
                     // metadata on the next save.
@@ -533,19 +533,19 @@ namespace PhotoLibrary
             // Validators run in the order they were added and stop at the first false. They are
             // skipped entirely when the delete or content step already failed.
             int num = 0;
-            while (num < this.validators.Count && flag)
+            while (num < this.validators.Count && success)
             {
-                flag = this.validators[num](this, operation);
+                success = this.validators[num](this, operation);
                 num++;
             }
             // On failure needsSave keeps its value, so the next save retries the same work.
             // hasFailed is only ever cleared here; nothing in this class sets it.
-            if (flag)
+            if (success)
             {
                 this.needsSave = false;
                 this.hasFailed = false;
             }
-            this.OnSaved(flag);
+            this.OnSaved(success);
             cancelation.SetFinished();
             // The guard is released only after the Saved callbacks and SetFinished, so a save
             // started from inside a Saved handler is turned away. If SaveCore throws, saving stays

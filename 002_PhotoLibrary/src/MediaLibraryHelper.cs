@@ -177,11 +177,7 @@ namespace PhotoLibrary
 		/// </summary>
 		internal static string CreateTempFilePath(string inputPath, TracksSectionType type)
 		{
-			string mediaPath;
-
-			mediaPath = TempFolder + "/" + Guid.NewGuid().ToString() + Path.GetExtension(inputPath);
-
-			return mediaPath;
+			return TempFolder + "/" + Guid.NewGuid().ToString() + Path.GetExtension(inputPath);
 		}
 
 		/// <summary>
@@ -297,148 +293,148 @@ namespace PhotoLibrary
 
 				if (tracks != null)
 				{
-					TrackChunk pi = new TrackChunk();
-					pi.Year = md.Year;
-					pi.TrackNumber = md.Track;
-					pi.TrackCount = md.TrackCount;
-					pi.DiscNumber = md.Disc;
-					pi.DiscCount = md.DiscCount;
+					TrackChunk track = new TrackChunk();
+					track.Year = md.Year;
+					track.TrackNumber = md.Track;
+					track.TrackCount = md.TrackCount;
+					track.DiscNumber = md.Disc;
+					track.DiscCount = md.DiscCount;
 					// Milliseconds are cast to uint, so the fractional part is dropped and a
 					// negative duration wraps to a large value.
-					pi.LengthMs = (uint)md.Duration.TotalMilliseconds;
-					pi.SampleRate = (uint)md.SampleRate;
-					pi.Flag10 = md.IsVideo.HasValue ? md.IsVideo.Value ? (byte)1 : (byte)0 : (byte)0;
-					pi.ArtworkFlag = (ushort)(hasArtwork ? 1 : 0);
+					track.LengthMs = (uint)md.Duration.TotalMilliseconds;
+					track.SampleRate = (uint)md.SampleRate;
+					track.Flag10 = md.IsVideo.HasValue ? md.IsVideo.Value ? (byte)1 : (byte)0 : (byte)0;
+					track.ArtworkFlag = (ushort)(hasArtwork ? 1 : 0);
 					// Artwork is encoded as 1 and no artwork as 2, not 0.
-					pi.Flag5 = (byte)(hasArtwork ? 1 : 2);
-					pi.Flag8 = (byte)(md.MediaSection == TracksSectionType.Podcast || md.MediaSection == TracksSectionType.VideoPodcast ? 1 : 0);
-					pi.Flag3 = (byte)(hasVideo ? 1 : 0);
+					track.Flag5 = (byte)(hasArtwork ? 1 : 2);
+					track.Flag8 = (byte)(md.MediaSection == TracksSectionType.Podcast || md.MediaSection == TracksSectionType.VideoPodcast ? 1 : 0);
+					track.Flag3 = (byte)(hasVideo ? 1 : 0);
 					// Assumes the extension keeps its leading dot and has at least one character;
 					// a null or empty FileExtension throws here, and the whole add fails. ".mp3"
 					// gives "MP3".
-					pi.FourCc = md.FileExtension.Substring(1).ToUpper();
-					pi.FileSize = (uint)md.PlaybackPosition;
+					track.FourCc = md.FileExtension.Substring(1).ToUpper();
+					track.FileSize = (uint)md.PlaybackPosition;
 					// The row id is stored in the RowId field, and later lookups (FindRecord,
 					// RemoveTrackById, UpdateTrackTitle) match tracks by this field, so it must
 					// stay the row id.
-					pi.RowId = rowID;
+					track.RowId = rowID;
 					// Starting the running maximum at 1 means the first track ever added gets id
 					// 2, and any later track gets one more than the highest existing id, e.g. ids
 					// 5 and 9 present gives 10.
-					int i = 1;
+					int maxTrackId = 1;
 					for (int n = 0; n < tracks.Entries.Count; n++)
 					{
-						if (tracks.Entries[n].TrackId > i)
-							i = tracks.Entries[n].TrackId;
+						if (tracks.Entries[n].TrackId > maxTrackId)
+							maxTrackId = tracks.Entries[n].TrackId;
 					}
-					pi.TrackId = i + 1;
+					track.TrackId = maxTrackId + 1;
 					// The created timestamp starts at the date added as well.
-					pi.DateAdded = pi.CreatedAt = md.DateAdded;
+					track.DateAdded = track.CreatedAt = md.DateAdded;
 					switch (md.MediaSection)
 					{
 						case TracksSectionType.Audio:
-							pi.Kind = TrackChunk.TrackType.Audio;
+							track.Kind = TrackChunk.TrackType.Audio;
 							break;
 						case TracksSectionType.Video:
-							pi.Kind = TrackChunk.TrackType.Video;
+							track.Kind = TrackChunk.TrackType.Video;
 							break;
 						case TracksSectionType.HomeVideos:
-							pi.Kind = TrackChunk.TrackType.HomeVideos;
+							track.Kind = TrackChunk.TrackType.HomeVideos;
 							break;
 						case TracksSectionType.AudioAndVideo:
-							pi.Kind = TrackChunk.TrackType.MusicVideo;
+							track.Kind = TrackChunk.TrackType.MusicVideo;
 							break;
 						case TracksSectionType.Podcast:
-							pi.Kind = TrackChunk.TrackType.Podcast;
+							track.Kind = TrackChunk.TrackType.Podcast;
 							break;
 						case TracksSectionType.VideoPodcast:
-							pi.Kind = TrackChunk.TrackType.VideoPodcast;
+							track.Kind = TrackChunk.TrackType.VideoPodcast;
 							break;
 						case TracksSectionType.TVShow:
-							pi.Kind = TrackChunk.TrackType.TVShow;
+							track.Kind = TrackChunk.TrackType.TVShow;
 							break;
 						case TracksSectionType.Book:
 							if (string.Equals(md.FileExtension, ".pdf", StringComparison.OrdinalIgnoreCase))
-								pi.Kind = TrackChunk.TrackType.PdfBook;
+								track.Kind = TrackChunk.TrackType.PdfBook;
 							else
-								pi.Kind = TrackChunk.TrackType.EpubBook;
+								track.Kind = TrackChunk.TrackType.EpubBook;
 							break;
 						case TracksSectionType.Audiobook:
-							pi.Kind = TrackChunk.TrackType.Audiobook;
+							track.Kind = TrackChunk.TrackType.Audiobook;
 							break;
 						case TracksSectionType.Ringtone:
-							pi.Kind = TrackChunk.TrackType.Ringtone;
+							track.Kind = TrackChunk.TrackType.Ringtone;
 							break;
 						case TracksSectionType.ItunesU:
 							if (md.IsVideo == true)
-								pi.Kind = TrackChunk.TrackType.ITunesUVideo;
+								track.Kind = TrackChunk.TrackType.ITunesUVideo;
 							else
-								pi.Kind = TrackChunk.TrackType.ITunesU;
+								track.Kind = TrackChunk.TrackType.ITunesU;
 							break;
 						case TracksSectionType.VoiceMemo:
-							pi.Kind = TrackChunk.TrackType.VoiceMemo;
+							track.Kind = TrackChunk.TrackType.VoiceMemo;
 							break;
 						default:
-							pi.Kind = TrackChunk.TrackType.Audio;
+							track.Kind = TrackChunk.TrackType.Audio;
 							break;
 					}
 
-					AddDataObject(pi.Entries, DataObject.DataObjectType.Title, md.Title);
+					AddDataObject(track.Entries, DataObject.DataObjectType.Title, md.Title);
 						// Sort fields are only stored when they differ from the display value, so
 						// a sort name equal to the title adds nothing; a null sort value with a
 						// non-null title also adds nothing.
-						AddDataObject(pi.Entries, DataObject.DataObjectType.TitleSort, md.TitleSort, md.Title);
-						AddDataObject(pi.Entries, DataObject.DataObjectType.Album, md.Album);
-						AddDataObject(pi.Entries, DataObject.DataObjectType.AlbumSort, md.AlbumSort, md.Album);
-						AddDataObject(pi.Entries, DataObject.DataObjectType.Artist, md.Performer);
-						AddDataObject(pi.Entries, DataObject.DataObjectType.ArtistSort, md.PerformerSort, md.Performer);
-						AddDataObject(pi.Entries, DataObject.DataObjectType.AlbumArtist, md.AlbumArtist);
-						AddDataObject(pi.Entries, DataObject.DataObjectType.AlbumArtistSort, md.AlbumArtistSort, md.AlbumArtist);
-						AddDataObject(pi.Entries, DataObject.DataObjectType.Composer, md.Composer);
-						AddDataObject(pi.Entries, DataObject.DataObjectType.ComposerSort, md.ComposerSort, md.Composer);
-						AddDataObject(pi.Entries, DataObject.DataObjectType.Genre, md.Genre);
-						AddDataObject(pi.Entries, DataObject.DataObjectType.Comment, md.Comment);
+						AddDataObject(track.Entries, DataObject.DataObjectType.TitleSort, md.TitleSort, md.Title);
+						AddDataObject(track.Entries, DataObject.DataObjectType.Album, md.Album);
+						AddDataObject(track.Entries, DataObject.DataObjectType.AlbumSort, md.AlbumSort, md.Album);
+						AddDataObject(track.Entries, DataObject.DataObjectType.Artist, md.Performer);
+						AddDataObject(track.Entries, DataObject.DataObjectType.ArtistSort, md.PerformerSort, md.Performer);
+						AddDataObject(track.Entries, DataObject.DataObjectType.AlbumArtist, md.AlbumArtist);
+						AddDataObject(track.Entries, DataObject.DataObjectType.AlbumArtistSort, md.AlbumArtistSort, md.AlbumArtist);
+						AddDataObject(track.Entries, DataObject.DataObjectType.Composer, md.Composer);
+						AddDataObject(track.Entries, DataObject.DataObjectType.ComposerSort, md.ComposerSort, md.Composer);
+						AddDataObject(track.Entries, DataObject.DataObjectType.Genre, md.Genre);
+						AddDataObject(track.Entries, DataObject.DataObjectType.Comment, md.Comment);
 						// The location is stored with colons as separators and a leading colon,
 						// e.g. "Music/F01/a.mp3" becomes ":Music:F01:a.mp3".
-						AddDataObject(pi.Entries, DataObject.DataObjectType.Location, ":" + itemPath.Replace('/', ':'));
-						AddDataObject(pi.Entries, DataObject.DataObjectType.Filetype, md.Category);
+						AddDataObject(track.Entries, DataObject.DataObjectType.Location, ":" + itemPath.Replace('/', ':'));
+						AddDataObject(track.Entries, DataObject.DataObjectType.Filetype, md.Category);
 
-					DatabaseHeader3 playlist2 = mediaDb.FindAlbumBlock();
-					if (playlist2 != null)
+					DatabaseHeader3 playlist = mediaDb.FindAlbumBlock();
+					if (playlist != null)
 					{
-						PlaylistItem pip = new PlaylistItem();
-						pip.GroupId = pi.TrackId;
-						pip.Offset = pi.RowId;
-						pip.Timestamp = pi.DateAdded;
+						PlaylistItem playlistItem = new PlaylistItem();
+						playlistItem.GroupId = track.TrackId;
+						playlistItem.Offset = track.RowId;
+						playlistItem.Timestamp = track.DateAdded;
 						// The new entry is placed after the highest position already in the
 						// playlist; items without a position value are ignored, and an empty
 						// playlist gives position 1.
-						int pos = 0;
+						int maxPosition = 0;
 						int n = 0;
-						while (n < playlist2.PlaylistItems.Count)
+						while (n < playlist.PlaylistItems.Count)
 						{
-							DataObject item = playlist2.PlaylistItems[n].Items.Find(delegate(DataObject p) { return p.Type == DataObject.DataObjectType.PlaylistItemPosition; }); 
+							DataObject item = playlist.PlaylistItems[n].Items.Find(delegate(DataObject p) { return p.Type == DataObject.DataObjectType.PlaylistItemPosition; }); 
 							if (item != null)
 							{
-								PlaylistPositionValue ipr = item.Value as PlaylistPositionValue;
-								if (ipr != null)
-									if (ipr.Position > pos)
-										pos = ipr.Position;
+								PlaylistPositionValue positionValue = item.Value as PlaylistPositionValue;
+								if (positionValue != null)
+									if (positionValue.Position > maxPosition)
+										maxPosition = positionValue.Position;
 							}
 							n++;
 						}
-						AddDataObject(pip.Items, pos + 1);
-						playlist2.PlaylistItems.Add(pip);
+						AddDataObject(playlistItem.Items, maxPosition + 1);
+						playlist.PlaylistItems.Add(playlistItem);
 					}
 					
 
 					// The track is appended only after the playlist entry is built, so the id scan
 					// above does not see the new track.
-					tracks.Entries.Add(pi);
+					tracks.Entries.Add(track);
 
 					// The metadata comes back from the index, so it reflects the snapshot only if
 					// the snapshot is the live data the index reads.
-					return db.FindRecord(pi.RowId);
+					return db.FindRecord(track.RowId);
 				}
 				else
 					return null;
@@ -451,8 +447,7 @@ namespace PhotoLibrary
 		{
 			if (data != null)
 			{
-				DataObject d = new DataObject() { Type = type, Value = new StringValue() { Text = data } };
-				dataObjects.Add(d);
+				dataObjects.Add(new DataObject() { Type = type, Value = new StringValue() { Text = data } });
 			}
 		}
 
@@ -473,7 +468,7 @@ namespace PhotoLibrary
 
 		private static void RemoveDataObject(List<DataObject> dataObjects, DataObject.DataObjectType type)
 		{
-			int n = dataObjects.RemoveAll(delegate(DataObject p) { return p.Type == type; });
+			dataObjects.RemoveAll(delegate(DataObject p) { return p.Type == type; });
 		}
 
 		/// <summary>
@@ -498,7 +493,7 @@ namespace PhotoLibrary
 						{
 							cdb.UpdateMaxArtworkId(writer);
 							bool ret2 = ret && target.ExportTo(ms, 4096, true);
-							bool ret3 = target.CanFlush();
+							target.CanFlush();
 							success = ret2;
 						}
 					}
@@ -567,13 +562,13 @@ namespace PhotoLibrary
 				ItemListing tracks = mediaDb.ChildBlocks.Find(delegate(DataSetChunk p) { return p.BlockType == DataSetChunk.ListBlockType.Tracks; }).Content as ItemListing;
 				if (tracks != null)
 				{
-					TrackChunk pi = tracks.Entries.Find(delegate(TrackChunk p) { return p.RowId == rowID; });
+					TrackChunk track = tracks.Entries.Find(delegate(TrackChunk p) { return p.RowId == rowID; });
 
-					if (pi != null)
+					if (track != null)
 					{
-						bool s = tracks.Entries.Remove(pi);
-						RemovePlaylistItem(pi, mediaDb.ChildBlocks.Find(delegate(DataSetChunk p) { return p.BlockType == DataSetChunk.ListBlockType.Playlists; }));
-						RemovePlaylistItem(pi, mediaDb.ChildBlocks.Find(delegate(DataSetChunk p) { return p.BlockType == DataSetChunk.ListBlockType.Playlists2; }));
+						tracks.Entries.Remove(track);
+						RemovePlaylistItem(track, mediaDb.ChildBlocks.Find(delegate(DataSetChunk p) { return p.BlockType == DataSetChunk.ListBlockType.Playlists; }));
+						RemovePlaylistItem(track, mediaDb.ChildBlocks.Find(delegate(DataSetChunk p) { return p.BlockType == DataSetChunk.ListBlockType.Playlists2; }));
 
 						return true;
 					}
@@ -627,15 +622,15 @@ namespace PhotoLibrary
 				{
 					// Looks up the track by row id, held in the RowId field as when it was
 					// added.
-					TrackChunk pi = tracks.Entries.Find(delegate(TrackChunk p) { return p.RowId == file.Id; });
-					if (pi != null)
+					TrackChunk track = tracks.Entries.Find(delegate(TrackChunk p) { return p.RowId == file.Id; });
+					if (track != null)
 					{
-						RemoveDataObject(pi.Entries, DataObject.DataObjectType.Title);
-						RemoveDataObject(pi.Entries, DataObject.DataObjectType.TitleSort);
-						AddDataObject(pi.Entries, DataObject.DataObjectType.Title, file.Metadata.Title);
-						AddDataObject(pi.Entries, DataObject.DataObjectType.TitleSort, file.Metadata.TitleSort, file.Metadata.Title);
+						RemoveDataObject(track.Entries, DataObject.DataObjectType.Title);
+						RemoveDataObject(track.Entries, DataObject.DataObjectType.TitleSort);
+						AddDataObject(track.Entries, DataObject.DataObjectType.Title, file.Metadata.Title);
+						AddDataObject(track.Entries, DataObject.DataObjectType.TitleSort, file.Metadata.TitleSort, file.Metadata.Title);
 
-						return db.FindRecord(pi.RowId);
+						return db.FindRecord(track.RowId);
 					}
 					else
 						return null;

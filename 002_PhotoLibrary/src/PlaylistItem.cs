@@ -92,7 +92,7 @@ namespace PhotoLibrary
             uint seconds = reader.ReadUInt32();
             // The timestamp counts seconds from 1904-01-01. For example, 86400 reads as
             // 1904-01-02.
-            this.timestamp = new DateTime(1904, 1, 1).AddSeconds((double) seconds);
+            this.timestamp = new DateTime(1904, 1, 1).AddSeconds(seconds);
             this.unknown3 = reader.ReadInt32();
             // The field order here must match WriteHeader exactly, because the unknown values are
             // carried through unchanged on a round trip.

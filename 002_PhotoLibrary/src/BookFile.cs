@@ -532,11 +532,11 @@ namespace PhotoLibrary
             }
             // Validators run in the order they were added and stop at the first false. They are
             // skipped entirely when the delete or content step already failed.
-            int num = 0;
-            while (num < this.validators.Count && success)
+            int i = 0;
+            while (i < this.validators.Count && success)
             {
-                success = this.validators[num](this, operation);
-                num++;
+                success = this.validators[i](this, operation);
+                i++;
             }
             // On failure needsSave keeps its value, so the next save retries the same work.
             // hasFailed is only ever cleared here; nothing in this class sets it.

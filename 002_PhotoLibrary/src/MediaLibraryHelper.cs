@@ -488,13 +488,13 @@ namespace PhotoLibrary
 					try
 					{
 						MemoryStream ms = new MemoryStream();
-						bool ret = source.ImportFrom(ms, 4096, false);
+						bool imported = source.ImportFrom(ms, 4096, false);
 						using (BinaryWriter writer = new BinaryWriter(ms))
 						{
 							cdb.UpdateMaxArtworkId(writer);
-							bool ret2 = ret && target.ExportTo(ms, 4096, true);
+							bool exported = imported && target.ExportTo(ms, 4096, true);
 							target.CanFlush();
-							success = ret2;
+							success = exported;
 						}
 					}
 					catch (Exception)

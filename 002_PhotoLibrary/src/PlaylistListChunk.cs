@@ -60,11 +60,11 @@ namespace PhotoLibrary
         {
             // Children are serialized into a buffer first so the header can be completed before
             // any child bytes reach the output.
-            using (BinaryWriter wBw = new BinaryWriter(new MemoryStream()))
+            using (BinaryWriter childWriter = new BinaryWriter(new MemoryStream()))
             {
                 for (int i = 0; i < Items.Count; i++)
                 {
-                    wBw.Write(DataChunk.ToBytes(Items[i]));
+                    childWriter.Write(DataChunk.ToBytes(Items[i]));
                 }
 
                 // A header length left at zero or below on a new record falls back to 92 bytes.
@@ -77,7 +77,7 @@ namespace PhotoLibrary
                 base.WriteBody(bw);
                 // Child bytes follow the header and must come after base.WriteBody, or the reader
                 // would see children before the header.
-                bw.Write(((MemoryStream) wBw.BaseStream).ToArray());
+                bw.Write(((MemoryStream) childWriter.BaseStream).ToArray());
             }
         }
     }

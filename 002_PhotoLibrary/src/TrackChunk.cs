@@ -393,11 +393,11 @@ namespace PhotoLibrary
 
         protected override void WriteBody(BinaryWriter bw)
         {
-            using (BinaryWriter wBw = new BinaryWriter(new MemoryStream()))
+            using (BinaryWriter childWriter = new BinaryWriter(new MemoryStream()))
             {
                 for (int i = 0; i < _childrenMhods.Count; i++)
                 {
-                    wBw.Write(DataChunk.ToBytes(_childrenMhods[i]));
+                    childWriter.Write(DataChunk.ToBytes(_childrenMhods[i]));
                 }
 
                 // A new record with no header length falls back to 584 bytes, which must match
@@ -405,12 +405,12 @@ namespace PhotoLibrary
                 if (HeaderLength <= 0) HeaderLength = 584;
                 // Here the total length is in bytes and covers header plus all children, e.g. 584
                 // + 300 child bytes gives 884.
-                TotalLength = (int) wBw.BaseStream.Length + HeaderLength;
+                TotalLength = (int) childWriter.BaseStream.Length + HeaderLength;
 
                 // Write fixed data now.
                 base.WriteBody(bw);
 
-                bw.Write(((MemoryStream)wBw.BaseStream).ToArray());
+                bw.Write(((MemoryStream)childWriter.BaseStream).ToArray());
             }
         }
 

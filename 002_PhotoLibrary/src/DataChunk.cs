@@ -83,7 +83,7 @@ namespace PhotoLibrary
                     block = new ImageEntry();
                     break;
                 case "mhyp":
-                    block = new DatabaseHeader3();
+                    block = new PlaylistChunk();
                     break;
                 case "mhip":
                     block = new PlaylistItem();
@@ -223,7 +223,7 @@ namespace PhotoLibrary
     {
     }
 
-    internal sealed class DatabaseHeader3 : DataChunk
+    internal sealed class PlaylistChunk : DataChunk
     {
         private int dataObjectCount;
         private int playlistItemCount;

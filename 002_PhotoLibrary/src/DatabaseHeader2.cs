@@ -51,7 +51,7 @@ namespace PhotoLibrary
         /// The master playlist, the first playlist of the Playlists set, which lists every track;
         /// null when there is none.
         /// </summary>
-        public DatabaseHeader3 FindAlbumBlock()
+        public PlaylistChunk FindAlbumBlock()
         {
             DataSetChunk block = childBlocks.Find(delegate(DataSetChunk p) { return p.BlockType == DataSetChunk.ListBlockType.Playlists; });
             PlaylistListChunk playlists = block == null ? null : block.Content as PlaylistListChunk;
@@ -197,7 +197,7 @@ namespace PhotoLibrary
         {
             get
             {
-                DatabaseHeader3 master = FindAlbumBlock();
+                PlaylistChunk master = FindAlbumBlock();
                 return master == null ? -1 : (long)master.PersistentId;
             }
         }

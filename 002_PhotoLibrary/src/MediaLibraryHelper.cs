@@ -399,7 +399,7 @@ namespace PhotoLibrary
 						AddDataObject(track.Entries, DataObject.DataObjectType.Location, ":" + itemPath.Replace('/', ':'));
 						AddDataObject(track.Entries, DataObject.DataObjectType.Filetype, md.Category);
 
-					DatabaseHeader3 playlist = mediaDb.FindAlbumBlock();
+					PlaylistChunk playlist = mediaDb.FindAlbumBlock();
 					if (playlist != null)
 					{
 						PlaylistItem playlistItem = new PlaylistItem();
@@ -592,7 +592,7 @@ namespace PhotoLibrary
 				{
 					for (int n = 0; n < playlists.Entries.Count; n++)
 					{
-						DatabaseHeader3 playlist = playlists.Entries[n];
+						PlaylistChunk playlist = playlists.Entries[n];
 						// Walks backwards so RemoveAt does not shift items that are still to be
 						// checked.
 						for (int i = playlist.PlaylistItems.Count - 1; i >= 0; i--)

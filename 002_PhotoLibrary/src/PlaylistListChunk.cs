@@ -11,7 +11,7 @@ namespace PhotoLibrary
         /// <summary>
         /// The list of child elements.  
         /// </summary>
-        protected List<DatabaseHeader3> Items = new List<DatabaseHeader3>();
+        protected List<PlaylistChunk> Items = new List<PlaylistChunk>();
 
         /// <summary>
         /// The constructor.
@@ -32,7 +32,7 @@ namespace PhotoLibrary
         /// <summary>
         /// The list of child entries in this structure.
         /// </summary>
-        public List<DatabaseHeader3> Entries
+        public List<PlaylistChunk> Entries
         {
             get { return Items; }
         }
@@ -46,8 +46,8 @@ namespace PhotoLibrary
             // loop reads that many records.
             for ( int i = 0; i < TotalLength; i++ )
             {
-                DatabaseHeader3 entry = DataChunk.ReadNext(br) as DatabaseHeader3;
-                // Records that are not DatabaseHeader3 are still consumed from the stream but
+                PlaylistChunk entry = DataChunk.ReadNext(br) as PlaylistChunk;
+                // Records that are not PlaylistChunk are still consumed from the stream but
                 // dropped, so rewriting the list loses them.
                 if (entry != null)
                 {

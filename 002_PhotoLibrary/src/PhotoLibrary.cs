@@ -141,7 +141,7 @@ namespace PhotoLibrary {
             if (result.Count <= 0) {
                 result.Add(this.GetOrCreateAlbum(null));
             } else if (result.Count > 1) {
-                int removedCount = result.RemoveAll(candidate => candidate.UsesDefaultName);
+                result.RemoveAll(candidate => candidate.UsesDefaultName);
             }
             return result;
         }
@@ -327,8 +327,8 @@ namespace PhotoLibrary {
         internal void RemoveFromAlbum(UnknownAlbum album) {
             if (album != null) {
                 if (albums.Contains(album)) {
-                    bool removedFromAlbum = album.RemovePhoto(this);
-                    bool removed = albums.Remove(album);
+                    album.RemovePhoto(this);
+                    albums.Remove(album);
                 }
             }
         }

@@ -28,14 +28,14 @@ namespace PhotoLibrary
         /// <summary>
         /// Connects to the called media library and returns a direct accesspoint to photo information. The info returned will be a snapshot in time.
         /// </summary>
-        internal static LegacyLibraryDatabase Open(string pDeviceIdentifier)
+        internal static LegacyLibraryDatabase Open(string pDatabasePath)
         {
             LegacyLibraryDatabase lLibrary = null;
 
-            // A null identifier gives null and no database is opened.
-            if (pDeviceIdentifier != null)
+            // A null path gives null and no database is opened.
+            if (pDatabasePath != null)
             {
-                lLibrary = new LegacyLibraryDatabase(new SqliteDatabase(pDeviceIdentifier));
+                lLibrary = new LegacyLibraryDatabase(new SqliteDatabase(pDatabasePath));
 
                 //only return the object on success
                 if (!lLibrary.GetMediaInfo())

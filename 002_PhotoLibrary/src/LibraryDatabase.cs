@@ -28,14 +28,14 @@ namespace PhotoLibrary
         /// <summary>
         /// Connects to the called media library and returns a direct accesspoint to asset information. The info returned will be a snapshot in time.
         /// </summary>
-        internal static LibraryDatabase Open(string pDeviceIdentifier)
+        internal static LibraryDatabase Open(string pDatabasePath)
         {
             LibraryDatabase lLibrary = null;
 
-            // A null identifier yields null without touching any database.
-            if (pDeviceIdentifier != null)
+            // A null path yields null without touching any database.
+            if (pDatabasePath != null)
             {
-                lLibrary = new LibraryDatabase(new SqliteDatabase(pDeviceIdentifier));
+                lLibrary = new LibraryDatabase(new SqliteDatabase(pDatabasePath));
 
                 //only return the object on success
                 if (!lLibrary.GetMediaInfo())

@@ -123,25 +123,25 @@ namespace PhotoLibrary {
 					// Only a stored double survives "as double?". An integer value such as 5 is a
 					// boxed long and comes back as null, not 5.0.
 					if (durationOrdinal >= 0)
-						row.duration = reader.IsDBNull(durationOrdinal)?((double?)null):(reader.GetValue(durationOrdinal) as double?);
+						row.duration = reader.IsDBNull(durationOrdinal)?null:(reader.GetValue(durationOrdinal) as double?);
 					
 					// Values that are not strings become null, indistinguishable from SQL NULL.
 					if (creatorBundleIdOrdinal >= 0)
-						row.creatorBundleId = reader.IsDBNull(creatorBundleIdOrdinal)?((string)null):(reader.GetValue(creatorBundleIdOrdinal) as string);
+						row.creatorBundleId = reader.IsDBNull(creatorBundleIdOrdinal)?null:(reader.GetValue(creatorBundleIdOrdinal) as string);
 					
 					if (originalFileNameOrdinal >= 0)
-						row.originalFileName = reader.IsDBNull(originalFileNameOrdinal)?((string)null):(reader.GetValue(originalFileNameOrdinal) as string);
+						row.originalFileName = reader.IsDBNull(originalFileNameOrdinal)?null:(reader.GetValue(originalFileNameOrdinal) as string);
 					
 					if (originalPathOrdinal >= 0)
-						row.originalPath = reader.IsDBNull(originalPathOrdinal)?((string)null):(reader.GetValue(originalPathOrdinal) as string);
+						row.originalPath = reader.IsDBNull(originalPathOrdinal)?null:(reader.GetValue(originalPathOrdinal) as string);
 					
 					// Blob columns keep the byte array exactly as the reader returns it. A
 					// non-blob value reads as null.
 					if (importSessionIdOrdinal >= 0)
-						row.importSessionId = reader.IsDBNull(importSessionIdOrdinal)?((byte[])null):(reader.GetValue(importSessionIdOrdinal) as byte[]);
+						row.importSessionId = reader.IsDBNull(importSessionIdOrdinal)?null:(reader.GetValue(importSessionIdOrdinal) as byte[]);
 					
 					if (originalAssetsUuidOrdinal >= 0)
-						row.originalAssetsUuid = reader.IsDBNull(originalAssetsUuidOrdinal)?((byte[])null):(reader.GetValue(originalAssetsUuidOrdinal) as byte[]);
+						row.originalAssetsUuid = reader.IsDBNull(originalAssetsUuidOrdinal)?null:(reader.GetValue(originalAssetsUuidOrdinal) as byte[]);
 					
 					// Assignment through the indexer lets a repeated Z_PK replace the earlier row
 					// without an exception; the last row read wins.

@@ -178,7 +178,7 @@ namespace PhotoLibrary
                         // A boxed long does not unbox as double. If the provider returns an
                         // integer for a whole-number duration, such as 3 instead of 3.0, Duration
                         // becomes null rather than 3.
-                        item.duration = reader.IsDBNull(durationOrdinal) ? ((double?) null) : (reader.GetValue(durationOrdinal) as double?);
+                        item.duration = reader.IsDBNull(durationOrdinal) ? null : (reader.GetValue(durationOrdinal) as double?);
                     }
                     if (creatorBundleIdOrdinal >= 0)
                     {

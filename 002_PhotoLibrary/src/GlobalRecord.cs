@@ -56,11 +56,11 @@ namespace PhotoLibrary
             dataSimple.primaryKey = (long) dbDataReader.GetValue(primaryKeyOrdinal);
           }
           if (identifierOrdinal >= 0)
-            dataSimple.identifier = dbDataReader.IsDBNull(identifierOrdinal) ? (string) null : dbDataReader.GetValue(identifierOrdinal) as string;
+            dataSimple.identifier = dbDataReader.IsDBNull(identifierOrdinal) ? null : dbDataReader.GetValue(identifierOrdinal) as string;
           // Value keeps the provider's own boxed type for each row. Callers must check the type
           // before using it, and DBNull arrives as null.
           if (valueOrdinal >= 0)
-            dataSimple.value = dbDataReader.IsDBNull(valueOrdinal) ? (object) null : dbDataReader.GetValue(valueOrdinal);
+            dataSimple.value = dbDataReader.IsDBNull(valueOrdinal) ? null : dbDataReader.GetValue(valueOrdinal);
           dictionary[dataSimple.primaryKey] = dataSimple;
         }
       }

@@ -47,7 +47,7 @@ namespace PhotoLibrary
           }
           // A non-string title becomes null through "as", the same as a NULL one.
           if (titleOrdinal >= 0)
-            dataSimple.title = dbDataReader.IsDBNull(titleOrdinal) ? (string) null : dbDataReader.GetValue(titleOrdinal) as string;
+            dataSimple.title = dbDataReader.IsDBNull(titleOrdinal) ? null : dbDataReader.GetValue(titleOrdinal) as string;
           dictionary[dataSimple.primaryKey] = dataSimple;
         }
       }

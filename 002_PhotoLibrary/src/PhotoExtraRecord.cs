@@ -126,7 +126,7 @@ namespace PhotoLibrary
           // Value is stored as whatever object the provider returns, with no conversion, so its
           // runtime type can differ from row to row. Only DBNull is mapped to null.
           if (valueOrdinal >= 0)
-            dataSimple.value = dbDataReader.IsDBNull(valueOrdinal) ? (object) null : dbDataReader.GetValue(valueOrdinal);
+            dataSimple.value = dbDataReader.IsDBNull(valueOrdinal) ? null : dbDataReader.GetValue(valueOrdinal);
           // Last row wins for a repeated primaryKey.
           dictionary[dataSimple.primaryKey] = dataSimple;
         }

@@ -412,13 +412,13 @@ namespace PhotoLibrary
                     if (manualSortOrderOrdinal >= 0)
                         album.manualSortOrder = reader.IsDBNull(manualSortOrderOrdinal) ? (long?)null : reader.GetValue(manualSortOrderOrdinal) as long?;
                     if (titleOrdinal >= 0)
-                        album.title = reader.IsDBNull(titleOrdinal) ? (string)null : reader.GetValue(titleOrdinal) as string;
+                        album.title = reader.IsDBNull(titleOrdinal) ? null : reader.GetValue(titleOrdinal) as string;
                     if (uidOrdinal >= 0)
-                        album.uid = reader.IsDBNull(uidOrdinal) ? (string)null : reader.GetValue(uidOrdinal) as string;
+                        album.uid = reader.IsDBNull(uidOrdinal) ? null : reader.GetValue(uidOrdinal) as string;
                     if (slideshowSettingsOrdinal >= 0)
-                        album.slideshowSettings = reader.IsDBNull(slideshowSettingsOrdinal) ? (byte[])null : reader.GetValue(slideshowSettingsOrdinal) as byte[];
+                        album.slideshowSettings = reader.IsDBNull(slideshowSettingsOrdinal) ? null : reader.GetValue(slideshowSettingsOrdinal) as byte[];
                     if (objCClassOrdinal >= 0)
-                        album.objCClass = reader.IsDBNull(objCClassOrdinal) ? (string)null : reader.GetValue(objCClassOrdinal) as string;
+                        album.objCClass = reader.IsDBNull(objCClassOrdinal) ? null : reader.GetValue(objCClassOrdinal) as string;
 
                     // If keys repeat, the last row read wins.
                     result[album.primaryKey] = album;

@@ -191,7 +191,7 @@ namespace PhotoLibrary
           }
           // A non-null value that is not a string also ends up as null through "as".
           if (titleOrdinal >= 0)
-            dataSimple.title = dbDataReader.IsDBNull(titleOrdinal) ? (string) null : dbDataReader.GetValue(titleOrdinal) as string;
+            dataSimple.title = dbDataReader.IsDBNull(titleOrdinal) ? null : dbDataReader.GetValue(titleOrdinal) as string;
           if (captureTimeOrdinal >= 0)
           {
             PhotoRecord simpleView = dataSimple;
@@ -300,9 +300,9 @@ namespace PhotoLibrary
             simpleView.orientation = fieldValue;
           }
           if (directoryOrdinal >= 0)
-            dataSimple.directory = dbDataReader.IsDBNull(directoryOrdinal) ? (string) null : dbDataReader.GetValue(directoryOrdinal) as string;
+            dataSimple.directory = dbDataReader.IsDBNull(directoryOrdinal) ? null : dbDataReader.GetValue(directoryOrdinal) as string;
           if (filenameOrdinal >= 0)
-            dataSimple.filename = dbDataReader.IsDBNull(filenameOrdinal) ? (string) null : dbDataReader.GetValue(filenameOrdinal) as string;
+            dataSimple.filename = dbDataReader.IsDBNull(filenameOrdinal) ? null : dbDataReader.GetValue(filenameOrdinal) as string;
           // Duration follows the same rule as captureTime: only a boxed double survives.
           if (durationOrdinal >= 0)
           {

@@ -96,13 +96,13 @@ namespace PhotoLibrary {
 					// Non-string values come back as null through "as string", the same as SQL
 					// NULL.
 					if (fileNameOrdinal >= 0)
-						row.fileName = reader.IsDBNull(fileNameOrdinal)?((string)null):(reader.GetValue(fileNameOrdinal) as string);
+						row.fileName = reader.IsDBNull(fileNameOrdinal)?null:(reader.GetValue(fileNameOrdinal) as string);
 					
 					if (originalFileNameOrdinal >= 0)
-						row.originalFileName = reader.IsDBNull(originalFileNameOrdinal)?((string)null):(reader.GetValue(originalFileNameOrdinal) as string);
+						row.originalFileName = reader.IsDBNull(originalFileNameOrdinal)?null:(reader.GetValue(originalFileNameOrdinal) as string);
 					
 					if (uniformTypeIdentifierOrdinal >= 0)
-						row.uniformTypeIdentifier = reader.IsDBNull(uniformTypeIdentifierOrdinal)?((string)null):(reader.GetValue(uniformTypeIdentifierOrdinal) as string);
+						row.uniformTypeIdentifier = reader.IsDBNull(uniformTypeIdentifierOrdinal)?null:(reader.GetValue(uniformTypeIdentifierOrdinal) as string);
 					
 					// The indexer assigns rather than adds, so a repeated Z_PK overwrites the
 					// earlier row instead of throwing; the last row read wins.

@@ -107,13 +107,13 @@ namespace PhotoLibrary
                     // Text columns follow the same rule: a non-string value is read as null rather
                     // than converted.
                     if (fileNameOrdinal >= 0)
-                        file.fileName = reader.IsDBNull(fileNameOrdinal) ? (string)null : reader.GetValue(fileNameOrdinal) as string;
+                        file.fileName = reader.IsDBNull(fileNameOrdinal) ? null : reader.GetValue(fileNameOrdinal) as string;
 
                     if (originalFileNameOrdinal >= 0)
-                        file.originalFileName = reader.IsDBNull(originalFileNameOrdinal) ? (string)null : reader.GetValue(originalFileNameOrdinal) as string;
+                        file.originalFileName = reader.IsDBNull(originalFileNameOrdinal) ? null : reader.GetValue(originalFileNameOrdinal) as string;
 
                     if (uniformTypeIdentifierOrdinal >= 0)
-                        file.uniformTypeIdentifier = reader.IsDBNull(uniformTypeIdentifierOrdinal) ? (string)null : reader.GetValue(uniformTypeIdentifierOrdinal) as string;
+                        file.uniformTypeIdentifier = reader.IsDBNull(uniformTypeIdentifierOrdinal) ? null : reader.GetValue(uniformTypeIdentifierOrdinal) as string;
 
                     // The indexer assignment means a repeated primary key overwrites the earlier
                     // record instead of throwing, so the last row read wins.

@@ -37,8 +37,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.entityId;
-				return nullable;
+				return this.entityId;
 			}
 		}
 
@@ -46,8 +45,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.version;
-				return nullable;
+				return this.version;
 			}
 		}
 
@@ -55,8 +53,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.identifier;
-				return nullable;
+				return this.identifier;
 			}
 		}
 
@@ -64,8 +61,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.assetId;
-				return nullable;
+				return this.assetId;
 			}
 		}
 
@@ -73,8 +69,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.asset11Id;
-				return nullable;
+				return this.asset11Id;
 			}
 		}
 
@@ -82,8 +77,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.fokAssetId;
-				return nullable;
+				return this.fokAssetId;
 			}
 		}
 

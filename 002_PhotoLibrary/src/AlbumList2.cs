@@ -30,8 +30,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.entityId;
-				return nullable;
+				return this.entityId;
 			}
 		}
 
@@ -39,8 +38,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.version;
-				return nullable;
+				return this.version;
 			}
 		}
 
@@ -48,8 +46,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.identifier;
-				return nullable;
+				return this.identifier;
 			}
 		}
 
@@ -57,8 +54,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.pendingItemsCount;
-				return nullable;
+				return this.pendingItemsCount;
 			}
 		}
 

@@ -35,8 +35,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.entityId;
-				return nullable;
+				return this.entityId;
 			}
 		}
 
@@ -44,8 +43,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.version;
-				return nullable;
+				return this.version;
 			}
 		}
 
@@ -53,8 +51,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.identifier;
-				return nullable;
+				return this.identifier;
 			}
 		}
 
@@ -62,8 +59,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.assetId;
-				return nullable;
+				return this.assetId;
 			}
 		}
 
@@ -71,8 +67,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.asset11Id;
-				return nullable;
+				return this.asset11Id;
 			}
 		}
 

@@ -51,8 +51,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.entityId;
-				return nullable;
+				return this.entityId;
 			}
 		}
 
@@ -60,8 +59,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.version;
-				return nullable;
+				return this.version;
 			}
 		}
 
@@ -69,8 +67,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.cachedCount;
-				return nullable;
+				return this.cachedCount;
 			}
 		}
 
@@ -78,8 +75,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.cachedPhotosCount;
-				return nullable;
+				return this.cachedPhotosCount;
 			}
 		}
 
@@ -87,8 +83,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.cachedVideosCount;
-				return nullable;
+				return this.cachedVideosCount;
 			}
 		}
 
@@ -96,8 +91,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.kind;
-				return nullable;
+				return this.kind;
 			}
 		}
 
@@ -105,8 +99,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.pendingItemsCount;
-				return nullable;
+				return this.pendingItemsCount;
 			}
 		}
 
@@ -114,8 +107,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.pendingItemsType;
-				return nullable;
+				return this.pendingItemsType;
 			}
 		}
 
@@ -123,8 +115,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.keyAssetId;
-				return nullable;
+				return this.keyAssetId;
 			}
 		}
 
@@ -132,8 +123,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.keyAsset11Id;
-				return nullable;
+				return this.keyAsset11Id;
 			}
 		}
 
@@ -141,8 +131,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.keyAssetFaceIdentifier;
-				return nullable;
+				return this.keyAssetFaceIdentifier;
 			}
 		}
 
@@ -150,8 +139,7 @@ namespace PhotoLibrary {
 		{
 			get
 			{
-				long? nullable = this.keyAssetFaceThumbnailIndex;
-				return nullable;
+				return this.keyAssetFaceThumbnailIndex;
 			}
 		}
 

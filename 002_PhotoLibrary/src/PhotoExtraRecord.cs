@@ -88,8 +88,7 @@ namespace PhotoLibrary
             }
             else
             {
-              long? noValue = new long?();
-              fieldValue = noValue;
+              fieldValue = new long?();
             }
             simpleView.foreignKey = fieldValue;
           }
@@ -103,8 +102,7 @@ namespace PhotoLibrary
             }
             else
             {
-              long? noValue = new long?();
-              fieldValue = noValue;
+              fieldValue = new long?();
             }
             simpleView.identifier = fieldValue;
           }
@@ -118,8 +116,7 @@ namespace PhotoLibrary
             }
             else
             {
-              long? noValue = new long?();
-              fieldValue = noValue;
+              fieldValue = new long?();
             }
             simpleView.sequence = fieldValue;
           }

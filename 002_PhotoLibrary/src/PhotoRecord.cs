@@ -184,8 +184,7 @@ namespace PhotoLibrary
             }
             else
             {
-              long? noValue = new long?();
-              fieldValue = noValue;
+              fieldValue = new long?();
             }
             simpleView.type = fieldValue;
           }
@@ -204,8 +203,7 @@ namespace PhotoLibrary
             }
             else
             {
-              double? noValue = new double?();
-              fieldValue = noValue;
+              fieldValue = new double?();
             }
             simpleView.captureTime = fieldValue;
           }
@@ -219,8 +217,7 @@ namespace PhotoLibrary
             }
             else
             {
-              long? noValue = new long?();
-              fieldValue = noValue;
+              fieldValue = new long?();
             }
             simpleView.width = fieldValue;
           }
@@ -234,8 +231,7 @@ namespace PhotoLibrary
             }
             else
             {
-              long? noValue = new long?();
-              fieldValue = noValue;
+              fieldValue = new long?();
             }
             simpleView.height = fieldValue;
           }
@@ -249,8 +245,7 @@ namespace PhotoLibrary
             }
             else
             {
-              long? noValue = new long?();
-              fieldValue = noValue;
+              fieldValue = new long?();
             }
             simpleView.userRating = fieldValue;
           }
@@ -264,8 +259,7 @@ namespace PhotoLibrary
             }
             else
             {
-              long? noValue = new long?();
-              fieldValue = noValue;
+              fieldValue = new long?();
             }
             simpleView.flagged = fieldValue;
           }
@@ -279,8 +273,7 @@ namespace PhotoLibrary
             }
             else
             {
-              long? noValue = new long?();
-              fieldValue = noValue;
+              fieldValue = new long?();
             }
             simpleView.thumbnailIndex = fieldValue;
           }
@@ -294,8 +287,7 @@ namespace PhotoLibrary
             }
             else
             {
-              long? noValue = new long?();
-              fieldValue = noValue;
+              fieldValue = new long?();
             }
             simpleView.orientation = fieldValue;
           }
@@ -314,8 +306,7 @@ namespace PhotoLibrary
             }
             else
             {
-              double? noValue = new double?();
-              fieldValue = noValue;
+              fieldValue = new double?();
             }
             simpleView.duration = fieldValue;
           }
@@ -328,13 +319,11 @@ namespace PhotoLibrary
               // Unlike the other nullable columns, this one uses GetDouble. A value stored in
               // another type is converted by the provider or makes it throw, rather than quietly
               // becoming null.
-              double? readValue = new double?(dbDataReader.GetDouble(recordModDateOrdinal));
-              fieldValue = readValue;
+              fieldValue = new double?(dbDataReader.GetDouble(recordModDateOrdinal));
             }
             else
             {
-              double? noValue = new double?();
-              fieldValue = noValue;
+              fieldValue = new double?();
             }
             simpleView.recordModDate = fieldValue;
           }

@@ -244,146 +244,146 @@ namespace PhotoLibrary
                 // Column positions are resolved once, before the loop, so each row costs no name
                 // lookups. A negative position skips that field, leaving it at its default: zero
                 // for the key, null for the rest.
-                int ordinal = reader.GetOrdinal("Z_PK");
-                int num2 = reader.GetOrdinal("Z_ENT");
-                int num3 = reader.GetOrdinal("Z_OPT");
-                int num4 = reader.GetOrdinal("ZCOMPLETE");
-                int num5 = reader.GetOrdinal("ZFLAGGED");
-                int num6 = reader.GetOrdinal("ZHEIGHT");
-                int num7 = reader.GetOrdinal("ZKIND");
-                int num8 = reader.GetOrdinal("ZORIENTATION");
-                int num9 = reader.GetOrdinal("ZSAVEDASSETTYPE");
-                int num10 = reader.GetOrdinal("ZTHUMBNAILINDEX");
-                int num11 = reader.GetOrdinal("ZWIDTH");
-                int num12 = reader.GetOrdinal("ZADDITIONALATTRIBUTES");
-                int num13 = reader.GetOrdinal("ZDATECREATED");
-                int num14 = reader.GetOrdinal("ZMODIFICATIONDATE");
-                int num15 = reader.GetOrdinal("ZSORTTOKEN");
-                int num16 = reader.GetOrdinal("ZDIRECTORY");
-                int num17 = reader.GetOrdinal("ZFILENAME");
-                int num18 = reader.GetOrdinal("ZTITLE");
-                int num19 = reader.GetOrdinal("ZUNIFORMTYPEIDENTIFIER");
-                int num20 = reader.GetOrdinal("ZFACERECTANGLES");
-                int num21 = reader.GetOrdinal("ZUUID");
-                int num22 = reader.GetOrdinal("ZLOCATIONDATA");
-                int num23 = reader.GetOrdinal("ZIMAGEURLDATA");
-                int num24 = reader.GetOrdinal("ZTHUMBNAILURLDATA");
+                int primaryKeyOrdinal = reader.GetOrdinal("Z_PK");
+                int entityIdOrdinal = reader.GetOrdinal("Z_ENT");
+                int optimisticLockVersionOrdinal = reader.GetOrdinal("Z_OPT");
+                int completeOrdinal = reader.GetOrdinal("ZCOMPLETE");
+                int flaggedOrdinal = reader.GetOrdinal("ZFLAGGED");
+                int heightOrdinal = reader.GetOrdinal("ZHEIGHT");
+                int kindOrdinal = reader.GetOrdinal("ZKIND");
+                int orientationOrdinal = reader.GetOrdinal("ZORIENTATION");
+                int savedAssetTypeOrdinal = reader.GetOrdinal("ZSAVEDASSETTYPE");
+                int thumbnailIndexOrdinal = reader.GetOrdinal("ZTHUMBNAILINDEX");
+                int widthOrdinal = reader.GetOrdinal("ZWIDTH");
+                int additionalAttributesOrdinal = reader.GetOrdinal("ZADDITIONALATTRIBUTES");
+                int dateCreatedOrdinal = reader.GetOrdinal("ZDATECREATED");
+                int modificationDateOrdinal = reader.GetOrdinal("ZMODIFICATIONDATE");
+                int sortTokenOrdinal = reader.GetOrdinal("ZSORTTOKEN");
+                int directoryOrdinal = reader.GetOrdinal("ZDIRECTORY");
+                int fileNameOrdinal = reader.GetOrdinal("ZFILENAME");
+                int titleOrdinal = reader.GetOrdinal("ZTITLE");
+                int uniformTypeIdentifierOrdinal = reader.GetOrdinal("ZUNIFORMTYPEIDENTIFIER");
+                int faceRectanglesOrdinal = reader.GetOrdinal("ZFACERECTANGLES");
+                int uuidOrdinal = reader.GetOrdinal("ZUUID");
+                int locationDataOrdinal = reader.GetOrdinal("ZLOCATIONDATA");
+                int imageUrlDataOrdinal = reader.GetOrdinal("ZIMAGEURLDATA");
+                int thumbnailUrlDataOrdinal = reader.GetOrdinal("ZTHUMBNAILURLDATA");
                 // A new object is built per row, so no field value leaks from one row into the
                 // next.
                 while (reader.Read())
                 {
                     GenericAsset2 item = new GenericAsset2();
-                    if (ordinal >= 0)
+                    if (primaryKeyOrdinal >= 0)
                     {
                         // The key uses a hard cast, unlike the other fields. A NULL or non-integer
                         // Z_PK throws InvalidCastException instead of becoming null.
-                        item.primaryKey = (long) reader.GetValue(ordinal);
+                        item.primaryKey = (long) reader.GetValue(primaryKeyOrdinal);
                     }
-                    if (num2 >= 0)
+                    if (entityIdOrdinal >= 0)
                     {
                         // "as long?" yields null when the stored value is not a boxed Int64. For
                         // example, a value SQLite hands back as a double becomes null instead of
                         // being converted or throwing. The same applies to every integer field
                         // below.
-                        item.entityId = reader.IsDBNull(num2) ? null : (reader.GetValue(num2) as long?);
+                        item.entityId = reader.IsDBNull(entityIdOrdinal) ? null : (reader.GetValue(entityIdOrdinal) as long?);
                     }
-                    if (num3 >= 0)
+                    if (optimisticLockVersionOrdinal >= 0)
                     {
-                        item.optimisticLockVersion = reader.IsDBNull(num3) ? null : (reader.GetValue(num3) as long?);
+                        item.optimisticLockVersion = reader.IsDBNull(optimisticLockVersionOrdinal) ? null : (reader.GetValue(optimisticLockVersionOrdinal) as long?);
                     }
-                    if (num4 >= 0)
+                    if (completeOrdinal >= 0)
                     {
-                        item.complete = reader.IsDBNull(num4) ? null : (reader.GetValue(num4) as long?);
+                        item.complete = reader.IsDBNull(completeOrdinal) ? null : (reader.GetValue(completeOrdinal) as long?);
                     }
-                    if (num5 >= 0)
+                    if (flaggedOrdinal >= 0)
                     {
-                        item.flagged = reader.IsDBNull(num5) ? null : (reader.GetValue(num5) as long?);
+                        item.flagged = reader.IsDBNull(flaggedOrdinal) ? null : (reader.GetValue(flaggedOrdinal) as long?);
                     }
-                    if (num6 >= 0)
+                    if (heightOrdinal >= 0)
                     {
-                        item.height = reader.IsDBNull(num6) ? null : (reader.GetValue(num6) as long?);
+                        item.height = reader.IsDBNull(heightOrdinal) ? null : (reader.GetValue(heightOrdinal) as long?);
                     }
-                    if (num7 >= 0)
+                    if (kindOrdinal >= 0)
                     {
-                        item.kind = reader.IsDBNull(num7) ? null : (reader.GetValue(num7) as long?);
+                        item.kind = reader.IsDBNull(kindOrdinal) ? null : (reader.GetValue(kindOrdinal) as long?);
                     }
-                    if (num8 >= 0)
+                    if (orientationOrdinal >= 0)
                     {
-                        item.orientation = reader.IsDBNull(num8) ? null : (reader.GetValue(num8) as long?);
+                        item.orientation = reader.IsDBNull(orientationOrdinal) ? null : (reader.GetValue(orientationOrdinal) as long?);
                     }
-                    if (num9 >= 0)
+                    if (savedAssetTypeOrdinal >= 0)
                     {
-                        item.savedAssetType = reader.IsDBNull(num9) ? null : (reader.GetValue(num9) as long?);
+                        item.savedAssetType = reader.IsDBNull(savedAssetTypeOrdinal) ? null : (reader.GetValue(savedAssetTypeOrdinal) as long?);
                     }
-                    if (num10 >= 0)
+                    if (thumbnailIndexOrdinal >= 0)
                     {
-                        item.thumbnailIndex = reader.IsDBNull(num10) ? null : (reader.GetValue(num10) as long?);
+                        item.thumbnailIndex = reader.IsDBNull(thumbnailIndexOrdinal) ? null : (reader.GetValue(thumbnailIndexOrdinal) as long?);
                     }
-                    if (num11 >= 0)
+                    if (widthOrdinal >= 0)
                     {
-                        item.width = reader.IsDBNull(num11) ? null : (reader.GetValue(num11) as long?);
+                        item.width = reader.IsDBNull(widthOrdinal) ? null : (reader.GetValue(widthOrdinal) as long?);
                     }
-                    if (num12 >= 0)
+                    if (additionalAttributesOrdinal >= 0)
                     {
-                        item.additionalAttributes = reader.IsDBNull(num12) ? null : (reader.GetValue(num12) as long?);
+                        item.additionalAttributes = reader.IsDBNull(additionalAttributesOrdinal) ? null : (reader.GetValue(additionalAttributesOrdinal) as long?);
                     }
-                    if (num13 >= 0)
+                    if (dateCreatedOrdinal >= 0)
                     {
                         // GetDouble asks the reader for a double directly, so a non-NULL value
                         // must be readable as a double or the call fails. The two date columns are
                         // read this way, unlike ZSORTTOKEN.
-                        item.dateCreated = reader.IsDBNull(num13) ? null : new double?(reader.GetDouble(num13));
+                        item.dateCreated = reader.IsDBNull(dateCreatedOrdinal) ? null : new double?(reader.GetDouble(dateCreatedOrdinal));
                     }
-                    if (num14 >= 0)
+                    if (modificationDateOrdinal >= 0)
                     {
-                        item.modificationDate = reader.IsDBNull(num14) ? null : new double?(reader.GetDouble(num14));
+                        item.modificationDate = reader.IsDBNull(modificationDateOrdinal) ? null : new double?(reader.GetDouble(modificationDateOrdinal));
                     }
-                    if (num15 >= 0)
+                    if (sortTokenOrdinal >= 0)
                     {
                         // Read with "as double?", so a sort token the reader returns as an Int64,
                         // such as a whole number stored as an integer, becomes null rather than
                         // 5.0.
-                        item.sortToken = reader.IsDBNull(num15) ? null : (reader.GetValue(num15) as double?);
+                        item.sortToken = reader.IsDBNull(sortTokenOrdinal) ? null : (reader.GetValue(sortTokenOrdinal) as double?);
                     }
-                    if (num16 >= 0)
+                    if (directoryOrdinal >= 0)
                     {
                         // "as string" gives null for a value that is not text. A blob in this
                         // column is therefore dropped rather than decoded.
-                        item.directory = reader.IsDBNull(num16) ? null : (reader.GetValue(num16) as string);
+                        item.directory = reader.IsDBNull(directoryOrdinal) ? null : (reader.GetValue(directoryOrdinal) as string);
                     }
-                    if (num17 >= 0)
+                    if (fileNameOrdinal >= 0)
                     {
-                        item.fileName = reader.IsDBNull(num17) ? null : (reader.GetValue(num17) as string);
+                        item.fileName = reader.IsDBNull(fileNameOrdinal) ? null : (reader.GetValue(fileNameOrdinal) as string);
                     }
-                    if (num18 >= 0)
+                    if (titleOrdinal >= 0)
                     {
-                        item.title = reader.IsDBNull(num18) ? null : (reader.GetValue(num18) as string);
+                        item.title = reader.IsDBNull(titleOrdinal) ? null : (reader.GetValue(titleOrdinal) as string);
                     }
-                    if (num19 >= 0)
+                    if (uniformTypeIdentifierOrdinal >= 0)
                     {
-                        item.uniformTypeIdentifier = reader.IsDBNull(num19) ? null : (reader.GetValue(num19) as string);
+                        item.uniformTypeIdentifier = reader.IsDBNull(uniformTypeIdentifierOrdinal) ? null : (reader.GetValue(uniformTypeIdentifierOrdinal) as string);
                     }
-                    if (num20 >= 0)
+                    if (faceRectanglesOrdinal >= 0)
                     {
                         // The blob columns are kept as the raw bytes from the reader. Nothing here
                         // parses them, and a non-blob value becomes null.
-                        item.faceRectangles = reader.IsDBNull(num20) ? null : (reader.GetValue(num20) as byte[]);
+                        item.faceRectangles = reader.IsDBNull(faceRectanglesOrdinal) ? null : (reader.GetValue(faceRectanglesOrdinal) as byte[]);
                     }
-                    if (num21 >= 0)
+                    if (uuidOrdinal >= 0)
                     {
-                        item.uuid = reader.IsDBNull(num21) ? null : (reader.GetValue(num21) as byte[]);
+                        item.uuid = reader.IsDBNull(uuidOrdinal) ? null : (reader.GetValue(uuidOrdinal) as byte[]);
                     }
-                    if (num22 >= 0)
+                    if (locationDataOrdinal >= 0)
                     {
-                        item.locationData = reader.IsDBNull(num22) ? null : (reader.GetValue(num22) as byte[]);
+                        item.locationData = reader.IsDBNull(locationDataOrdinal) ? null : (reader.GetValue(locationDataOrdinal) as byte[]);
                     }
-                    if (num23 >= 0)
+                    if (imageUrlDataOrdinal >= 0)
                     {
-                        item.imageUrlData = reader.IsDBNull(num23) ? null : (reader.GetValue(num23) as byte[]);
+                        item.imageUrlData = reader.IsDBNull(imageUrlDataOrdinal) ? null : (reader.GetValue(imageUrlDataOrdinal) as byte[]);
                     }
-                    if (num24 >= 0)
+                    if (thumbnailUrlDataOrdinal >= 0)
                     {
-                        item.thumbnailUrlData = reader.IsDBNull(num24) ? null : (reader.GetValue(num24) as byte[]);
+                        item.thumbnailUrlData = reader.IsDBNull(thumbnailUrlDataOrdinal) ? null : (reader.GetValue(thumbnailUrlDataOrdinal) as byte[]);
                     }
                     // The indexer overwrites instead of throwing. With duplicate keys the last row
                     // read wins, and if Z_PK is absent every row shares key 0, so only one row

@@ -59,31 +59,31 @@ namespace PhotoLibrary
             using (DbCommand command = database.CreateCommand("SELECT * FROM ZKEYWORD" , connection, transaction))
             {
                 using DbDataReader reader = command.ExecuteReader();
-                int ordinal = reader.GetOrdinal("Z_PK");
-                int num2 = reader.GetOrdinal("Z_ENT");
-                int num3 = reader.GetOrdinal("Z_OPT");
-                int num4 = reader.GetOrdinal("ZTITLE");
+                int primaryKeyOrdinal = reader.GetOrdinal("Z_PK");
+                int entityIdOrdinal = reader.GetOrdinal("Z_ENT");
+                int optimisticLockVersionOrdinal = reader.GetOrdinal("Z_OPT");
+                int titleOrdinal = reader.GetOrdinal("ZTITLE");
                 while (reader.Read())
                 {
                     Keyword2 item = new Keyword2();
-                    if (ordinal >= 0)
+                    if (primaryKeyOrdinal >= 0)
                     {
                         // A NULL or non-Int64 key throws InvalidCastException here and stops the
                         // whole load.
-                        item.primaryKey = (long) reader.GetValue(ordinal);
+                        item.primaryKey = (long) reader.GetValue(primaryKeyOrdinal);
                     }
-                    if (num2 >= 0)
+                    if (entityIdOrdinal >= 0)
                     {
-                        item.entityId = reader.IsDBNull(num2) ? null : (reader.GetValue(num2) as long?);
+                        item.entityId = reader.IsDBNull(entityIdOrdinal) ? null : (reader.GetValue(entityIdOrdinal) as long?);
                     }
-                    if (num3 >= 0)
+                    if (optimisticLockVersionOrdinal >= 0)
                     {
-                        item.optimisticLockVersion = reader.IsDBNull(num3) ? null : (reader.GetValue(num3) as long?);
+                        item.optimisticLockVersion = reader.IsDBNull(optimisticLockVersionOrdinal) ? null : (reader.GetValue(optimisticLockVersionOrdinal) as long?);
                     }
-                    if (num4 >= 0)
+                    if (titleOrdinal >= 0)
                     {
                         // A title stored as anything other than text becomes null.
-                        item.title = reader.IsDBNull(num4) ? null : (reader.GetValue(num4) as string);
+                        item.title = reader.IsDBNull(titleOrdinal) ? null : (reader.GetValue(titleOrdinal) as string);
                     }
                     // A later row with the same key replaces the earlier one.
                     selectResult[item.primaryKey] = item;

@@ -134,78 +134,78 @@ namespace PhotoLibrary
                 using DbDataReader reader = command.ExecuteReader();
                 // Positions are resolved by column name once before reading rows. A negative
                 // position leaves the matching field at zero for the key or null otherwise.
-                int ordinal = reader.GetOrdinal("Z_PK");
-                int num2 = reader.GetOrdinal("Z_ENT");
-                int num3 = reader.GetOrdinal("Z_OPT");
-                int num4 = reader.GetOrdinal("ZCOMPRESSEDSIZE");
-                int num5 = reader.GetOrdinal("ZINDEX");
-                int num6 = reader.GetOrdinal("ZASSET");
+                int primaryKeyOrdinal = reader.GetOrdinal("Z_PK");
+                int entityIdOrdinal = reader.GetOrdinal("Z_ENT");
+                int optimisticLockVersionOrdinal = reader.GetOrdinal("Z_OPT");
+                int compressedSizeOrdinal = reader.GetOrdinal("ZCOMPRESSEDSIZE");
+                int indexOrdinal = reader.GetOrdinal("ZINDEX");
+                int assetIdOrdinal = reader.GetOrdinal("ZASSET");
                 // Z11_ASSET fills SecondaryAssetId, and ZASSET fills AssetId.
-                int num7 = reader.GetOrdinal("Z11_ASSET");
-                int num8 = reader.GetOrdinal("ZCAPTUREDATE");
-                int num9 = reader.GetOrdinal("ZMODIFICATIONDATE");
-                int num10 = reader.GetOrdinal("ZFILENAME");
-                int num11 = reader.GetOrdinal("ZORIGINALFILENAME");
-                int num12 = reader.GetOrdinal("ZUNIFORMTYPEIDENTIFIER");
+                int secondaryAssetIdOrdinal = reader.GetOrdinal("Z11_ASSET");
+                int captureDateOrdinal = reader.GetOrdinal("ZCAPTUREDATE");
+                int modificationDateOrdinal = reader.GetOrdinal("ZMODIFICATIONDATE");
+                int fileNameOrdinal = reader.GetOrdinal("ZFILENAME");
+                int originalFileNameOrdinal = reader.GetOrdinal("ZORIGINALFILENAME");
+                int uniformTypeIdentifierOrdinal = reader.GetOrdinal("ZUNIFORMTYPEIDENTIFIER");
                 while (reader.Read())
                 {
                     SidecarFile2 item = new SidecarFile2();
-                    if (ordinal >= 0)
+                    if (primaryKeyOrdinal >= 0)
                     {
                         // The key uses a hard cast, so a NULL or non-integer Z_PK throws instead
                         // of being skipped.
-                        item.primaryKey = (long) reader.GetValue(ordinal);
+                        item.primaryKey = (long) reader.GetValue(primaryKeyOrdinal);
                     }
-                    if (num2 >= 0)
+                    if (entityIdOrdinal >= 0)
                     {
                         // "as long?" turns any value not returned as Int64 into null. The same
                         // applies to the size, index, asset and date fields below.
-                        item.entityId = reader.IsDBNull(num2) ? null : (reader.GetValue(num2) as long?);
+                        item.entityId = reader.IsDBNull(entityIdOrdinal) ? null : (reader.GetValue(entityIdOrdinal) as long?);
                     }
-                    if (num3 >= 0)
+                    if (optimisticLockVersionOrdinal >= 0)
                     {
-                        item.optimisticLockVersion = reader.IsDBNull(num3) ? null : (reader.GetValue(num3) as long?);
+                        item.optimisticLockVersion = reader.IsDBNull(optimisticLockVersionOrdinal) ? null : (reader.GetValue(optimisticLockVersionOrdinal) as long?);
                     }
-                    if (num4 >= 0)
+                    if (compressedSizeOrdinal >= 0)
                     {
-                        item.compressedSize = reader.IsDBNull(num4) ? null : (reader.GetValue(num4) as long?);
+                        item.compressedSize = reader.IsDBNull(compressedSizeOrdinal) ? null : (reader.GetValue(compressedSizeOrdinal) as long?);
                     }
-                    if (num5 >= 0)
+                    if (indexOrdinal >= 0)
                     {
-                        item.index = reader.IsDBNull(num5) ? null : (reader.GetValue(num5) as long?);
+                        item.index = reader.IsDBNull(indexOrdinal) ? null : (reader.GetValue(indexOrdinal) as long?);
                     }
-                    if (num6 >= 0)
+                    if (assetIdOrdinal >= 0)
                     {
-                        item.assetId = reader.IsDBNull(num6) ? null : (reader.GetValue(num6) as long?);
+                        item.assetId = reader.IsDBNull(assetIdOrdinal) ? null : (reader.GetValue(assetIdOrdinal) as long?);
                     }
-                    if (num7 >= 0)
+                    if (secondaryAssetIdOrdinal >= 0)
                     {
-                        item.secondaryAssetId = reader.IsDBNull(num7) ? null : (reader.GetValue(num7) as long?);
+                        item.secondaryAssetId = reader.IsDBNull(secondaryAssetIdOrdinal) ? null : (reader.GetValue(secondaryAssetIdOrdinal) as long?);
                     }
-                    if (num8 >= 0)
+                    if (captureDateOrdinal >= 0)
                     {
                         // Both sidecar dates are read as integers, unlike the asset dates, which
                         // are read as doubles. A date the reader returns as a double therefore
                         // becomes null here.
-                        item.captureDate = reader.IsDBNull(num8) ? null : (reader.GetValue(num8) as long?);
+                        item.captureDate = reader.IsDBNull(captureDateOrdinal) ? null : (reader.GetValue(captureDateOrdinal) as long?);
                     }
-                    if (num9 >= 0)
+                    if (modificationDateOrdinal >= 0)
                     {
-                        item.modificationDate = reader.IsDBNull(num9) ? null : (reader.GetValue(num9) as long?);
+                        item.modificationDate = reader.IsDBNull(modificationDateOrdinal) ? null : (reader.GetValue(modificationDateOrdinal) as long?);
                     }
-                    if (num10 >= 0)
+                    if (fileNameOrdinal >= 0)
                     {
                         // Non-text values in the name and type columns become null instead of
                         // throwing.
-                        item.fileName = reader.IsDBNull(num10) ? null : (reader.GetValue(num10) as string);
+                        item.fileName = reader.IsDBNull(fileNameOrdinal) ? null : (reader.GetValue(fileNameOrdinal) as string);
                     }
-                    if (num11 >= 0)
+                    if (originalFileNameOrdinal >= 0)
                     {
-                        item.originalFileName = reader.IsDBNull(num11) ? null : (reader.GetValue(num11) as string);
+                        item.originalFileName = reader.IsDBNull(originalFileNameOrdinal) ? null : (reader.GetValue(originalFileNameOrdinal) as string);
                     }
-                    if (num12 >= 0)
+                    if (uniformTypeIdentifierOrdinal >= 0)
                     {
-                        item.uniformTypeIdentifier = reader.IsDBNull(num12) ? null : (reader.GetValue(num12) as string);
+                        item.uniformTypeIdentifier = reader.IsDBNull(uniformTypeIdentifierOrdinal) ? null : (reader.GetValue(uniformTypeIdentifierOrdinal) as string);
                     }
                     // Duplicate keys overwrite silently, and the last row read is kept.
                     selectResult[item.primaryKey] = item;

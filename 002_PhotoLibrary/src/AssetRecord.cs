@@ -285,108 +285,108 @@ namespace PhotoLibrary {
                         // The "as" conversion gives null both for SQL NULL and for any value that
                         // does not come back boxed as a long. For example, a REAL 1.0 stored in
                         // this column reads as null, not 1.
-                        item._Z_ENT = ((System.Nullable<long>)(reader.IsDBNull(indexZ_ENT) ? null : reader.GetValue(indexZ_ENT) as System.Nullable<long>));
+                        item._Z_ENT = reader.IsDBNull(indexZ_ENT) ? null : reader.GetValue(indexZ_ENT) as System.Nullable<long>;
                     }
                     if (indexZ_OPT >= 0)
                     {
-                        item._Z_OPT = ((System.Nullable<long>)(reader.IsDBNull(indexZ_OPT) ? null : reader.GetValue(indexZ_OPT) as System.Nullable<long>));
+                        item._Z_OPT = reader.IsDBNull(indexZ_OPT) ? null : reader.GetValue(indexZ_OPT) as System.Nullable<long>;
                     }
                     if (indexZCOMPLETE >= 0)
                     {
-                        item._ZCOMPLETE = ((System.Nullable<long>)(reader.IsDBNull(indexZCOMPLETE) ? null : reader.GetValue(indexZCOMPLETE) as System.Nullable<long>));
+                        item._ZCOMPLETE = reader.IsDBNull(indexZCOMPLETE) ? null : reader.GetValue(indexZCOMPLETE) as System.Nullable<long>;
                     }
                     if (indexZFLAGGED >= 0)
                     {
-                        item._ZFLAGGED = ((System.Nullable<long>)(reader.IsDBNull(indexZFLAGGED) ? null : reader.GetValue(indexZFLAGGED) as System.Nullable<long>));
+                        item._ZFLAGGED = reader.IsDBNull(indexZFLAGGED) ? null : reader.GetValue(indexZFLAGGED) as System.Nullable<long>;
                     }
                     if (indexZHEIGHT >= 0)
                     {
-                        item._ZHEIGHT = ((System.Nullable<long>)(reader.IsDBNull(indexZHEIGHT) ? null : reader.GetValue(indexZHEIGHT) as System.Nullable<long>));
+                        item._ZHEIGHT = reader.IsDBNull(indexZHEIGHT) ? null : reader.GetValue(indexZHEIGHT) as System.Nullable<long>;
                     }
                     if (indexZKIND >= 0)
                     {
-                        item._ZKIND = ((System.Nullable<long>)(reader.IsDBNull(indexZKIND) ? null : reader.GetValue(indexZKIND) as System.Nullable<long>));
+                        item._ZKIND = reader.IsDBNull(indexZKIND) ? null : reader.GetValue(indexZKIND) as System.Nullable<long>;
                     }
                     if (indexZORIENTATION >= 0)
                     {
-                        item._ZORIENTATION = ((System.Nullable<long>)(reader.IsDBNull(indexZORIENTATION) ? null : reader.GetValue(indexZORIENTATION) as System.Nullable<long>));
+                        item._ZORIENTATION = reader.IsDBNull(indexZORIENTATION) ? null : reader.GetValue(indexZORIENTATION) as System.Nullable<long>;
                     }
                     if (indexZSAVEDASSETTYPE >= 0)
                     {
-                        item._ZSAVEDASSETTYPE = ((System.Nullable<long>)(reader.IsDBNull(indexZSAVEDASSETTYPE) ? null : reader.GetValue(indexZSAVEDASSETTYPE) as System.Nullable<long>));
+                        item._ZSAVEDASSETTYPE = reader.IsDBNull(indexZSAVEDASSETTYPE) ? null : reader.GetValue(indexZSAVEDASSETTYPE) as System.Nullable<long>;
                     }
                     if (indexZTHUMBNAILINDEX >= 0)
                     {
-                        item._ZTHUMBNAILINDEX = ((System.Nullable<long>)(reader.IsDBNull(indexZTHUMBNAILINDEX) ? null : reader.GetValue(indexZTHUMBNAILINDEX) as System.Nullable<long>));
+                        item._ZTHUMBNAILINDEX = reader.IsDBNull(indexZTHUMBNAILINDEX) ? null : reader.GetValue(indexZTHUMBNAILINDEX) as System.Nullable<long>;
                     }
                     if (indexZWIDTH >= 0)
                     {
-                        item._ZWIDTH = ((System.Nullable<long>)(reader.IsDBNull(indexZWIDTH) ? null : reader.GetValue(indexZWIDTH) as System.Nullable<long>));
+                        item._ZWIDTH = reader.IsDBNull(indexZWIDTH) ? null : reader.GetValue(indexZWIDTH) as System.Nullable<long>;
                     }
                     if (indexZADDITIONALATTRIBUTES >= 0)
                     {
-                        item._ZADDITIONALATTRIBUTES = ((System.Nullable<long>)(reader.IsDBNull(indexZADDITIONALATTRIBUTES) ? null : reader.GetValue(indexZADDITIONALATTRIBUTES) as System.Nullable<long>));
+                        item._ZADDITIONALATTRIBUTES = reader.IsDBNull(indexZADDITIONALATTRIBUTES) ? null : reader.GetValue(indexZADDITIONALATTRIBUTES) as System.Nullable<long>;
                     }
                     if (indexZDATECREATED >= 0)
                     {
                         // Unlike the integer columns, the two date columns use GetDouble. A stored
                         // integer such as 5 still reads as 5.0, and a value that cannot be read as
                         // a double throws instead of becoming null.
-                        item._ZDATECREATED = ((System.Nullable<double>)(reader.IsDBNull(indexZDATECREATED) ? null : new System.Nullable<double>(reader.GetDouble(indexZDATECREATED))));
+                        item._ZDATECREATED = reader.IsDBNull(indexZDATECREATED) ? null : new System.Nullable<double>(reader.GetDouble(indexZDATECREATED));
                     }
                     if (indexZMODIFICATIONDATE >= 0)
                     {
-                        item._ZMODIFICATIONDATE = ((System.Nullable<double>)(reader.IsDBNull(indexZMODIFICATIONDATE) ? null : new System.Nullable<double>(reader.GetDouble(indexZMODIFICATIONDATE))));
+                        item._ZMODIFICATIONDATE = reader.IsDBNull(indexZMODIFICATIONDATE) ? null : new System.Nullable<double>(reader.GetDouble(indexZMODIFICATIONDATE));
                     }
                     if (indexZSORTTOKEN >= 0)
                     {
                         // SortToken goes through "as" instead of GetDouble. An integer stored here
                         // reads as null, not as a whole-number double.
-                        item._ZSORTTOKEN = ((System.Nullable<double>)(reader.IsDBNull(indexZSORTTOKEN) ? null : reader.GetValue(indexZSORTTOKEN) as System.Nullable<double>));
+                        item._ZSORTTOKEN = reader.IsDBNull(indexZSORTTOKEN) ? null : reader.GetValue(indexZSORTTOKEN) as System.Nullable<double>;
                     }
                     if (indexZDIRECTORY >= 0)
                     {
                         // Text columns become null when NULL, and also when the stored value is
                         // not a string, such as a number or a blob.
-                        item._ZDIRECTORY = ((string)(reader.IsDBNull(indexZDIRECTORY) ? null : reader.GetValue(indexZDIRECTORY) as string));
+                        item._ZDIRECTORY = reader.IsDBNull(indexZDIRECTORY) ? null : reader.GetValue(indexZDIRECTORY) as string;
                     }
                     if (indexZFILENAME >= 0)
                     {
-                        item._ZFILENAME = ((string)(reader.IsDBNull(indexZFILENAME) ? null : reader.GetValue(indexZFILENAME) as string));
+                        item._ZFILENAME = reader.IsDBNull(indexZFILENAME) ? null : reader.GetValue(indexZFILENAME) as string;
                     }
                     if (indexZTITLE >= 0)
                     {
-                        item._ZTITLE = ((string)(reader.IsDBNull(indexZTITLE) ? null : reader.GetValue(indexZTITLE) as string));
+                        item._ZTITLE = reader.IsDBNull(indexZTITLE) ? null : reader.GetValue(indexZTITLE) as string;
                     }
                     if (indexZUNIFORMTYPEIDENTIFIER >= 0)
                     {
-                        item._ZUNIFORMTYPEIDENTIFIER = ((string)(reader.IsDBNull(indexZUNIFORMTYPEIDENTIFIER) ? null : reader.GetValue(indexZUNIFORMTYPEIDENTIFIER) as string));
+                        item._ZUNIFORMTYPEIDENTIFIER = reader.IsDBNull(indexZUNIFORMTYPEIDENTIFIER) ? null : reader.GetValue(indexZUNIFORMTYPEIDENTIFIER) as string;
                     }
                     if (indexZFACERECTANGLES >= 0)
                     {
                         // Blob columns keep the bytes exactly as the reader returns them, with no
                         // decoding. A non-blob value reads as null.
-                        item._ZFACERECTANGLES = ((byte[])(reader.IsDBNull(indexZFACERECTANGLES) ? null : reader.GetValue(indexZFACERECTANGLES) as byte[]));
+                        item._ZFACERECTANGLES = reader.IsDBNull(indexZFACERECTANGLES) ? null : reader.GetValue(indexZFACERECTANGLES) as byte[];
                     }
                     if (indexZUUID >= 0)
                     {
-                        item._ZUUID = ((byte[])(reader.IsDBNull(indexZUUID) ? null : reader.GetValue(indexZUUID) as byte[]));
+                        item._ZUUID = reader.IsDBNull(indexZUUID) ? null : reader.GetValue(indexZUUID) as byte[];
                     }
                     if (indexZLOCATIONDATA >= 0)
                     {
-                        item._ZLOCATIONDATA = ((byte[])(reader.IsDBNull(indexZLOCATIONDATA) ? null : reader.GetValue(indexZLOCATIONDATA) as byte[]));
+                        item._ZLOCATIONDATA = reader.IsDBNull(indexZLOCATIONDATA) ? null : reader.GetValue(indexZLOCATIONDATA) as byte[];
                     }
                     if (indexZIMAGEURLDATA >= 0)
                     {
-                        item._ZIMAGEURLDATA = ((byte[])(reader.IsDBNull(indexZIMAGEURLDATA) ? null : reader.GetValue(indexZIMAGEURLDATA) as byte[]));
+                        item._ZIMAGEURLDATA = reader.IsDBNull(indexZIMAGEURLDATA) ? null : reader.GetValue(indexZIMAGEURLDATA) as byte[];
                     }
                     if (indexZTHUMBNAILURLDATA >= 0)
                     {
-                        item._ZTHUMBNAILURLDATA = ((byte[])(reader.IsDBNull(indexZTHUMBNAILURLDATA) ? null : reader.GetValue(indexZTHUMBNAILURLDATA) as byte[]));
+                        item._ZTHUMBNAILURLDATA = reader.IsDBNull(indexZTHUMBNAILURLDATA) ? null : reader.GetValue(indexZTHUMBNAILURLDATA) as byte[];
                     }
                     // Z_PK keeps its default of 0 only if its column were absent, and then all
                     // rows would collapse into key 0.
-                    result[((long)(item._Z_PK))] = item;
+                    result[item._Z_PK] = item;
                 }
             }
             return result;

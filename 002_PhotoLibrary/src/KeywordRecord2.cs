@@ -75,18 +75,18 @@ namespace PhotoLibrary {
                     if (indexZ_ENT >= 0)
                     {
                         // Gives null for SQL NULL and also for any value not stored as an integer.
-                        item._Z_ENT = ((System.Nullable<long>)(reader.IsDBNull(indexZ_ENT) ? null : reader.GetValue(indexZ_ENT) as System.Nullable<long>));
+                        item._Z_ENT = reader.IsDBNull(indexZ_ENT) ? null : reader.GetValue(indexZ_ENT) as System.Nullable<long>;
                     }
                     if (indexZ_OPT >= 0)
                     {
-                        item._Z_OPT = ((System.Nullable<long>)(reader.IsDBNull(indexZ_OPT) ? null : reader.GetValue(indexZ_OPT) as System.Nullable<long>));
+                        item._Z_OPT = reader.IsDBNull(indexZ_OPT) ? null : reader.GetValue(indexZ_OPT) as System.Nullable<long>;
                     }
                     if (indexZTITLE >= 0)
                     {
                         // A non-text title reads as null, the same as SQL NULL.
-                        item._ZTITLE = ((string)(reader.IsDBNull(indexZTITLE) ? null : reader.GetValue(indexZTITLE) as string));
+                        item._ZTITLE = reader.IsDBNull(indexZTITLE) ? null : reader.GetValue(indexZTITLE) as string;
                     }
-                    result[((long)(item._Z_PK))] = item;
+                    result[item._Z_PK] = item;
                 }
             }
             return result;

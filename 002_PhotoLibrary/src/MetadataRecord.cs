@@ -64,14 +64,14 @@ namespace PhotoLibrary {
                     }
                     if (indexZ_UUID >= 0)
                     {
-                        item._Z_UUID = ((string)(reader.IsDBNull(indexZ_UUID) ? null : reader.GetValue(indexZ_UUID) as string));
+                        item._Z_UUID = reader.IsDBNull(indexZ_UUID) ? null : reader.GetValue(indexZ_UUID) as string;
                     }
                     if (indexZ_PLIST >= 0)
                     {
                         // The property list is returned as raw bytes. It is not parsed here.
-                        item._Z_PLIST = ((byte[])(reader.IsDBNull(indexZ_PLIST) ? null : reader.GetValue(indexZ_PLIST) as byte[]));
+                        item._Z_PLIST = reader.IsDBNull(indexZ_PLIST) ? null : reader.GetValue(indexZ_PLIST) as byte[];
                     }
-                    result[((long)(item._Z_VERSION))] = item;
+                    result[item._Z_VERSION] = item;
                 }
             }
             return result;

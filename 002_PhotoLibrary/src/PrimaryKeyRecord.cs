@@ -76,21 +76,21 @@ namespace PhotoLibrary {
                     }
                     if (indexZ_NAME >= 0)
                     {
-                        item._Z_NAME = ((string)(reader.IsDBNull(indexZ_NAME) ? null : reader.GetValue(indexZ_NAME) as string));
+                        item._Z_NAME = reader.IsDBNull(indexZ_NAME) ? null : reader.GetValue(indexZ_NAME) as string;
                     }
                     if (indexZ_SUPER >= 0)
                     {
                         // Z_SUPER and Z_MAX become null for SQL NULL, and also for any value that
                         // is not stored as an integer.
-                        item._Z_SUPER = ((System.Nullable<long>)(reader.IsDBNull(indexZ_SUPER) ? null : reader.GetValue(indexZ_SUPER) as System.Nullable<long>));
+                        item._Z_SUPER = reader.IsDBNull(indexZ_SUPER) ? null : reader.GetValue(indexZ_SUPER) as System.Nullable<long>;
                     }
                     if (indexZ_MAX >= 0)
                     {
-                        item._Z_MAX = ((System.Nullable<long>)(reader.IsDBNull(indexZ_MAX) ? null : reader.GetValue(indexZ_MAX) as System.Nullable<long>));
+                        item._Z_MAX = reader.IsDBNull(indexZ_MAX) ? null : reader.GetValue(indexZ_MAX) as System.Nullable<long>;
                     }
                     // The key is the same Z_ENT value stored on the item, so EntityId always
                     // equals its dictionary key.
-                    result[((long)(item._Z_ENT))] = item;
+                    result[item._Z_ENT] = item;
                 }
             }
             return result;

@@ -163,8 +163,8 @@ namespace PhotoLibrary
         /// </summary>
         string ReadActivationPublicKey()
         {
-            // The key read here is ActivationPublicKey, and its result is stored in deviceName.
-            if (this.deviceName == null)
+            // The key read here is ActivationPublicKey, and its result is stored in activationPublicKey.
+            if (this.activationPublicKey == null)
             {
                 string value = null;
                 // Any exception from the native call or the string conversion is swallowed, so
@@ -172,9 +172,9 @@ namespace PhotoLibrary
                 // conversion for the copied value.
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("ActivationPublicKey")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.deviceName = value;
+                if (!string.IsNullOrEmpty(value)) this.activationPublicKey = value;
             }
-            return this.deviceName;
+            return this.activationPublicKey;
         }
 
         public string ActivationStateAcknowledged
@@ -185,15 +185,15 @@ namespace PhotoLibrary
         string ReadActivationStateAcknowledged()
         {
             // The key read here is ActivationStateAcknowledged, and its result is stored in
-            // productType.
-            if (this.productType == null)
+            // activationStateAcknowledged.
+            if (this.activationStateAcknowledged == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("ActivationStateAcknowledged")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.productType = value;
+                if (!string.IsNullOrEmpty(value)) this.activationStateAcknowledged = value;
             }
-            return this.productType;
+            return this.activationStateAcknowledged;
         }
 
         public string BasebandSerialNumber
@@ -204,15 +204,15 @@ namespace PhotoLibrary
         string ReadBasebandSerialNumber()
         {
             // The key read here is BasebandSerialNumber, and its result is stored in
-            // productVersion.
-            if (this.productVersion == null)
+            // basebandSerialNumber.
+            if (this.basebandSerialNumber == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("BasebandSerialNumber")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.productVersion = value;
+                if (!string.IsNullOrEmpty(value)) this.basebandSerialNumber = value;
             }
-            return this.productVersion;
+            return this.basebandSerialNumber;
         }
 
         public string DeviceCertificate
@@ -222,15 +222,15 @@ namespace PhotoLibrary
 
         string ReadDeviceCertificate()
         {
-            // The key read here is DeviceCertificate, and its result is stored in buildVersion.
-            if (this.buildVersion == null)
+            // The key read here is DeviceCertificate, and its result is stored in deviceCertificate.
+            if (this.deviceCertificate == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("DeviceCertificate")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.buildVersion = value;
+                if (!string.IsNullOrEmpty(value)) this.deviceCertificate = value;
             }
-            return this.buildVersion;
+            return this.deviceCertificate;
         }
 
         public string DevicePublicKey
@@ -240,15 +240,15 @@ namespace PhotoLibrary
 
         string ReadDevicePublicKey()
         {
-            // The key read here is DevicePublicKey, and its result is stored in serialNumber2.
-            if (this.serialNumber2 == null)
+            // The key read here is DevicePublicKey, and its result is stored in devicePublicKey.
+            if (this.devicePublicKey == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("DevicePublicKey")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.serialNumber2 = value;
+                if (!string.IsNullOrEmpty(value)) this.devicePublicKey = value;
             }
-            return this.serialNumber2;
+            return this.devicePublicKey;
         }
 
         public string DieID
@@ -258,15 +258,15 @@ namespace PhotoLibrary
 
         string ReadDieID()
         {
-            // The key read here is DieID, and its result is stored in uniqueDeviceId.
-            if (this.uniqueDeviceId == null)
+            // The key read here is DieID, and its result is stored in dieID.
+            if (this.dieID == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("DieID")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.uniqueDeviceId = value;
+                if (!string.IsNullOrEmpty(value)) this.dieID = value;
             }
-            return this.uniqueDeviceId;
+            return this.dieID;
         }
 
         public string HostAttached
@@ -276,15 +276,15 @@ namespace PhotoLibrary
 
         string ReadHostAttached()
         {
-            // The key read here is HostAttached, and its result is stored in deviceClass.
-            if (this.deviceClass == null)
+            // The key read here is HostAttached, and its result is stored in hostAttached.
+            if (this.hostAttached == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("HostAttached")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.deviceClass = value;
+                if (!string.IsNullOrEmpty(value)) this.hostAttached = value;
             }
-            return this.deviceClass;
+            return this.hostAttached;
         }
 
         public string IMLockdownEverRegisteredKey
@@ -295,15 +295,15 @@ namespace PhotoLibrary
         string ReadIMLockdownEverRegisteredKey()
         {
             // The key read here is IMLockdownEverRegisteredKey, and its result is stored in
-            // hardwareModel.
-            if (this.hardwareModel == null)
+            // imLockdownEverRegisteredKey.
+            if (this.imLockdownEverRegisteredKey == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("IMLockdownEverRegisteredKey")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.hardwareModel = value;
+                if (!string.IsNullOrEmpty(value)) this.imLockdownEverRegisteredKey = value;
             }
-            return this.hardwareModel;
+            return this.imLockdownEverRegisteredKey;
         }
 
         public string ITunesHasConnected
@@ -314,15 +314,15 @@ namespace PhotoLibrary
         string ReadITunesHasConnected()
         {
             // The key read here is iTunesHasConnected, and its result is stored in
-            // cpuArchitecture.
-            if (this.cpuArchitecture == null)
+            // iTunesHasConnected.
+            if (this.iTunesHasConnected == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("iTunesHasConnected")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.cpuArchitecture = value;
+                if (!string.IsNullOrEmpty(value)) this.iTunesHasConnected = value;
             }
-            return this.cpuArchitecture;
+            return this.iTunesHasConnected;
         }
 
         public string PasswordProtected
@@ -332,15 +332,15 @@ namespace PhotoLibrary
 
         string ReadPasswordProtected()
         {
-            // The key read here is PasswordProtected, and its result is stored in modelNumber.
-            if (this.modelNumber == null)
+            // The key read here is PasswordProtected, and its result is stored in passwordProtected.
+            if (this.passwordProtected == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("PasswordProtected")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.modelNumber = value;
+                if (!string.IsNullOrEmpty(value)) this.passwordProtected = value;
             }
-            return this.modelNumber;
+            return this.passwordProtected;
         }
 
         public string ProductionSOC
@@ -350,15 +350,15 @@ namespace PhotoLibrary
 
         string ReadProductionSOC()
         {
-            // The key read here is ProductionSOC, and its result is stored in regionInfo.
-            if (this.regionInfo == null)
+            // The key read here is ProductionSOC, and its result is stored in productionSOC.
+            if (this.productionSOC == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("ProductionSOC")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.regionInfo = value;
+                if (!string.IsNullOrEmpty(value)) this.productionSOC = value;
             }
-            return this.regionInfo;
+            return this.productionSOC;
         }
 
         public string ProtocolVersion
@@ -368,15 +368,15 @@ namespace PhotoLibrary
 
         string ReadProtocolVersion()
         {
-            // The key read here is ProtocolVersion, and its result is stored in timeZone.
-            if (this.timeZone == null)
+            // The key read here is ProtocolVersion, and its result is stored in protocolVersion.
+            if (this.protocolVersion == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("ProtocolVersion")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.timeZone = value;
+                if (!string.IsNullOrEmpty(value)) this.protocolVersion = value;
             }
-            return this.timeZone;
+            return this.protocolVersion;
         }
 
         public string ProximitySensorCalibration
@@ -387,15 +387,15 @@ namespace PhotoLibrary
         string ReadProximitySensorCalibration()
         {
             // The key read here is ProximitySensorCalibration, and its result is stored in
-            // wifiAddress.
-            if (this.wifiAddress == null)
+            // proximitySensorCalibration.
+            if (this.proximitySensorCalibration == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("ProximitySensorCalibration")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.wifiAddress = value;
+                if (!string.IsNullOrEmpty(value)) this.proximitySensorCalibration = value;
             }
-            return this.wifiAddress;
+            return this.proximitySensorCalibration;
         }
 
         public string SBLockdownEverRegisteredKey
@@ -406,15 +406,15 @@ namespace PhotoLibrary
         string ReadSBLockdownEverRegisteredKey()
         {
             // The key read here is SBLockdownEverRegisteredKey, and its result is stored in
-            // bluetoothAddress.
-            if (this.bluetoothAddress == null)
+            // sbLockdownEverRegisteredKey.
+            if (this.sbLockdownEverRegisteredKey == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("SBLockdownEverRegisteredKey")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.bluetoothAddress = value;
+                if (!string.IsNullOrEmpty(value)) this.sbLockdownEverRegisteredKey = value;
             }
-            return this.bluetoothAddress;
+            return this.sbLockdownEverRegisteredKey;
         }
 
         public string SoftwareBehavior
@@ -424,15 +424,15 @@ namespace PhotoLibrary
 
         string ReadSoftwareBehavior()
         {
-            // The key read here is SoftwareBehavior, and its result is stored in ethernetAddress.
-            if (this.ethernetAddress == null)
+            // The key read here is SoftwareBehavior, and its result is stored in softwareBehavior.
+            if (this.softwareBehavior == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("SoftwareBehavior")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.ethernetAddress = value;
+                if (!string.IsNullOrEmpty(value)) this.softwareBehavior = value;
             }
-            return this.ethernetAddress;
+            return this.softwareBehavior;
         }
 
         public string SupportedDeviceFamilies
@@ -442,15 +442,15 @@ namespace PhotoLibrary
 
         string ReadSupportedDeviceFamilies()
         {
-            // The key read here is SupportedDeviceFamilies, and its result is stored in iccid.
-            if (this.iccid == null)
+            // The key read here is SupportedDeviceFamilies, and its result is stored in supportedDeviceFamilies.
+            if (this.supportedDeviceFamilies == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("SupportedDeviceFamilies")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.iccid = value;
+                if (!string.IsNullOrEmpty(value)) this.supportedDeviceFamilies = value;
             }
-            return this.iccid;
+            return this.supportedDeviceFamilies;
         }
 
         public string TelephonyCapability
@@ -460,15 +460,15 @@ namespace PhotoLibrary
 
         string ReadTelephonyCapability()
         {
-            // The key read here is TelephonyCapability, and its result is stored in imei.
-            if (this.imei == null)
+            // The key read here is TelephonyCapability, and its result is stored in telephonyCapability.
+            if (this.telephonyCapability == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("TelephonyCapability")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.imei = value;
+                if (!string.IsNullOrEmpty(value)) this.telephonyCapability = value;
             }
-            return this.imei;
+            return this.telephonyCapability;
         }
 
         public string TimeIntervalSince1970
@@ -478,15 +478,15 @@ namespace PhotoLibrary
 
         string ReadTimeIntervalSince1970()
         {
-            // The key read here is TimeIntervalSince1970, and its result is stored in meid.
-            if (this.meid == null)
+            // The key read here is TimeIntervalSince1970, and its result is stored in timeIntervalSince1970.
+            if (this.timeIntervalSince1970 == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("TimeIntervalSince1970")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.meid = value;
+                if (!string.IsNullOrEmpty(value)) this.timeIntervalSince1970 = value;
             }
-            return this.meid;
+            return this.timeIntervalSince1970;
         }
 
         public string TimeZoneOffsetFromUTC
@@ -496,15 +496,15 @@ namespace PhotoLibrary
 
         string ReadTimeZoneOffsetFromUTC()
         {
-            // The key read here is TimeZoneOffsetFromUTC, and its result is stored in phoneNumber.
-            if (this.phoneNumber == null)
+            // The key read here is TimeZoneOffsetFromUTC, and its result is stored in timeZoneOffsetFromUTC.
+            if (this.timeZoneOffsetFromUTC == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("TimeZoneOffsetFromUTC")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.phoneNumber = value;
+                if (!string.IsNullOrEmpty(value)) this.timeZoneOffsetFromUTC = value;
             }
-            return this.phoneNumber;
+            return this.timeZoneOffsetFromUTC;
         }
 
         public string SyncAgentName
@@ -515,15 +515,15 @@ namespace PhotoLibrary
 
         string ReadTrustedHostAttached()
         {
-            // The key read here is TrustedHostAttached, and its result is stored in carrierBundle.
-            if (this.carrierBundle == null)
+            // The key read here is TrustedHostAttached, and its result is stored in trustedHostAttached.
+            if (this.trustedHostAttached == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("TrustedHostAttached")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.carrierBundle = value;
+                if (!string.IsNullOrEmpty(value)) this.trustedHostAttached = value;
             }
-            return this.carrierBundle;
+            return this.trustedHostAttached;
         }
 
         public string UniqueChipID
@@ -533,15 +533,15 @@ namespace PhotoLibrary
 
         string ReadUniqueChipID()
         {
-            // The key read here is UniqueChipID, and its result is stored in bootSessionId.
-            if (this.bootSessionId == null)
+            // The key read here is UniqueChipID, and its result is stored in uniqueChipID.
+            if (this.uniqueChipID == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("UniqueChipID")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.bootSessionId = value;
+                if (!string.IsNullOrEmpty(value)) this.uniqueChipID = value;
             }
-            return this.bootSessionId;
+            return this.uniqueChipID;
         }
 
         public string UseActivityURL
@@ -551,15 +551,15 @@ namespace PhotoLibrary
 
         string ReadUseActivityURL()
         {
-            // The key read here is UseActivityURL, and its result is stored in diskUsage.
-            if (this.diskUsage == null)
+            // The key read here is UseActivityURL, and its result is stored in useActivityURL.
+            if (this.useActivityURL == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("UseActivityURL")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.diskUsage = value;
+                if (!string.IsNullOrEmpty(value)) this.useActivityURL = value;
             }
-            return this.diskUsage;
+            return this.useActivityURL;
         }
 
         public string UseRaptorCerts
@@ -569,15 +569,15 @@ namespace PhotoLibrary
 
         string ReadUseRaptorCerts()
         {
-            // The key read here is UseRaptorCerts, and its result is stored in passwordProtected.
-            if (this.passwordProtected == null)
+            // The key read here is UseRaptorCerts, and its result is stored in useRaptorCerts.
+            if (this.useRaptorCerts == null)
             {
                 string value = null;
                 try { value = CoreFoundationNative.ConvertCFStringToString(AMDeviceCopyValue(ActiveHandle, IntPtr.Zero, CoreFoundationNative.CreateCFStringFromString("UseRaptorCerts")), true); }
                 catch { }
-                if (!string.IsNullOrEmpty(value)) this.passwordProtected = value;
+                if (!string.IsNullOrEmpty(value)) this.useRaptorCerts = value;
             }
-            return this.passwordProtected;
+            return this.useRaptorCerts;
         }
     }
 }

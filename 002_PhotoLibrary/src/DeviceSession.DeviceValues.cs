@@ -22,7 +22,7 @@ namespace PhotoLibrary
             // field null, so the next access asks the device again. Unlike most readers in this
             // file, this one does not check IsDeviceReadyCore and does not refresh the device
             // state afterwards.
-            if (activationState == null)
+            if (uses24HourClock == null)
             {
                 string Value = null;
                 // Any exception from the native read or the string conversion is swallowed. It is
@@ -38,10 +38,10 @@ namespace PhotoLibrary
                 }
                 if (!string.IsNullOrEmpty(Value))
                 {
-                    activationState = Value;
+                    uses24HourClock = Value;
                 }
             }
-            return activationState;
+            return uses24HourClock;
         }
         public string WeDelivered
         {
@@ -53,7 +53,7 @@ namespace PhotoLibrary
         private string GetWeDelivered(){
             // Same pattern as Uses24HourClock: there is no readiness check and no state refresh,
             // and only a non-empty value is kept.
-            if (activationStateDescription == null)
+            if (weDelivered == null)
             {
                 string Value = null;
                 try
@@ -65,10 +65,10 @@ namespace PhotoLibrary
                 }
                 if (!string.IsNullOrEmpty(Value))
                 {
-                    activationStateDescription = Value;
+                    weDelivered = Value;
                 }
             }
-            return activationStateDescription;
+            return weDelivered;
         }
         public string ActivationState
         {
@@ -78,7 +78,7 @@ namespace PhotoLibrary
             }
         }
         private string GetActivationState(){
-            if (pairingRecordPath == null)
+            if (activationState == null)
             {
                 // If the device is not ready, nothing is read and nothing is refreshed, and the
                 // cached value, possibly null, is returned. The read is retried on the next
@@ -97,14 +97,14 @@ namespace PhotoLibrary
                     // cached, and it is reported to callers as null.
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        pairingRecordPath = Value;
+                        activationState = Value;
                     }
                     // The refresh follows every attempted read, including one that threw or came
                     // back empty.
                     RefreshStateCore();
                 }
             }
-            return pairingRecordPath;
+            return activationState;
         }
         public string ActivityUrl
         {
@@ -114,7 +114,7 @@ namespace PhotoLibrary
             }
         }
         private string GetActivityUrl(){
-            if (hostId == null)
+            if (activityUrl == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -128,13 +128,13 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        hostId = Value;
+                        activityUrl = Value;
                     }
                     // The refresh is called even when the value was not found.
                     RefreshStateCore();
                 }
             }
-            return hostId;
+            return activityUrl;
         }
         public string BasebandBootloaderVersion
         {
@@ -144,7 +144,7 @@ namespace PhotoLibrary
             }
         }
         private string GetBasebandBootloaderVersion(){
-            if (systemBuildId == null)
+            if (basebandBootloaderVersion == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -158,14 +158,14 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        systemBuildId = Value;
+                        basebandBootloaderVersion = Value;
                     }
                     // The refresh happens after the cache assignment, so state code running during
                     // the refresh already sees the new value.
                     RefreshStateCore();
                 }
             }
-            return systemBuildId;
+            return basebandBootloaderVersion;
         }
         public string BasebandStatus
         {
@@ -175,7 +175,7 @@ namespace PhotoLibrary
             }
         }
         private string GetBasebandStatus(){
-            if (firmwareVersion == null)
+            if (basebandStatus == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -192,14 +192,14 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        firmwareVersion = Value;
+                        basebandStatus = Value;
                     }
                     // The refresh runs whether or not the read succeeded, so device state is
                     // updated even when nothing is cached.
                     RefreshStateCore();
                 }
             }
-            return firmwareVersion;
+            return basebandStatus;
         }
         public string BasebandVersion
         {
@@ -211,7 +211,7 @@ namespace PhotoLibrary
         private string GetBasebandVersion(){
             // Once cached, the value is never re-read for the life of this session, even if the
             // device reports a change later.
-            if (fairPlayKey == null)
+            if (basebandVersion == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -225,12 +225,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        fairPlayKey = Value;
+                        basebandVersion = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return fairPlayKey;
+            return basebandVersion;
         }
         public string BluetoothAddress
         {
@@ -240,7 +240,7 @@ namespace PhotoLibrary
             }
         }
         private string GetBluetoothAddress(){
-            if (workingDirectory == null)
+            if (bluetoothAddress == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -254,12 +254,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        workingDirectory = Value;
+                        bluetoothAddress = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return workingDirectory;
+            return bluetoothAddress;
         }
         public string BuildVersion
         {
@@ -269,7 +269,7 @@ namespace PhotoLibrary
             }
         }
         private string GetBuildVersion(){
-            if (logPath == null)
+            if (buildVersion == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -283,12 +283,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        logPath = Value;
+                        buildVersion = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return logPath;
+            return buildVersion;
         }
         public string CpuArchitecture
         {
@@ -298,7 +298,7 @@ namespace PhotoLibrary
             }
         }
         private string GetCpuArchitecture(){
-            if (uploadPath == null)
+            if (cpuArchitecture == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -312,12 +312,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        uploadPath = Value;
+                        cpuArchitecture = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return uploadPath;
+            return cpuArchitecture;
         }
         public string DeviceClass
         {
@@ -327,7 +327,7 @@ namespace PhotoLibrary
             }
         }
         private string GetDeviceClass(){
-            if (archivePath == null)
+            if (deviceClass == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -341,12 +341,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        archivePath = Value;
+                        deviceClass = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return archivePath;
+            return deviceClass;
         }
         public string DeviceColor
         {
@@ -360,7 +360,7 @@ namespace PhotoLibrary
         /// resolver as null.
         /// </summary>
         private string GetDeviceColor(){
-            if (mediaPath == null)
+            if (deviceColor == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -374,12 +374,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        mediaPath = Value;
+                        deviceColor = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return mediaPath;
+            return deviceColor;
         }
         /// <summary>
         /// Combines the product type, model number and color into one resolved model. Any of the
@@ -397,8 +397,8 @@ namespace PhotoLibrary
             // model number and color underneath it are kept once found. The private getters are
             // called directly because this already runs inside the dispatcher call made by
             // Product.
-            serviceHandleField = DeviceResolver.ResolveModel(ReadProductType(), GetModelNumber(), GetDeviceColor());
-            return serviceHandleField;
+            product = DeviceResolver.ResolveModel(ReadProductType(), GetModelNumber(), GetDeviceColor());
+            return product;
         }
         public string DeviceName
         {
@@ -408,7 +408,7 @@ namespace PhotoLibrary
             }
         }
         private string GetDeviceName(){
-            if (syncRootPath == null)
+            if (deviceName == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -422,12 +422,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        syncRootPath = Value;
+                        deviceName = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return syncRootPath;
+            return deviceName;
         }
         /// <summary>
         /// Reads the same "DeviceName" key as DeviceName but connects first, so it can return a
@@ -441,7 +441,7 @@ namespace PhotoLibrary
             }
         }
         private string GetDeviceNameDirect(){
-            if (backupPath == null)
+            if (deviceNameDirect == null)
             {
                 // This reader gates on AMDeviceConnect returning 0 instead of IsDeviceReadyCore.
                 // It also keeps its own cache, separate from DeviceName, so the two properties can
@@ -460,14 +460,14 @@ namespace PhotoLibrary
                     // null, and the connect is attempted again on the next access.
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        backupPath = Value;
+                        deviceNameDirect = Value;
                     }
                     // Runs only when the connect call returned 0. A failed connect skips both the
                     // read and the refresh.
                     RefreshStateCore();
                 }
             }
-            return backupPath;
+            return deviceNameDirect;
         }
         public string FirmwareVersion
         {
@@ -477,7 +477,7 @@ namespace PhotoLibrary
             }
         }
         private string GetFirmwareVersion(){
-            if (lockdownDomain == null)
+            if (firmwareVersion == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -491,12 +491,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        lockdownDomain = Value;
+                        firmwareVersion = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return lockdownDomain;
+            return firmwareVersion;
         }
         public string HardwareModel
         {
@@ -506,7 +506,7 @@ namespace PhotoLibrary
             }
         }
         private string GetHardwareModel(){
-            if (recordId == null)
+            if (hardwareModel == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -520,12 +520,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        recordId = Value;
+                        hardwareModel = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return recordId;
+            return hardwareModel;
         }
         public string HardwarePlatform
         {
@@ -535,7 +535,7 @@ namespace PhotoLibrary
             }
         }
         private string GetHardwarePlatform(){
-            if (sessionKey == null)
+            if (hardwarePlatform == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -549,12 +549,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        sessionKey = Value;
+                        hardwarePlatform = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return sessionKey;
+            return hardwarePlatform;
         }
         public string IntegratedCircuitCardIdentity
         {
@@ -566,7 +566,7 @@ namespace PhotoLibrary
         private string GetIntegratedCircuitCardIdentity(){
             // A missing or empty value is not cached, so this is re-read on every access until the
             // device returns a value.
-            if (hostIdentifier == null)
+            if (integratedCircuitCardIdentity == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -580,12 +580,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        hostIdentifier = Value;
+                        integratedCircuitCardIdentity = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return hostIdentifier;
+            return integratedCircuitCardIdentity;
         }
         public string InternationalMobileEquipmentIdentity
         {
@@ -597,7 +597,7 @@ namespace PhotoLibrary
         private string GetInternationalMobileEquipmentIdentity(){
             // Only a non-empty value is cached. An empty value from the device means every access
             // repeats the read and the state refresh.
-            if (mountPoint == null)
+            if (internationalMobileEquipmentIdentity == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -611,12 +611,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        mountPoint = Value;
+                        internationalMobileEquipmentIdentity = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return mountPoint;
+            return internationalMobileEquipmentIdentity;
         }
         public string InternationalMobileSubscriberIdentity
         {
@@ -628,7 +628,7 @@ namespace PhotoLibrary
         private string GetInternationalMobileSubscriberIdentity(){
             // A missing or empty value is not cached, so devices without one are queried again on
             // every access.
-            if (containerPath == null)
+            if (internationalMobileSubscriberIdentity == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -642,12 +642,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        containerPath = Value;
+                        internationalMobileSubscriberIdentity = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return containerPath;
+            return internationalMobileSubscriberIdentity;
         }
         public string MlbSerialNumber
         {
@@ -659,7 +659,7 @@ namespace PhotoLibrary
         private string GetMlbSerialNumber(){
             // The read is skipped entirely while the device is not ready, and null is returned
             // until a later access succeeds.
-            if (sandboxPath == null)
+            if (mlbSerialNumber == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -673,12 +673,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        sandboxPath = Value;
+                        mlbSerialNumber = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return sandboxPath;
+            return mlbSerialNumber;
         }
         public string MobileSubscriberCountryCode
         {
@@ -690,7 +690,7 @@ namespace PhotoLibrary
         private string GetMobileSubscriberCountryCode(){
             // Cached only once a non-empty value is read. Until then each access repeats the
             // native read and the refresh.
-            if (pairingFilePath == null)
+            if (mobileSubscriberCountryCode == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -704,12 +704,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        pairingFilePath = Value;
+                        mobileSubscriberCountryCode = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return pairingFilePath;
+            return mobileSubscriberCountryCode;
         }
         public string MobileSubscriberNetworkCode
         {
@@ -721,7 +721,7 @@ namespace PhotoLibrary
         private string GetMobileSubscriberNetworkCode(){
             // Each uncached access costs a native read plus a state refresh on the UI thread, so
             // callers should avoid polling it in loops.
-            if (userName == null)
+            if (mobileSubscriberNetworkCode == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -735,12 +735,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        userName = Value;
+                        mobileSubscriberNetworkCode = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return userName;
+            return mobileSubscriberNetworkCode;
         }
         public string ModelNumber
         {
@@ -754,7 +754,7 @@ namespace PhotoLibrary
         /// fails, reaches DeviceResolver.ResolveModel as null.
         /// </summary>
         private string GetModelNumber(){
-            if (groupName == null)
+            if (modelNumber == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -768,12 +768,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        groupName = Value;
+                        modelNumber = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return groupName;
+            return modelNumber;
         }
         public string PartitionType
         {
@@ -785,7 +785,7 @@ namespace PhotoLibrary
         private string GetPartitionType(){
             // After the first non-empty read the cached string is returned without touching the
             // device, whatever its current state.
-            if (homeDirectory == null)
+            if (partitionType == null)
             {
                 if (IsDeviceReadyCore())
                 {
@@ -799,12 +799,12 @@ namespace PhotoLibrary
                     }
                     if (!string.IsNullOrEmpty(Value))
                     {
-                        homeDirectory = Value;
+                        partitionType = Value;
                     }
                     RefreshStateCore();
                 }
             }
-            return homeDirectory;
+            return partitionType;
         }
         public string PhoneNumber
         {

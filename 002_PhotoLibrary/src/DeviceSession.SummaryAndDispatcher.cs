@@ -45,7 +45,7 @@ namespace PhotoLibrary{
 		/// never asked again for the life of this instance.
 		/// </summary>
 		private string ReadPhoneNumber(){
-			if (this.phoneNumber2 == null){
+			if (this.phoneNumber == null){
 				if (this.IsDeviceReadyCore()){
 					string text = null;
 					try{
@@ -56,18 +56,18 @@ namespace PhotoLibrary{
 					}
 					catch{}
 					if (!string.IsNullOrEmpty(text)){
-						this.phoneNumber2 = text;
+						this.phoneNumber = text;
 					}
 					// RefreshStateCore runs after every attempt that passed the readiness check,
 					// including failed ones. It does not run when a cached value is returned.
 					this.RefreshStateCore();
 				}
 			}
-			return this.phoneNumber2;
+			return this.phoneNumber;
 		}
 		
 		private string ReadProductType(){
-			if (this.applicationId == null){
+			if (this.productType == null){
 				if (this.IsDeviceReadyCore()){
 					string text = null;
 					try{
@@ -75,12 +75,12 @@ namespace PhotoLibrary{
 					}
 					catch{}
 					if (!string.IsNullOrEmpty(text)){
-						this.applicationId = text;
+						this.productType = text;
 					}
 					this.RefreshStateCore();
 				}
 			}
-			return this.applicationId;
+			return this.productType;
 		}
 		/// <summary>
 		/// Every public getter marshals its reader onto the operations dispatcher through
@@ -94,7 +94,7 @@ namespace PhotoLibrary{
 		}
 		
 		private string ReadProductVersion(){
-			if (this.bundleIdentifier == null){
+			if (this.productVersion == null){
 				if (this.IsDeviceReadyCore()){
 					string text = null;
 					try{
@@ -102,12 +102,12 @@ namespace PhotoLibrary{
 					}
 					catch{}
 					if (!string.IsNullOrEmpty(text)){
-						this.bundleIdentifier = text;
+						this.productVersion = text;
 					}
 					this.RefreshStateCore();
 				}
 			}
-			return this.bundleIdentifier;
+			return this.productVersion;
 		}
 		public string ProductVersion{
 			get {
@@ -116,7 +116,7 @@ namespace PhotoLibrary{
 		}
 		
 		private string ReadRegionInfo(){
-			if (this.displayName == null){
+			if (this.regionInfo == null){
 				if (this.IsDeviceReadyCore()){
 					string text = null;
 					try{
@@ -124,12 +124,12 @@ namespace PhotoLibrary{
 					}
 					catch{}
 					if (!string.IsNullOrEmpty(text)){
-						this.displayName = text;
+						this.regionInfo = text;
 					}
 					this.RefreshStateCore();
 				}
 			}
-			return this.displayName;
+			return this.regionInfo;
 		}
 		public string RegionInfo{
 			get {
@@ -160,7 +160,7 @@ namespace PhotoLibrary{
 		}
 		
 		private string ReadSimStatus(){
-			if (this.serviceName == null){
+			if (this.simStatus == null){
 				if (this.IsDeviceReadyCore()){
 					string text = null;
 					try{
@@ -168,12 +168,12 @@ namespace PhotoLibrary{
 					}
 					catch{}
 					if (!string.IsNullOrEmpty(text)){
-						this.serviceName = text;
+						this.simStatus = text;
 					}
 					this.RefreshStateCore();
 				}
 			}
-			return this.serviceName;
+			return this.simStatus;
 		}
 		public string SimStatus{
 			get {
@@ -182,7 +182,7 @@ namespace PhotoLibrary{
 		}
 		
 		private string ReadSoftwareBundleVersion(){
-			if (this.hostAddress == null){
+			if (this.softwareBundleVersion == null){
 				if (this.IsDeviceReadyCore()){
 					string text = null;
 					try{
@@ -190,12 +190,12 @@ namespace PhotoLibrary{
 					}
 					catch{}
 					if (!string.IsNullOrEmpty(text)){
-						this.hostAddress = text;
+						this.softwareBundleVersion = text;
 					}
 					this.RefreshStateCore();
 				}
 			}
-			return this.hostAddress;
+			return this.softwareBundleVersion;
 		}
 		public string SoftwareBundleVersion{
 			get {
@@ -204,7 +204,7 @@ namespace PhotoLibrary{
 		}
 		
 		private string ReadTimeZone(){
-			if (this.protocolName == null){
+			if (this.timeZone == null){
 				if (this.IsDeviceReadyCore()){
 					string text = null;
 					try{
@@ -212,12 +212,12 @@ namespace PhotoLibrary{
 					}
 					catch{}
 					if (!string.IsNullOrEmpty(text)){
-						this.protocolName = text;
+						this.timeZone = text;
 					}
 					this.RefreshStateCore();
 				}
 			}
-			return this.protocolName;
+			return this.timeZone;
 		}
 		public string TimeZone{
 			get {
@@ -226,7 +226,7 @@ namespace PhotoLibrary{
 		}
 		
 		private string ReadUniqueDeviceId(){
-			if (this.errorMessage == null){
+			if (this.uniqueDeviceId == null){
 				if (this.IsDeviceReadyCore()){
 					string text = null;
 					try{
@@ -234,12 +234,12 @@ namespace PhotoLibrary{
 					}
 					catch{}
 					if (!string.IsNullOrEmpty(text)){
-						this.errorMessage = text;
+						this.uniqueDeviceId = text;
 					}
 					this.RefreshStateCore();
 				}
 			}
-			return this.errorMessage;
+			return this.uniqueDeviceId;
 		}
 		/// <summary>
 		/// This property exposes the device's UniqueDeviceID. The value is cached in a separate
@@ -259,7 +259,7 @@ namespace PhotoLibrary{
 		/// nonzero, nothing is read and the cached value stays null.
 		/// </summary>
 		private string ReadUniqueDeviceIdViaConnection(){
-			if (this.statusMessage == null){
+			if (this.uniqueDeviceIdViaConnection == null){
 				if (AMDeviceConnect(this.ActiveHandle) == 0){
 					string text = null;
 					try{
@@ -267,14 +267,14 @@ namespace PhotoLibrary{
 					}
 					catch{}
 					if (!string.IsNullOrEmpty(text)){
-						this.statusMessage = text;
+						this.uniqueDeviceIdViaConnection = text;
 					}
 					// The disconnect result is stored but never checked, so a failed disconnect
 					// goes unnoticed. The cached id is kept either way.
 					int disconnect = AMDeviceDisconnect(this.ActiveHandle);
 				}
 			}
-			return this.statusMessage;
+			return this.uniqueDeviceIdViaConnection;
 		}
 		public string UniqueDeviceIdViaConnection{
 			get {
@@ -283,7 +283,7 @@ namespace PhotoLibrary{
 		}
 		
 		private string ReadWifiAddress(){
-			if (this.lastMessage == null){
+			if (this.wifiAddress == null){
 				if (this.IsDeviceReadyCore()){
 					string text = null;
 					try{
@@ -291,12 +291,12 @@ namespace PhotoLibrary{
 					}
 					catch{}
 					if (!string.IsNullOrEmpty(text)){
-						this.lastMessage = text;
+						this.wifiAddress = text;
 					}
 					this.RefreshStateCore();
 				}
 			}
-			return this.lastMessage;
+			return this.wifiAddress;
 		}
 		public string WiFiAddressValue{
 			get {

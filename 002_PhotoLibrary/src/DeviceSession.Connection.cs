@@ -88,12 +88,12 @@ namespace PhotoLibrary
         }
 
         /// <summary>
-        /// Takes the device sync lock (see RefreshApplicationsInThread); each true result is
+        /// Takes the device sync lock (see LockdownLockInThread); each true result is
         /// matched by one LockdownUnlock.
         /// </summary>
         public bool LockdownLock()
         {
-            return InvokeOnDispatcher<bool>(RefreshApplicationsInThread);
+            return InvokeOnDispatcher<bool>(LockdownLockInThread);
         }
 
         /// <summary>
@@ -154,9 +154,9 @@ namespace PhotoLibrary
         /// </summary>
         private void OnSyncCancelRequested()
         {
-            if (lastErrorCode > 0)
+            if (syncLockCount > 0)
             {
-                lastErrorCode = 1;
+                syncLockCount = 1;
                 LockdownUnlockInThread();
             }
         }
@@ -167,19 +167,19 @@ namespace PhotoLibrary
         /// </summary>
         private void OnSyncSuspendRequested()
         {
-            if (pendingOperation != null && currentOperation != null)
+            if (syncLockFile != null && altLockFile != null)
             {
-                pendingOperation.Unlock();
-                currentOperation.Unlock();
+                syncLockFile.Unlock();
+                altLockFile.Unlock();
             }
         }
 
         private void OnSyncResumeRequested()
         {
-            if (pendingOperation != null && currentOperation != null)
+            if (syncLockFile != null && altLockFile != null)
             {
-                pendingOperation.Lock(true);
-                currentOperation.Lock(true);
+                syncLockFile.Lock(true);
+                altLockFile.Lock(true);
             }
         }
     }

@@ -640,7 +640,7 @@ namespace PhotoLibrary
             }
         }
 
-        public bool IsDeviceAvailable => this.InvokeOnDispatcher<bool>(this.HasReferences);
+        public bool IsDeviceAvailable => this.InvokeOnDispatcher<bool>(this.IsSyncLockHeld);
 
         public bool HasDevice()
         {

@@ -27,11 +27,11 @@ namespace PhotoLibrary{
 		}
 
 		/// <summary>
-		/// This returns true only for a strictly positive lastErrorCode. Zero and negative codes
+		/// This returns true only for a strictly positive syncLockCount. Zero and negative counts
 		/// count as false.
 		/// </summary>
-		private bool HasReferences(){
-			return this.lastErrorCode > 0;
+		private bool IsSyncLockHeld(){
+			return this.syncLockCount > 0;
 		}
 		
 		#endregion

@@ -13,17 +13,17 @@ namespace PhotoLibrary
         #region AmDeviceLockdownUnlock
 
         /// <summary>
-        /// Takes the device sync lock, reference-counted in lastErrorCode: only the first caller
+        /// Takes the device sync lock, reference-counted in syncLockCount: only the first caller
         /// talks to the device, and later callers just bump the count. Returns true when the lock
         /// is held or was already held; each true result must be matched by one
         /// LockdownUnlockInThread call.
         /// </summary>
-        bool RefreshApplicationsInThread()
+        bool LockdownLockInThread()
         {
             bool cl;
             // A non-zero count means the lock is already held, so nesting skips the device round
             // trip and reports success.
-            if (lastErrorCode == 0)
+            if (syncLockCount == 0)
             {
                 try
                 {
@@ -32,13 +32,13 @@ namespace PhotoLibrary
                     {
                         // Registers for cancel, suspend and resume requests so the device can
                         // interrupt the sync while the lock is held; the results are not checked.
-                        bool bl = lockdown_connection.ObserveNotification(
+                        lockdown_connection.ObserveNotification(
                             ConnectionEvents.DeviceNotification.SyncCancelRequest);
 
-                        bool ut = lockdown_connection.ObserveNotification(
+                        lockdown_connection.ObserveNotification(
                             ConnectionEvents.DeviceNotification.SyncSuspendRequest);
 
-                        bool has_ssc1 = lockdown_connection.ObserveNotification(
+                        lockdown_connection.ObserveNotification(
                             ConnectionEvents.DeviceNotification.SyncResumeRequest);
 
                         // SyncWillStart must be accepted before any lock file is touched; if
@@ -47,7 +47,7 @@ namespace PhotoLibrary
                             ConnectionEvents.SyncNotification.SyncWillStart);
                         if (cl)
                         {
-                            bool sps = lockdown_connection.PostNotification(
+                            lockdown_connection.PostNotification(
                                 ConnectionEvents.SyncNotification.SyncLockRequest);
                             
                             // Reuses an open AFC session when one is cached, and otherwise opens a
@@ -78,8 +78,8 @@ namespace PhotoLibrary
                                         // Both handles are kept only when both locks succeed;
                                         // unlocking uses their presence to decide whether to
                                         // release files.
-                                        pendingOperation = sync_lock_afc_file_handle;
-                                        currentOperation = alt_lock_afc_file_handle;
+                                        syncLockFile = sync_lock_afc_file_handle;
+                                        altLockFile = alt_lock_afc_file_handle;
                                     }
                                     else
                                     {
@@ -102,7 +102,7 @@ namespace PhotoLibrary
 
                             // SyncDidStart is posted whenever SyncWillStart was accepted, even if
                             // the AFC session or a lock failed, and its result does not change cl.
-                            bool lackb = lockdown_connection.PostNotification(
+                            lockdown_connection.PostNotification(
                                 ConnectionEvents.SyncNotification.SyncDidStart);
                         }
                     }
@@ -126,7 +126,7 @@ namespace PhotoLibrary
             // LockdownUnlockInThread.
             if (cl)
             {
-                lastErrorCode++;
+                syncLockCount++;
             }
             return cl;
         }
@@ -149,10 +149,10 @@ namespace PhotoLibrary
         /// </summary>
         public void LockdownUnlockInThread()
         {
-            if (lastErrorCode > 0)
+            if (syncLockCount > 0)
             {
-                lastErrorCode--;
-                if (lastErrorCode == 0)
+                syncLockCount--;
+                if (syncLockCount == 0)
                 {
                     try
                     {
@@ -160,15 +160,15 @@ namespace PhotoLibrary
                         // The files are released only when both handles exist and are still open;
                         // otherwise the handles are left as they are, and SyncDidFinish is still
                         // posted.
-                        if (pendingOperation != null && currentOperation != null)
+                        if (syncLockFile != null && altLockFile != null)
                         {
-                            if (!pendingOperation.IsClosed
-                                && !currentOperation.IsClosed)
+                            if (!syncLockFile.IsClosed
+                                && !altLockFile.IsClosed)
                             {
                                 // Unlock results are ignored, so the files are closed and removed
                                 // even if unlocking fails.
-                                bool lfcl = pendingOperation.Unlock();
-                                bool alfcl = currentOperation.Unlock();
+                                syncLockFile.Unlock();
+                                altLockFile.Unlock();
                                 const string SyncLockAfcServiceName = "com.apple.afc";
 
                                 // Only a cached AFC session is used here. If none is cached, the
@@ -177,17 +177,17 @@ namespace PhotoLibrary
                                 HouseArrestClient sync_lock_afc_client = GetCachedSession(SyncLockAfcServiceName);
                                 if (sync_lock_afc_client != null)
                                 {
-                                    sync_lock_afc_client.CloseFile(pendingOperation);
+                                    sync_lock_afc_client.CloseFile(syncLockFile);
                                     // Removing the lock files after closing them keeps a later
-                                    // RefreshApplicationsInThread from finding stale files.
-                                    bool cfhcl = sync_lock_afc_client.RemovePath(pendingOperation.Path);
-                                    sync_lock_afc_client.CloseFile(currentOperation);
-                                    cfhcl = sync_lock_afc_client.RemovePath(currentOperation.Path);
+                                    // LockdownLockInThread from finding stale files.
+                                    sync_lock_afc_client.RemovePath(syncLockFile.Path);
+                                    sync_lock_afc_client.CloseFile(altLockFile);
+                                    sync_lock_afc_client.RemovePath(altLockFile.Path);
                                 }
 
 
-                                pendingOperation = null;
-                                currentOperation = null;
+                                syncLockFile = null;
+                                altLockFile = null;
                             }
                         }
                         
@@ -196,7 +196,7 @@ namespace PhotoLibrary
                         lockdown_connection = GetNotificationConnection();
                         if (lockdown_connection != null)
                         {
-                            bool lackb = lockdown_connection.PostNotification(
+                            lockdown_connection.PostNotification(
                                 ConnectionEvents.SyncNotification.SyncDidFinish);
                         }
                     }
@@ -307,11 +307,11 @@ namespace PhotoLibrary
                 ConnectionEvents lockdown_connection = GetNotificationConnection();
                 if (lockdown_connection != null)
                 {
-                    bool cl = lockdown_connection.ObserveNotification(
+                    lockdown_connection.ObserveNotification(
                         ConnectionEvents.DeviceNotification.ApplicationInstalled);
-                    cl = lockdown_connection.ObserveNotification(
+                    lockdown_connection.ObserveNotification(
                         ConnectionEvents.DeviceNotification.ApplicationUninstalled);
-                    cl = lockdown_connection.ObserveNotification(
+                    lockdown_connection.ObserveNotification(
                         ConnectionEvents.DeviceNotification.ApplicationListChanged);
                 }
 

@@ -20,9 +20,9 @@ namespace PhotoLibrary
         private bool? validationState;
         private ConnectionEvents connectedHandler;
         private ConnectionEvents disconnectedHandler;
-        private int lastErrorCode;
-        private AfcFileStream pendingOperation;
-        private AfcFileStream currentOperation;
+        private int syncLockCount;
+        private AfcFileStream syncLockFile;
+        private AfcFileStream altLockFile;
         private Common.Core.Action onConnected;
         private Common.Core.Action onDisconnected;
         private Common.Core.Action onClose;

@@ -213,18 +213,18 @@ namespace PhotoLibrary
         #region ApplicationInstalledEvent
 
         /// <summary>
-        /// This event is stored in onConnected, and OnApplicationInstalled invokes it synchronously
-        /// on the calling thread.
+        /// This event is stored in applicationInstalledHandler, and OnApplicationInstalled invokes it
+        /// synchronously on the calling thread.
         /// </summary>
         public event Common.Core.Action ApplicationInstalled
         {
             add
             {
-                onConnected += value;
+                applicationInstalledHandler += value;
             }
             remove
             {
-                onConnected -= value;
+                applicationInstalledHandler -= value;
             }
         }
 
@@ -232,7 +232,7 @@ namespace PhotoLibrary
         {
             // The delegate is copied to a local so that an unsubscribe between the null check and
             // the call cannot cause a NullReferenceException.
-            Common.Core.Action handler = onConnected;
+            Common.Core.Action handler = applicationInstalledHandler;
             if (handler != null)
             {
                 handler();
@@ -246,17 +246,17 @@ namespace PhotoLibrary
         {
             add
             {
-                onDisconnected += value;
+                applicationUninstalledHandler += value;
             }
             remove
             {
-                onDisconnected -= value;
+                applicationUninstalledHandler -= value;
             }
         }
 
         void OnApplicationUninstalled()
         {
-            Common.Core.Action handler = onDisconnected;
+            Common.Core.Action handler = applicationUninstalledHandler;
             if (handler != null)
             {
                 handler();
@@ -270,17 +270,17 @@ namespace PhotoLibrary
         {
             add
             {
-                onClose += value;
+                closedHandler += value;
             }
             remove
             {
-                onClose -= value;
+                closedHandler -= value;
             }
         }
 
         void OnClosed()
         {
-            Common.Core.Action handler = onClose;
+            Common.Core.Action handler = closedHandler;
             if (handler != null)
             {
                 handler();
@@ -578,12 +578,12 @@ namespace PhotoLibrary
 
         /// <summary>
         /// Each handler call runs on a new background thread, so subscribers do not block the
-        /// dispatcher and their order is not fixed. The handler is stored in valueRemovedHandler
-        /// and is exposed as ApplicationInstalledInThread.
+        /// dispatcher and their order is not fixed. The handler is stored in
+        /// applicationInstalledInThreadHandler and is exposed as ApplicationInstalledInThread.
         /// </summary>
         void OnApplicationInstalledInThread(MobileDevice ai)
         {
-            Common.Core.Action<DeviceSession, MobileDevice> handler = valueRemovedHandler;
+            Common.Core.Action<DeviceSession, MobileDevice> handler = applicationInstalledInThreadHandler;
             if (handler != null)
             {
                 Thread t = new Thread(() => handler(this, ai));
@@ -596,21 +596,21 @@ namespace PhotoLibrary
         {
             add
             {
-                valueRemovedHandler += value;
+                applicationInstalledInThreadHandler += value;
             }
             remove
             {
-                valueRemovedHandler -= value;
+                applicationInstalledInThreadHandler -= value;
             }
         }
 
         /// <summary>
         /// Runs on a background thread in the same way; the handler is stored in
-        /// valueChangedHandler and is exposed as ApplicationUninstalledInThread.
+        /// applicationUninstalledInThreadHandler and is exposed as ApplicationUninstalledInThread.
         /// </summary>
         void OnApplicationUninstalledInThread(MobileDevice ai)
         {
-            Common.Core.Action<DeviceSession, MobileDevice> handler = valueChangedHandler;
+            Common.Core.Action<DeviceSession, MobileDevice> handler = applicationUninstalledInThreadHandler;
             if (handler != null)
             {
                 Thread t = new Thread(() => handler(this, ai));
@@ -623,11 +623,11 @@ namespace PhotoLibrary
         {
             add
             {
-                valueChangedHandler += value;
+                applicationUninstalledInThreadHandler += value;
             }
             remove
             {
-                valueChangedHandler -= value;
+                applicationUninstalledInThreadHandler -= value;
             }
         }
 

@@ -23,12 +23,12 @@ namespace PhotoLibrary
         private int syncLockCount;
         private AfcFileStream syncLockFile;
         private AfcFileStream altLockFile;
-        private Common.Core.Action onConnected;
-        private Common.Core.Action onDisconnected;
-        private Common.Core.Action onClose;
+        private Common.Core.Action applicationInstalledHandler;
+        private Common.Core.Action applicationUninstalledHandler;
+        private Common.Core.Action closedHandler;
         private Dictionary<string, MobileDevice> devicePropertyMap;
-        private Common.Core.Action<DeviceSession, MobileDevice> valueChangedHandler;
-        private Common.Core.Action<DeviceSession, MobileDevice> valueRemovedHandler;
+        private Common.Core.Action<DeviceSession, MobileDevice> applicationUninstalledInThreadHandler;
+        private Common.Core.Action<DeviceSession, MobileDevice> applicationInstalledInThreadHandler;
         private DeviceMonitor notificationSink;
         private bool? isReady;
         private Action<Exception> errorHandler;

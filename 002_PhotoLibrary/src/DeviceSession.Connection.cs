@@ -110,14 +110,14 @@ namespace PhotoLibrary
             {
                 primaryHandle = new DeviceHandle();
                 connectedHandler = null;
-                foreach (string name in new List<string>(applicationsByName.Keys))
+                foreach (string name in new List<string>(persistentSessions.Keys))
                     RemoveFromPersistentCache(name);
             }
             else if (secondaryHandleField.DangerousGetHandle() == value)
             {
                 secondaryHandleField = new DeviceHandle();
                 disconnectedHandler = null;
-                foreach (string name in new List<string>(applicationsByBundle.Keys))
+                foreach (string name in new List<string>(transientSessions.Keys))
                     RemoveFromTransientCache(name);
             }
             else
@@ -128,8 +128,8 @@ namespace PhotoLibrary
 
             if (!HasDeviceCore())
             {
-                List<string> names = new List<string>(applicationsByName.Keys);
-                names.AddRange(applicationsByBundle.Keys);
+                List<string> names = new List<string>(persistentSessions.Keys);
+                names.AddRange(transientSessions.Keys);
                 foreach (string name in names)
                     CloseSessionCore(name);
                 isDisposed = true;

@@ -366,11 +366,11 @@ namespace PhotoLibrary
 
         private bool ContainsFile(string serviceName, bool reconnect)
         {
-            bool hasAFC = this.applicationsByName.ContainsKey(serviceName);
-            bool hasNotificationProxy = this.applicationsByBundle.ContainsKey(serviceName);
+            bool inPersistentCache = this.persistentSessions.ContainsKey(serviceName);
+            bool inTransientCache = this.transientSessions.ContainsKey(serviceName);
             // Both caches are checked because a session is stored in the persistent cache when the
             // primary connection is up and in the transient cache otherwise.
-            if (hasAFC | hasNotificationProxy)
+            if (inPersistentCache | inTransientCache)
             {
                 if (reconnect)
                 {
@@ -383,7 +383,7 @@ namespace PhotoLibrary
                     // With the primary connection up, a session found only in the transient cache
                     // does not count, so a fresh session is opened and stored in the persistent
                     // cache.
-                    if (hasAFC || !this.IsPrimaryConnected)
+                    if (inPersistentCache || !this.IsPrimaryConnected)
                         return true;
                     else
                     {
@@ -413,11 +413,11 @@ namespace PhotoLibrary
                     {
                         if (this.IsPrimaryConnected)
                         {
-                            this.applicationsByName[serviceName] = _result;
+                            this.persistentSessions[serviceName] = _result;
                             return _result;
                         }
 
-                        this.applicationsByBundle[serviceName] = _result;
+                        this.transientSessions[serviceName] = _result;
                         return _result;
                     }
                 }
@@ -442,9 +442,9 @@ namespace PhotoLibrary
         {
             // The transient cache is looked at only while the primary connection is down; a
             // persistent entry always wins.
-            if (!this.applicationsByName.TryGetValue(serviceName, out HouseArrestClient session) &&
+            if (!this.persistentSessions.TryGetValue(serviceName, out HouseArrestClient session) &&
                 (this.IsPrimaryConnected ||
-                    !this.applicationsByBundle.TryGetValue(serviceName, out session)))
+                    !this.transientSessions.TryGetValue(serviceName, out session)))
                 session = null;
 
             return session;
@@ -452,7 +452,7 @@ namespace PhotoLibrary
 
         private HouseArrestClient GetPersistentSession(string serviceName)
         {
-            if (!this.applicationsByName.TryGetValue(serviceName, out var session))
+            if (!this.persistentSessions.TryGetValue(serviceName, out var session))
                 session = null;
 
             return session;
@@ -460,7 +460,7 @@ namespace PhotoLibrary
 
         private HouseArrestClient GetTransientSession(string serviceName)
         {
-            if (!this.applicationsByBundle.TryGetValue(serviceName, out var session))
+            if (!this.transientSessions.TryGetValue(serviceName, out var session))
                 session = null;
 
             return session;
@@ -520,7 +520,7 @@ namespace PhotoLibrary
             if (this.GetPersistentSession(serviceName) is HouseArrestClient session)
                 session.Close();
 
-            this.applicationsByName.Remove(serviceName);
+            this.persistentSessions.Remove(serviceName);
         }
 
         private void RemoveFromTransientCache(string serviceName)
@@ -528,7 +528,7 @@ namespace PhotoLibrary
             if (this.GetTransientSession(serviceName) is HouseArrestClient session)
                 session.Close();
 
-            this.applicationsByBundle.Remove(serviceName);
+            this.transientSessions.Remove(serviceName);
         }
 
         public void CloseSession(HouseArrestClient session)
@@ -544,13 +544,13 @@ namespace PhotoLibrary
         {
             session.Close();
 
-            if (this.applicationsByName.ContainsValue(session))
+            if (this.persistentSessions.ContainsValue(session))
             {
-                this.applicationsByName.Remove(session.BundleId);
+                this.persistentSessions.Remove(session.BundleId);
             }
-            else if (this.applicationsByBundle.ContainsValue(session))
+            else if (this.transientSessions.ContainsValue(session))
             {
-                this.applicationsByBundle.Remove(session.BundleId);
+                this.transientSessions.Remove(session.BundleId);
             }
         }
 

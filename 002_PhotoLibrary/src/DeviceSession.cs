@@ -141,8 +141,8 @@ namespace PhotoLibrary
         private Dictionary<int, string> propertyNames = new Dictionary<int, string>();
         private string storedValue = TempDirHelper.TempDirectoryPath;
         private bool isOperationsRunning = true;
-        private Dictionary<string, HouseArrestClient> applicationsByName = new Dictionary<string, HouseArrestClient>();
-        private Dictionary<string, HouseArrestClient> applicationsByBundle = new Dictionary<string, HouseArrestClient>();
+        private Dictionary<string, HouseArrestClient> persistentSessions = new Dictionary<string, HouseArrestClient>();
+        private Dictionary<string, HouseArrestClient> transientSessions = new Dictionary<string, HouseArrestClient>();
         private WeakReference ownerReference = new WeakReference(null);
 
         /// <summary>

@@ -103,7 +103,7 @@ namespace PhotoLibrary
         /// its AFC sessions are closed, Closed is raised and the operations thread stops, and
         /// every later call returns without running.
         /// </summary>
-        private void SwitchConnection(DeviceHandle handle)
+        private void DetachHandle(DeviceHandle handle)
         {
             IntPtr value = handle.DangerousGetHandle();
             if (primaryHandle.DangerousGetHandle() == value)

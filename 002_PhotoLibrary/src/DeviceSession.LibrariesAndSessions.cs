@@ -42,10 +42,10 @@ namespace PhotoLibrary
 
         public Library LoadMusicLibrary()
         {
-            return this.InvokeOnDispatcher<Library>(this.LoadMusicLibrary2);
+            return this.InvokeOnDispatcher<Library>(this.LoadMusicLibraryCore);
         }
 
-        private Library LoadMusicLibrary2()
+        private Library LoadMusicLibraryCore()
         {
             Library _result = null;
             try
@@ -173,10 +173,10 @@ namespace PhotoLibrary
 
         public PageCache OpenSyncedMusicLibrary2()
         {
-            return this.InvokeOnDispatcher<PageCache>(this.OpenSyncedMusicLibrary);
+            return this.InvokeOnDispatcher<PageCache>(this.LoadBooksCore);
         }
 
-        private PageCache OpenSyncedMusicLibrary()
+        private PageCache LoadBooksCore()
         {
             PageCache _result;
             try
@@ -191,7 +191,7 @@ namespace PhotoLibrary
                 // This loads the music library through its private method on this thread, not
                 // through the dispatcher wrapper, since this method itself already runs on the
                 // dispatcher.
-                _result = afc != null ? PurchaseSync.LoadPurchases(afc, this.LoadMusicLibrary2()) : null;
+                _result = afc != null ? PurchaseSync.LoadPurchases(afc, this.LoadMusicLibraryCore()) : null;
 
                 if (!alreadyConnected)
                 {
@@ -208,10 +208,10 @@ namespace PhotoLibrary
 
         public PhotoLibrary2 LoadPhotoLibrary()
         {
-            return this.InvokeOnDispatcher<PhotoLibrary2>(this.LoadPhotoLibrary2);
+            return this.InvokeOnDispatcher<PhotoLibrary2>(this.LoadPhotoLibraryCore);
         }
 
-        private PhotoLibrary2 LoadPhotoLibrary2()
+        private PhotoLibrary2 LoadPhotoLibraryCore()
         {
             PhotoLibrary2 _result = null;
             try
@@ -361,10 +361,10 @@ namespace PhotoLibrary
 
         public bool ContainsFile2(string serviceName, bool reconnect)
         {
-            return this.InvokeOnDispatcher<bool, string, bool>(this.ContainsFile, serviceName, reconnect);
+            return this.InvokeOnDispatcher<bool, string, bool>(this.EnsureSessionCore, serviceName, reconnect);
         }
 
-        private bool ContainsFile(string serviceName, bool reconnect)
+        private bool EnsureSessionCore(string serviceName, bool reconnect)
         {
             bool inPersistentCache = this.persistentSessions.ContainsKey(serviceName);
             bool inTransientCache = this.transientSessions.ContainsKey(serviceName);
@@ -479,7 +479,7 @@ namespace PhotoLibrary
             if (_result == null)
             {
                 // First check if we can create the connection.
-                if (this.ContainsFile(serviceName, false))
+                if (this.EnsureSessionCore(serviceName, false))
                 {
                     // We succeeded.
                     _result = this.GetCachedSession(serviceName);
@@ -490,7 +490,7 @@ namespace PhotoLibrary
                 this.CloseSessionCore(_result);
 
                 // The connection must have been lost, try to reconnect.
-                if (this.ContainsFile(serviceName, false))
+                if (this.EnsureSessionCore(serviceName, false))
                 {
                     // We succeeded.
                     _result = this.GetCachedSession(serviceName);

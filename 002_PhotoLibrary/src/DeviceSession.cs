@@ -406,7 +406,7 @@ namespace PhotoLibrary
 
         public void Detach(DeviceHandle handle)
         {
-            InvokeOnDispatcher<DeviceHandle>(new Action<DeviceHandle>(SwitchConnection), handle);
+            InvokeOnDispatcher<DeviceHandle>(new Action<DeviceHandle>(DetachHandle), handle);
         }
     }
 }

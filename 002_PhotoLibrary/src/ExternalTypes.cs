@@ -355,7 +355,6 @@ namespace PhotoLibrary {
         /// <summary>
         /// Null-aware equality: two nulls are equal, and a single null is unequal to anything.
         /// </summary>
-        [System.Runtime.CompilerServices.SpecialName]
         public static bool IsEqual(MobileDevice left, MobileDevice right) {
             bool leftIsNull = left == null;
             bool rightIsNull = right == null;
@@ -368,7 +367,6 @@ namespace PhotoLibrary {
             return true;
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
         public static bool IsNotEqual(MobileDevice left, MobileDevice right) {
             return !IsEqual(left, right);
         }
@@ -495,7 +493,6 @@ namespace PhotoLibrary {
             return ownType.GetHashCode() ^ (int)kind;
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
         public static bool IsEqual(SyncFolder left, SyncFolder right) {
             bool leftIsNull = left == null;
             bool rightIsNull = right == null;
@@ -508,7 +505,6 @@ namespace PhotoLibrary {
             return true;
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
         public static bool IsNotEqual(SyncFolder left, SyncFolder right) {
             return !IsEqual(left, right);
         }
@@ -516,7 +512,6 @@ namespace PhotoLibrary {
         /// <summary>
         /// Returns null for a null folder instead of throwing, otherwise the display name.
         /// </summary>
-        [System.Runtime.CompilerServices.SpecialName]
         public static string ToStringOrNull(SyncFolder folder) {
             if (IsEqual(folder, null)) {
                 return null;

@@ -105,8 +105,8 @@ namespace PhotoLibrary
                                                 // buffer holds, so only the count actually read is
                                                 // passed on to the device.
                                                 int read = iTunesCDB.Read(data, 0, data.Length);
-                                                bool writeSuccess = itunesCDB.WriteBytes(data, 0, (uint)read);
-                                                bool closeSuccess = itunesCDB.CanFlush();
+                                                itunesCDB.WriteBytes(data, 0, (uint)read);
+                                                itunesCDB.CanFlush();
                                                 iTunesDBAlreadyPresent = true;
                                             }
                                         }
@@ -135,7 +135,7 @@ namespace PhotoLibrary
                             this.isOperationsRunning = false;
 
                             this.GetMaxArtworkIdCore();
-                            _result = MediaLibraryHelper.ReadSyncDatabase(iTunesDBAlreadyPresent ? itunesCDB : null, (string)null, this.ClientIdentifier);
+                            _result = MediaLibraryHelper.ReadSyncDatabase(iTunesDBAlreadyPresent ? itunesCDB : null, null, this.ClientIdentifier);
                         }
                         finally
                         {
@@ -259,7 +259,7 @@ namespace PhotoLibrary
                                         {
                                             using (var local = File.Open(Path.Combine(directoryPath, "Photos.sqlite-shm"), FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
                                             {
-                                                bool photosSQLite_SHMWasWritten = photosSQLite_SHM.ImportFrom(local, 5242880, false);
+                                                photosSQLite_SHM.ImportFrom(local, 5242880, false);
                                             }
                                         }
                                         catch { }
@@ -276,7 +276,7 @@ namespace PhotoLibrary
                                         {
                                             using (var local = File.Open(Path.Combine(directoryPath, "Photos.sqlite-wal"), FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
                                             {
-                                                bool photosSQLite_WALWasWritten = photosSQLite_WAL.ImportFrom(local, 5242880, false);
+                                                photosSQLite_WAL.ImportFrom(local, 5242880, false);
                                             }
                                         }
                                         catch { }

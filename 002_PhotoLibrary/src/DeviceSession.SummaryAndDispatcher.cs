@@ -269,9 +269,9 @@ namespace PhotoLibrary{
 					if (!string.IsNullOrEmpty(text)){
 						this.uniqueDeviceIdViaConnection = text;
 					}
-					// The disconnect result is stored but never checked, so a failed disconnect
+					// The disconnect result is never checked, so a failed disconnect
 					// goes unnoticed. The cached id is kept either way.
-					int disconnect = AMDeviceDisconnect(this.ActiveHandle);
+					AMDeviceDisconnect(this.ActiveHandle);
 				}
 			}
 			return this.uniqueDeviceIdViaConnection;
@@ -396,12 +396,12 @@ namespace PhotoLibrary{
 				// BeginInvoke is called before Dispatcher.Run. The queued item only executes after
 				// the loop starts, which guarantees the signal fires from inside the running
 				// dispatcher.
-				DispatcherOperation operation = dispatcher.BeginInvoke(DispatcherPriority.Normal, (Delegate)callback);
+				dispatcher.BeginInvoke(DispatcherPriority.Normal, (Delegate)callback);
 				Dispatcher.Run();
 			}
 
 			internal void SignalComplete(){
-				bool signaled = ResetEvent.Set();
+				ResetEvent.Set();
 			}
 		}
 

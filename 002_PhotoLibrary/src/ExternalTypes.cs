@@ -208,10 +208,9 @@ namespace PhotoLibrary {
         /// </summary>
         private void RunUninstall() {
             bool succeeded = library.InvokeOnDispatcher<bool>(new Common.Core.Func<bool>(PerformUninstall));
-            object obj = this;
             // Success makes the app finished for good; failure only clears the pending flag, so
             // BeginUninstall may be called again.
-            lock (obj) {
+            lock (this) {
                 if (succeeded) {
                     isFinished = true;
                 } else {
@@ -230,8 +229,7 @@ namespace PhotoLibrary {
         private bool PerformUninstall() {
             ProgressNotifier notifier = library.GetStorage();
             if (notifier != null) {
-                bool result = notifier.Uninstall(bundleId, new ProgressNotifier.ProgressCallback(OnUninstallProgress));
-                return result;
+                return notifier.Uninstall(bundleId, new ProgressNotifier.ProgressCallback(OnUninstallProgress));
             }
             return false; 
         }

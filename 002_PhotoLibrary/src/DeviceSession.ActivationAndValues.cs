@@ -36,10 +36,10 @@ namespace PhotoLibrary
 
         bool ResolveActivated()
         {
-            // A value already held in isReady decides the answer, and the device is not asked
+            // A value already held in isActivated decides the answer, and the device is not asked
             // again.
-            if (isReady.HasValue)
-                return isReady.Value;
+            if (isActivated.HasValue)
+                return isActivated.Value;
 
             // With no pending activation request and support not confirmed as true (false or
             // null), the device is reported as not activated, and DeviceMonitor is not consulted.
@@ -48,7 +48,7 @@ namespace PhotoLibrary
 
             // A positive answer is kept: a device does not go back to unactivated.
             if (DeviceMonitor.IsActivated)
-                isReady = true;
+                isActivated = true;
             return DeviceMonitor.IsActivated;
         }
 
@@ -99,12 +99,12 @@ namespace PhotoLibrary
                 hash = hash ^ primaryHandle.DangerousGetHandle().ToInt64().GetHashCode();
             if (!secondaryHandleField.IsInvalid)
                 hash = hash ^ secondaryHandleField.DangerousGetHandle().ToInt64().GetHashCode();
-            this.retryAttempts = hash;
+            this.hashCode = hash;
         }
 
         public override int GetHashCode()
         {
-            return retryAttempts;
+            return hashCode;
         }
 
         public static bool operator ==(DeviceSession device1, DeviceSession device2)

@@ -15,7 +15,7 @@ namespace PhotoLibrary
         /// </summary>
         internal bool IsDeviceReadyCore()
         {
-            if (isInitialized)
+            if (isSessionStarted)
                 return true;
 
             DeviceHandle handle = ActiveHandle;
@@ -28,7 +28,7 @@ namespace PhotoLibrary
                 && AMDeviceValidatePairing(handle) == 0
                 && AMDeviceStartSession(handle) == 0)
             {
-                isInitialized = true;
+                isSessionStarted = true;
                 return true;
             }
 
@@ -45,11 +45,11 @@ namespace PhotoLibrary
             DeviceHandle handle = ActiveHandle;
             if (handle.IsOpen)
             {
-                if (isInitialized)
+                if (isSessionStarted)
                     AMDeviceStopSession(handle);
                 AMDeviceDisconnect(handle);
             }
-            isInitialized = false;
+            isSessionStarted = false;
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace PhotoLibrary
         /// </summary>
         private bool IsSessionActive()
         {
-            if (isInitialized)
+            if (isSessionStarted)
                 return true;
 
             bool active = IsDeviceReadyCore();

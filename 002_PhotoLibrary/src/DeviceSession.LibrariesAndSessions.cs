@@ -126,13 +126,13 @@ namespace PhotoLibrary
                             {
                                 afc.CreateDirectory("/AirlockTemp");
                             }
-                            else if (this.isOperationsRunning)
+                            else if (this.resetAirlockTemp)
                             {
                                 afc.RemovePathRecursive("/AirlockTemp");
                                 afc.CreateDirectory("/AirlockTemp");
                             }
 
-                            this.isOperationsRunning = false;
+                            this.resetAirlockTemp = false;
 
                             this.GetMaxArtworkIdCore();
                             _result = MediaLibraryHelper.ReadSyncDatabase(iTunesDBAlreadyPresent ? itunesCDB : null, null, this.ClientIdentifier);

@@ -356,8 +356,8 @@ namespace PhotoLibrary{
 		
 		#region Private information
 		
-		private bool CheckReady(){
-			return this.isInitialized;
+		private bool CheckSessionStarted(){
+			return this.isSessionStarted;
 		}
 		
 		private string GetStoredValue(){

@@ -12,7 +12,7 @@ namespace PhotoLibrary
     {
         private Dispatcher operationsDispatcher;
         private int pendingOperations;
-        private bool isInitialized;
+        private bool isSessionStarted;
         private bool isDisposed;
         private bool? pairedState;
         private bool? sessionState;
@@ -30,9 +30,9 @@ namespace PhotoLibrary
         private Common.Core.Action<DeviceSession, MobileDevice> applicationUninstalledInThreadHandler;
         private Common.Core.Action<DeviceSession, MobileDevice> applicationInstalledInThreadHandler;
         private DeviceMonitor notificationSink;
-        private bool? isReady;
+        private bool? isActivated;
         private Action<Exception> errorHandler;
-        private int retryAttempts;
+        private int hashCode;
         private string activationPublicKey;
         private string activationStateAcknowledged;
         private string basebandSerialNumber;
@@ -140,7 +140,7 @@ namespace PhotoLibrary
         private DeviceHandle secondaryHandleField = new DeviceHandle();
         private Dictionary<int, string> propertyNames = new Dictionary<int, string>();
         private string storedValue = TempDirHelper.TempDirectoryPath;
-        private bool isOperationsRunning = true;
+        private bool resetAirlockTemp = true;
         private Dictionary<string, HouseArrestClient> persistentSessions = new Dictionary<string, HouseArrestClient>();
         private Dictionary<string, HouseArrestClient> transientSessions = new Dictionary<string, HouseArrestClient>();
         private WeakReference ownerReference = new WeakReference(null);
@@ -308,7 +308,7 @@ namespace PhotoLibrary
 
         public bool IsPaired
         {
-            get { return InvokeOnDispatcher<bool>(new Common.Core.Func<bool>(CheckReady)); }
+            get { return InvokeOnDispatcher<bool>(new Common.Core.Func<bool>(CheckSessionStarted)); }
         }
 
         /// <summary>

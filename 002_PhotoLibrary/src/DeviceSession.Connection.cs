@@ -109,14 +109,14 @@ namespace PhotoLibrary
             if (primaryHandle.DangerousGetHandle() == value)
             {
                 primaryHandle = new DeviceHandle();
-                connectedHandler = null;
+                primaryNotifications = null;
                 foreach (string name in new List<string>(persistentSessions.Keys))
                     RemoveFromPersistentCache(name);
             }
             else if (secondaryHandleField.DangerousGetHandle() == value)
             {
                 secondaryHandleField = new DeviceHandle();
-                disconnectedHandler = null;
+                secondaryNotifications = null;
                 foreach (string name in new List<string>(transientSessions.Keys))
                     RemoveFromTransientCache(name);
             }

@@ -557,12 +557,12 @@ namespace PhotoLibrary
         private ConnectionEvents GetNotificationConnection()
         {
             ConnectionEvents _result;
-            // Mirrors the session lookup: the connected handler wins, and the disconnected handler
-            // is used only while the primary connection is down. When none applies, a new one is
+            // Mirrors the session lookup: the primary connection's client wins, and the secondary
+            // one is used only while the primary connection is down. When none applies, a new one is
             // created.
-            if ((_result = this.connectedHandler) == null &&
+            if ((_result = this.primaryNotifications) == null &&
                 (this.IsPrimaryConnected ||
-                    (_result = this.disconnectedHandler) == null))
+                    (_result = this.secondaryNotifications) == null))
             {
                 // Open a connection to retrieve the notifications through the Notification Proxy.
                 try
@@ -576,9 +576,9 @@ namespace PhotoLibrary
                             events.NotificationReceived += this.OnDeviceNotification;
 
                             if (this.IsPrimaryConnected)
-                                this.connectedHandler = events;
+                                this.primaryNotifications = events;
                             else
-                                this.disconnectedHandler = events;
+                                this.secondaryNotifications = events;
 
                             return events;
                         }

@@ -300,7 +300,7 @@ namespace PhotoLibrary
         /// </summary>
         Dictionary<string, MobileDevice> GetApplicationsInThread()
         {
-            if (devicePropertyMap == null)
+            if (applicationMap == null)
             {
                 // Subscribes to install, uninstall and list-change notifications before the first
                 // lookup, so changes made after the snapshot can be noticed.
@@ -328,7 +328,7 @@ namespace PhotoLibrary
                     });
 
                     IntPtr ptrResult;
-                    // Zero is the success code. On failure devicePropertyMap stays null, so the
+                    // Zero is the success code. On failure applicationMap stays null, so the
                     // next call tries the lookup again.
                     if (AMDeviceLookupApplications(ptrDevice, ptrBundleIds, out ptrResult) == 0)
                     {
@@ -337,14 +337,14 @@ namespace PhotoLibrary
                         Dictionary<string, object> mapResult = CoreFoundationNative.ConvertCFDictionaryToStringKeyed(ptrResult, true);
                         if (mapResult != null)
                         {
-                            devicePropertyMap = new Dictionary<string, MobileDevice>(mapResult.Count);
+                            applicationMap = new Dictionary<string, MobileDevice>(mapResult.Count);
                             foreach (var vp in mapResult)
                             {
                                 Dictionary<object, object> mapProperties = vp.Value as Dictionary<object, object>;
                                 MobileDevice ai = AMDeviceApplicationInfoCreate(vp.Key, mapProperties);
                                 if (MobileDevice.IsNotEqual(ai, null))
                                 {
-                                    devicePropertyMap[vp.Key] = ai;
+                                    applicationMap[vp.Key] = ai;
                                 }
                             }
                         }
@@ -354,9 +354,9 @@ namespace PhotoLibrary
                 }
             }
 
-            if (devicePropertyMap != null)
+            if (applicationMap != null)
             {
-                return new Dictionary<string, MobileDevice>(devicePropertyMap);
+                return new Dictionary<string, MobileDevice>(applicationMap);
             }
             else
             {
@@ -505,7 +505,7 @@ namespace PhotoLibrary
         /// </summary>
         bool RefreshApplicationsCacheInThread()
         {
-            if (devicePropertyMap != null)
+            if (applicationMap != null)
             {
                 bool bResult = false;
                 if (IsDeviceReadyCore())
@@ -528,7 +528,7 @@ namespace PhotoLibrary
                             // Removed apps stay in the map and are marked with MarkPending. The
                             // IsFinished check makes sure each removal is reported only once
                             // across refreshes.
-                            foreach (KeyValuePair<string, MobileDevice> vp in devicePropertyMap)
+                            foreach (KeyValuePair<string, MobileDevice> vp in applicationMap)
                             {
                                 if (mapResult.ContainsKey(vp.Key) == false)
                                 {
@@ -547,13 +547,13 @@ namespace PhotoLibrary
                                 // Bundle ids not yet in the map count as new, and so does an app
                                 // that was removed and then reinstalled: its finished entry is
                                 // replaced.
-                                if (devicePropertyMap.ContainsKey(vp.Key) == false || devicePropertyMap[vp.Key].IsFinished)
+                                if (applicationMap.ContainsKey(vp.Key) == false || applicationMap[vp.Key].IsFinished)
                                 {
                                     Dictionary<object, object> mapProperties = vp.Value as Dictionary<object, object>;
                                     MobileDevice ai = AMDeviceApplicationInfoCreate(vp.Key, mapProperties);
                                     if (MobileDevice.IsNotEqual(ai, null))
                                     {
-                                        devicePropertyMap[vp.Key] = ai;
+                                        applicationMap[vp.Key] = ai;
                                         Logger.Log("AMDevice RefreshApplicationsInThread Found just installed app. BundleId: " + ai.DeviceId, LogMessageLevel.Info);
                                         OnApplicationInstalledInThread(ai);
                                         OnApplicationInstalled();
@@ -637,10 +637,10 @@ namespace PhotoLibrary
 
         ProgressNotifier GetStorageInThread()
         {
-            // The ProgressNotifier is held only through ownerReference.Target, and a new one is
+            // The ProgressNotifier is held only through notifierReference.Target, and a new one is
             // created when Target is null. If the device is not ready or creation throws, null is
             // stored and returned, and the next call tries again.
-            ProgressNotifier ptrStorage = (ProgressNotifier)ownerReference.Target;
+            ProgressNotifier ptrStorage = (ProgressNotifier)notifierReference.Target;
             if (ptrStorage == null)
             {
                 try
@@ -659,7 +659,7 @@ namespace PhotoLibrary
                     ptrStorage = null;
                 }
                 RefreshStateCore();
-                ownerReference.Target = ptrStorage;
+                notifierReference.Target = ptrStorage;
             }
             return ptrStorage;
         }

@@ -18,15 +18,15 @@ namespace PhotoLibrary
         private bool? sessionState;
         private bool? wakeupState;
         private bool? validationState;
-        private ConnectionEvents connectedHandler;
-        private ConnectionEvents disconnectedHandler;
+        private ConnectionEvents primaryNotifications;
+        private ConnectionEvents secondaryNotifications;
         private int syncLockCount;
         private AfcFileStream syncLockFile;
         private AfcFileStream altLockFile;
         private Common.Core.Action applicationInstalledHandler;
         private Common.Core.Action applicationUninstalledHandler;
         private Common.Core.Action closedHandler;
-        private Dictionary<string, MobileDevice> devicePropertyMap;
+        private Dictionary<string, MobileDevice> applicationMap;
         private Common.Core.Action<DeviceSession, MobileDevice> applicationUninstalledInThreadHandler;
         private Common.Core.Action<DeviceSession, MobileDevice> applicationInstalledInThreadHandler;
         private DeviceMonitor notificationSink;
@@ -143,7 +143,7 @@ namespace PhotoLibrary
         private bool resetAirlockTemp = true;
         private Dictionary<string, HouseArrestClient> persistentSessions = new Dictionary<string, HouseArrestClient>();
         private Dictionary<string, HouseArrestClient> transientSessions = new Dictionary<string, HouseArrestClient>();
-        private WeakReference ownerReference = new WeakReference(null);
+        private WeakReference notifierReference = new WeakReference(null);
 
         /// <summary>
         /// Private so that CreateFromHandle's check for an invalid or closed handle always runs

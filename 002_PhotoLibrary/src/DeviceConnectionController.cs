@@ -121,25 +121,25 @@ namespace PhotoLibrary
         /// The event is copied to a local so a concurrent unsubscribe between the null check and
         /// the call cannot cause a NullReferenceException.
         /// </summary>
-        private static void OnDeviceConnected(DeviceHandle deviceHandle, uint connectionState)
+        private static void OnDeviceConnected(DeviceHandle deviceHandle, uint cookie)
         {
             System.Action<DeviceNotificationEventArgs> deviceConnectedEvent = DeviceConnected;
             if (deviceConnectedEvent != null)
-                deviceConnectedEvent(new DeviceNotificationEventArgs(deviceHandle, connectionState));
+                deviceConnectedEvent(new DeviceNotificationEventArgs(deviceHandle, cookie));
         }
 
-        private static void OnDeviceDisconnected(DeviceHandle deviceHandle, uint connectionState)
+        private static void OnDeviceDisconnected(DeviceHandle deviceHandle, uint cookie)
         {
             System.Action<DeviceNotificationEventArgs> deviceDisconnectedEvent = DeviceDisconnected;
             if (deviceDisconnectedEvent != null)
-                deviceDisconnectedEvent(new DeviceNotificationEventArgs(deviceHandle, connectionState));
+                deviceDisconnectedEvent(new DeviceNotificationEventArgs(deviceHandle, cookie));
         }
 
-        private static void OnStatusChanged(DeviceHandle deviceHandle, uint connectionState)
+        private static void OnStatusChanged(DeviceHandle deviceHandle, uint cookie)
         {
             Common.Core.Action<DeviceHandle, uint> statusChangedEvent = StatusChanged;
             if (statusChangedEvent != null)
-                statusChangedEvent(deviceHandle, connectionState);
+                statusChangedEvent(deviceHandle, cookie);
         }
 
         #endregion

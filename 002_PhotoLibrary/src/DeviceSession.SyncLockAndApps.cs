@@ -633,43 +633,43 @@ namespace PhotoLibrary
 
         #endregion
 
-        #region Storage
+        #region Notifier and monitor
 
-        ProgressNotifier GetStorageInThread()
+        ProgressNotifier GetProgressNotifierInThread()
         {
             // The ProgressNotifier is held only through notifierReference.Target, and a new one is
             // created when Target is null. If the device is not ready or creation throws, null is
             // stored and returned, and the next call tries again.
-            ProgressNotifier ptrStorage = (ProgressNotifier)notifierReference.Target;
-            if (ptrStorage == null)
+            ProgressNotifier notifier = (ProgressNotifier)notifierReference.Target;
+            if (notifier == null)
             {
                 try
                 {
                     if (IsDeviceReadyCore())
                     {
-                        ptrStorage = ProgressNotifier.Create(this);
+                        notifier = ProgressNotifier.Create(this);
                     }
                     else
                     {
-                        ptrStorage = null;
+                        notifier = null;
                     }
                 }
                 catch (Exception)
                 {
-                    ptrStorage = null;
+                    notifier = null;
                 }
                 RefreshStateCore();
-                notifierReference.Target = ptrStorage;
+                notifierReference.Target = notifier;
             }
-            return ptrStorage;
+            return notifier;
         }
 
-        internal ProgressNotifier GetStorage()
+        internal ProgressNotifier GetProgressNotifier()
         {
-            return InvokeOnDispatcher<ProgressNotifier>(GetStorageInThread);
+            return InvokeOnDispatcher<ProgressNotifier>(GetProgressNotifierInThread);
         }
 
-        internal DeviceMonitor Storage
+        internal DeviceMonitor Monitor
         {
             get
             {
@@ -711,13 +711,13 @@ namespace PhotoLibrary
         /// </summary>
         bool MountImageInThread(double dImageSignature, string strImagePath, string strManifestPath)
         {
-            if (Storage == null || Storage.IsValid == false)
+            if (Monitor == null || Monitor.IsValid == false)
             {
                 return false;
             }
             else
             {
-                return Storage.MountImage(dImageSignature, strImagePath, strManifestPath);
+                return Monitor.MountImage(dImageSignature, strImagePath, strManifestPath);
             }
         }
 

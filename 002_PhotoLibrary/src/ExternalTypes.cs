@@ -227,7 +227,7 @@ namespace PhotoLibrary {
         /// failed uninstall.
         /// </summary>
         private bool PerformUninstall() {
-            ProgressNotifier notifier = library.GetStorage();
+            ProgressNotifier notifier = library.GetProgressNotifier();
             if (notifier != null) {
                 return notifier.Uninstall(bundleId, new ProgressNotifier.ProgressCallback(OnUninstallProgress));
             }

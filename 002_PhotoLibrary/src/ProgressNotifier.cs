@@ -5,8 +5,9 @@ namespace PhotoLibrary
 {
     /// <summary>
     /// Client of the device's installation proxy, which the session keeps for uninstalling apps
-    /// (DeviceSession.GetStorage). It is created and used on the session's dispatcher; the proxy
-    /// is spoken to over the service's socket, which is what AMDeviceUninstallApplication takes.
+    /// (DeviceSession.GetProgressNotifier). It is created and used on the session's dispatcher;
+    /// the proxy is spoken to over the service's socket, which is what
+    /// AMDeviceUninstallApplication takes.
     /// </summary>
     internal sealed class ProgressNotifier : DeviceConnection
     {

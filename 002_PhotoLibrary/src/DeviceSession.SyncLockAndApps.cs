@@ -20,7 +20,7 @@ namespace PhotoLibrary
         /// </summary>
         bool LockdownLockInThread()
         {
-            bool cl;
+            bool locked;
             // A non-zero count means the lock is already held, so nesting skips the device round
             // trip and reports success.
             if (syncLockCount == 0)
@@ -42,10 +42,10 @@ namespace PhotoLibrary
                             ConnectionEvents.DeviceNotification.SyncResumeRequest);
 
                         // SyncWillStart must be accepted before any lock file is touched; if
-                        // posting fails, cl stays false and nothing else is sent.
-                        cl = lockdown_connection.PostNotification(
+                        // posting fails, locked stays false and nothing else is sent.
+                        locked = lockdown_connection.PostNotification(
                             ConnectionEvents.SyncNotification.SyncWillStart);
-                        if (cl)
+                        if (locked)
                         {
                             lockdown_connection.PostNotification(
                                 ConnectionEvents.SyncNotification.SyncLockRequest);
@@ -63,17 +63,17 @@ namespace PhotoLibrary
 
                                 // FileMode.Create with FileShare.None creates the lock file if it
                                 // is absent; Lock(true) then takes the exclusive lock on it. A
-                                // null handle or a failed lock leaves cl false.
+                                // null handle or a failed lock leaves locked false.
                                 AfcFileStream sync_lock_afc_file_handle = sync_lock_afc_client.OpenFile(SyncLockFilePath, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None, FileMode.Create);
-                                cl = sync_lock_afc_file_handle != null && sync_lock_afc_file_handle.Lock(true);
-                                if (cl)
+                                locked = sync_lock_afc_file_handle != null && sync_lock_afc_file_handle.Lock(true);
+                                if (locked)
                                 {
                                     // The second lock file is tried only after the first is
                                     // locked. If this one fails, the first is unlocked and both
                                     // are closed, since LockdownUnlockInThread never sees them.
                                     AfcFileStream alt_lock_afc_file_handle = sync_lock_afc_client.OpenFile(AltLockFilePath, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None, FileMode.Create);
-                                    cl = alt_lock_afc_file_handle != null && alt_lock_afc_file_handle.Lock(true);
-                                    if (cl)
+                                    locked = alt_lock_afc_file_handle != null && alt_lock_afc_file_handle.Lock(true);
+                                    if (locked)
                                     {
                                         // Both handles are kept only when both locks succeed;
                                         // unlocking uses their presence to decide whether to
@@ -97,38 +97,38 @@ namespace PhotoLibrary
                             else
                             {
                                 // No file session, so no lock file is locked.
-                                cl = false;
+                                locked = false;
                             }
 
                             // SyncDidStart is posted whenever SyncWillStart was accepted, even if
-                            // the AFC session or a lock failed, and its result does not change cl.
+                            // the AFC session or a lock failed, and its result does not change locked.
                             lockdown_connection.PostNotification(
                                 ConnectionEvents.SyncNotification.SyncDidStart);
                         }
                     }
                     else
                     {
-                        cl = false;
+                        locked = false;
                     }
                 }
                 catch
                 {
                     // Any exception while locking is reported as failure and the count is not
                     // raised.
-                    cl = false;
+                    locked = false;
                 }
             }
             else
             {
-                cl = true;
+                locked = true;
             }
             // The count rises only on success, which keeps it balanced with the decrements in
             // LockdownUnlockInThread.
-            if (cl)
+            if (locked)
             {
                 syncLockCount++;
             }
-            return cl;
+            return locked;
         }
 
         #endregion 

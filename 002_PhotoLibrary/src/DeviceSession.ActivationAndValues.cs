@@ -9,24 +9,24 @@ namespace PhotoLibrary
         {
             bool? airTrafficSupported = IsAirTrafficSupported;
             // A null answer on support counts the same as false. When the primary connection is
-            // present, that alone permits activation, without the session or sink checks below.
+            // present, that alone permits activation, without the session or monitor checks below.
             if ((!airTrafficSupported.HasValue || !airTrafficSupported.Value) && IsPrimaryConnected)
                 return true;
-            // Both the session and the notification sink must be usable; either one missing blocks
+            // Both the session and the monitor must be usable; either one missing blocks
             // activation.
-            return IsSessionActive() && notificationSink.IsAvailable();
+            return IsSessionActive() && monitor.IsAvailable();
         }
 
         public void Activate()
         {
             // Activation is started on the dispatcher thread, the same thread every device read
-            // below uses, so sink calls are not made concurrently with them.
+            // below uses, so monitor calls are not made concurrently with them.
             InvokeOnDispatcher(() => ActivateCore());
         }
 
         void ActivateCore()
         {
-            notificationSink.BeginActivation();
+            monitor.BeginActivation();
         }
 
         public bool IsActivated
@@ -43,7 +43,7 @@ namespace PhotoLibrary
 
             // With no pending activation request and support not confirmed as true (false or
             // null), the device is reported as not activated, and DeviceMonitor is not consulted.
-            if (!notificationSink.ActivationRequested && IsAirTrafficSupportedCore() != true)
+            if (!monitor.ActivationRequested && IsAirTrafficSupportedCore() != true)
                 return false;
 
             // A positive answer is kept: a device does not go back to unactivated.

@@ -673,7 +673,7 @@ namespace PhotoLibrary
         {
             get
             {
-                return notificationSink;
+                return monitor;
             }
         }
         #endregion 
@@ -686,13 +686,13 @@ namespace PhotoLibrary
         }
 
         /// <summary>
-        /// Returns false without calling notificationSink when air traffic is not supported.
+        /// Returns false without calling monitor when air traffic is not supported.
         /// </summary>
         bool StartAirTrafficInThread()
         {
             if (IsAirTrafficSupportedCore() == true)
             {
-                return notificationSink.StartAirTraffic(false);
+                return monitor.StartAirTraffic(false);
             }
             return false;
         }

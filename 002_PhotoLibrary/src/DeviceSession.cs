@@ -29,7 +29,7 @@ namespace PhotoLibrary
         private Dictionary<string, MobileDevice> applicationMap;
         private Common.Core.Action<DeviceSession, MobileDevice> applicationUninstalledInThreadHandler;
         private Common.Core.Action<DeviceSession, MobileDevice> applicationInstalledInThreadHandler;
-        private DeviceMonitor notificationSink;
+        private DeviceMonitor monitor;
         private bool? isActivated;
         private Action<Exception> errorHandler;
         private int hashCode;
@@ -151,7 +151,7 @@ namespace PhotoLibrary
         /// </summary>
         private DeviceSession(DeviceHandle handle)
         {
-            notificationSink = new DeviceMonitor(this);
+            monitor = new DeviceMonitor(this);
             // The handle is attached before the operations thread exists, so AttachHandle runs
             // here on the constructing thread rather than through the dispatcher.
             AttachHandle(handle);

@@ -10,7 +10,7 @@ namespace PhotoLibrary
 {
     public sealed partial class DeviceSession
     {
-        #region AmDeviceLockdownUnlock
+        #region Lock
 
         /// <summary>
         /// Takes the device sync lock, reference-counted in syncLockCount: only the first caller

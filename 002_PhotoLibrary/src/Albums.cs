@@ -21,7 +21,7 @@ namespace PhotoLibrary
         {
             TracksSection section;
             TrackGroup group = this;
-            for (; (section = (object)group as TracksSection) == null && group != null; group = group.Parent) { }
+            for (; (section = group as TracksSection) == null && group != null; group = group.Parent) { }
 
             return section;
         }

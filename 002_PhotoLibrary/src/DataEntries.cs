@@ -365,7 +365,7 @@ namespace PhotoLibrary
                     // The indexer overwrites entries instead of throwing, so rows with the same
                     // container_pid keep only the last one read. If the key column is skipped,
                     // every row gets key 0 and the result holds a single entry.
-                    result[container._containerPid] = container as Container;
+                    result[container._containerPid] = container;
                 }
             }
             // The reader and then the command are disposed before the result is returned. The

@@ -429,8 +429,8 @@ namespace PhotoLibrary
         /// null when the column is present but NULL. Code that reads it should not treat null and 0
         /// as the same thing.
         /// </summary>
-        private long? m_cItemExtra_disc_count = (long?)0;
-        private long? m_cItemExtra_track_count = (long?)0;
+        private long? m_cItemExtra_disc_count = 0;
+        private long? m_cItemExtra_track_count = 0;
         private long m_cItemExtra_artwork_cache_id;
         private long m_cItemExtra_location_type;
         private string m_cItemExtra_location = "";
@@ -444,7 +444,7 @@ namespace PhotoLibrary
         private byte[] m_cItemExtra_integrity;
         private long m_cItemExtra_media_kind;
         private long m_cItemExtra_date_modified;
-        private long? m_cItemExtra_year = (long?)0;
+        private long? m_cItemExtra_year = 0;
         private long m_cItemExtra_content_rating;
         private long m_cItemExtra_content_rating_level;
         private long m_cItemExtra_is_user_disabled;
@@ -454,7 +454,7 @@ namespace PhotoLibrary
         private double m_cItemExtra_stop_time_ms;
         private double m_cItemExtra_total_time_ms;
         private double m_cItemExtra_total_burn_time_ms;
-        private long? m_cItemExtra_bpm = (long?)0;
+        private long? m_cItemExtra_bpm = 0;
         private long? m_cItemExtra_relative_volume;
         private string m_cItemExtra_eq_preset;
         private long m_cItemExtra_genius_id;
@@ -664,22 +664,22 @@ namespace PhotoLibrary
 	                    // A string column goes through IsDBNull and then "as string". This turns
 	                    // NULL into null, and it also turns any value that is not a string into
 	                    // null without throwing.
-	                    cItemExtraObject.m_cItemExtra_title = (string)(reader.IsDBNull(ordinal2) ? null : reader.GetValue(ordinal2) as string);
+	                    cItemExtraObject.m_cItemExtra_title = (reader.IsDBNull(ordinal2) ? null : reader.GetValue(ordinal2) as string);
 	                }
                     if (ordinal3 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_sort_title = (string)(reader.IsDBNull(ordinal3) ? null : reader.GetValue(ordinal3) as string);
+	                    cItemExtraObject.m_cItemExtra_sort_title = (reader.IsDBNull(ordinal3) ? null : reader.GetValue(ordinal3) as string);
 	                }
                     if (ordinal4 >= 0)
                     {
 	                    // "as long?" gives null both for NULL and for a value that is not boxed as
 	                    // a 64-bit integer. Either way the count reads as missing, and no error is
 	                    // raised.
-	                    cItemExtraObject.m_cItemExtra_disc_count = (long?)(reader.IsDBNull(ordinal4) ? null : reader.GetValue(ordinal4) as long?);
+	                    cItemExtraObject.m_cItemExtra_disc_count = (reader.IsDBNull(ordinal4) ? null : reader.GetValue(ordinal4) as long?);
 	                }
                     if (ordinal5 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_track_count = (long?)(reader.IsDBNull(ordinal5) ? null : reader.GetValue(ordinal5) as long?);
+	                    cItemExtraObject.m_cItemExtra_track_count = (reader.IsDBNull(ordinal5) ? null : reader.GetValue(ordinal5) as long?);
 	                }
                     if (ordinal6 >= 0)
                     {
@@ -691,7 +691,7 @@ namespace PhotoLibrary
 	                }
                     if (ordinal8 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_location = (string)(reader.IsDBNull(ordinal8) ? null : reader.GetValue(ordinal8) as string);
+	                    cItemExtraObject.m_cItemExtra_location = (reader.IsDBNull(ordinal8) ? null : reader.GetValue(ordinal8) as string);
 	                }
                     if (ordinal9 >= 0)
                     {
@@ -725,7 +725,7 @@ namespace PhotoLibrary
                     {
 	                    // The blob is kept as the array the reader returned. NULL, or a value that
 	                    // is not a byte array, becomes null.
-	                    cItemExtraObject.m_cItemExtra_integrity = (byte[])(reader.IsDBNull(ordinal16) ? null : reader.GetValue(ordinal16) as byte[]);
+	                    cItemExtraObject.m_cItemExtra_integrity = (reader.IsDBNull(ordinal16) ? null : reader.GetValue(ordinal16) as byte[]);
 	                }
                     if (ordinal17 >= 0)
                     {
@@ -737,7 +737,7 @@ namespace PhotoLibrary
 	                }
                     if (ordinal19 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_year = (long?)(reader.IsDBNull(ordinal19) ? null : reader.GetValue(ordinal19) as long?);
+	                    cItemExtraObject.m_cItemExtra_year = (reader.IsDBNull(ordinal19) ? null : reader.GetValue(ordinal19) as long?);
 	                }
                     if (ordinal20 >= 0)
                     {
@@ -781,15 +781,15 @@ namespace PhotoLibrary
 	                }
                     if (ordinal29 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_bpm = (long?)(reader.IsDBNull(ordinal29) ? null : reader.GetValue(ordinal29) as long?);
+	                    cItemExtraObject.m_cItemExtra_bpm = (reader.IsDBNull(ordinal29) ? null : reader.GetValue(ordinal29) as long?);
 	                }
                     if (ordinal30 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_relative_volume = (long?)(reader.IsDBNull(ordinal30) ? null : reader.GetValue(ordinal30) as long?);
+	                    cItemExtraObject.m_cItemExtra_relative_volume = (reader.IsDBNull(ordinal30) ? null : reader.GetValue(ordinal30) as long?);
 	                }
                     if (ordinal31 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_eq_preset = (string)(reader.IsDBNull(ordinal31) ? null : reader.GetValue(ordinal31) as string);
+	                    cItemExtraObject.m_cItemExtra_eq_preset = (reader.IsDBNull(ordinal31) ? null : reader.GetValue(ordinal31) as string);
 	                }
                     if (ordinal32 >= 0)
                     {
@@ -797,23 +797,23 @@ namespace PhotoLibrary
 	                }
                     if (ordinal33 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_comment = (string)(reader.IsDBNull(ordinal33) ? null : reader.GetValue(ordinal33) as string);
+	                    cItemExtraObject.m_cItemExtra_comment = (reader.IsDBNull(ordinal33) ? null : reader.GetValue(ordinal33) as string);
 	                }
                     if (ordinal34 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_grouping = (string)(reader.IsDBNull(ordinal34) ? null : reader.GetValue(ordinal34) as string);
+	                    cItemExtraObject.m_cItemExtra_grouping = (reader.IsDBNull(ordinal34) ? null : reader.GetValue(ordinal34) as string);
 	                }
                     if (ordinal35 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_description = (string)(reader.IsDBNull(ordinal35) ? null : reader.GetValue(ordinal35) as string);
+	                    cItemExtraObject.m_cItemExtra_description = (reader.IsDBNull(ordinal35) ? null : reader.GetValue(ordinal35) as string);
 	                }
                     if (ordinal36 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_description_long = (string)(reader.IsDBNull(ordinal36) ? null : reader.GetValue(ordinal36) as string);
+	                    cItemExtraObject.m_cItemExtra_description_long = (reader.IsDBNull(ordinal36) ? null : reader.GetValue(ordinal36) as string);
 	                }
                     if (ordinal37 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_collection_description = (string)(reader.IsDBNull(ordinal37) ? null : reader.GetValue(ordinal37) as string);
+	                    cItemExtraObject.m_cItemExtra_collection_description = (reader.IsDBNull(ordinal37) ? null : reader.GetValue(ordinal37) as string);
 	                }
                     if (ordinal38 >= 0)
                     {
@@ -833,7 +833,7 @@ namespace PhotoLibrary
 	                }
                     if (ordinal42 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_copyright = (string)(reader.IsDBNull(ordinal42) ? null : reader.GetValue(ordinal42) as string);
+	                    cItemExtraObject.m_cItemExtra_copyright = (reader.IsDBNull(ordinal42) ? null : reader.GetValue(ordinal42) as string);
 	                }
                     if (ordinal43 >= 0)
                     {
@@ -849,11 +849,11 @@ namespace PhotoLibrary
 	                }
                     if (ordinal46 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_external_guid = (string)(reader.IsDBNull(ordinal46) ? null : reader.GetValue(ordinal46) as string);
+	                    cItemExtraObject.m_cItemExtra_external_guid = (reader.IsDBNull(ordinal46) ? null : reader.GetValue(ordinal46) as string);
 	                }
                     if (ordinal47 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_feed_url = (string)(reader.IsDBNull(ordinal47) ? null : reader.GetValue(ordinal47) as string);
+	                    cItemExtraObject.m_cItemExtra_feed_url = (reader.IsDBNull(ordinal47) ? null : reader.GetValue(ordinal47) as string);
 	                }
                     if (ordinal48 >= 0)
                     {
@@ -909,19 +909,19 @@ namespace PhotoLibrary
 	                }
                     if (ordinal61 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_redownload_action_params = (string)(reader.IsDBNull(ordinal61) ? null : reader.GetValue(ordinal61) as string);
+	                    cItemExtraObject.m_cItemExtra_redownload_action_params = (reader.IsDBNull(ordinal61) ? null : reader.GetValue(ordinal61) as string);
 	                }
                     if (ordinal62 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_artwork_url = (string)(reader.IsDBNull(ordinal62) ? null : reader.GetValue(ordinal62) as string);
+	                    cItemExtraObject.m_cItemExtra_artwork_url = (reader.IsDBNull(ordinal62) ? null : reader.GetValue(ordinal62) as string);
 	                }
                     if (ordinal63 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_store_xid = (string)(reader.IsDBNull(ordinal63) ? null : reader.GetValue(ordinal63) as string);
+	                    cItemExtraObject.m_cItemExtra_store_xid = (reader.IsDBNull(ordinal63) ? null : reader.GetValue(ordinal63) as string);
 	                }
                     if (ordinal64 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_store_flavor = (string)(reader.IsDBNull(ordinal64) ? null : reader.GetValue(ordinal64) as string);
+	                    cItemExtraObject.m_cItemExtra_store_flavor = (reader.IsDBNull(ordinal64) ? null : reader.GetValue(ordinal64) as string);
 	                }
                     if (ordinal65 >= 0)
                     {
@@ -1043,19 +1043,19 @@ namespace PhotoLibrary
 	                }
                     if (ordinal94 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_episode_id = (string)(reader.IsDBNull(ordinal94) ? null : reader.GetValue(ordinal94) as string);
+	                    cItemExtraObject.m_cItemExtra_episode_id = (reader.IsDBNull(ordinal94) ? null : reader.GetValue(ordinal94) as string);
 	                }
                     if (ordinal95 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_network_name = (string)(reader.IsDBNull(ordinal95) ? null : reader.GetValue(ordinal95) as string);
+	                    cItemExtraObject.m_cItemExtra_network_name = (reader.IsDBNull(ordinal95) ? null : reader.GetValue(ordinal95) as string);
 	                }
                     if (ordinal96 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_extended_content_rating = (string)(reader.IsDBNull(ordinal96) ? null : reader.GetValue(ordinal96) as string);
+	                    cItemExtraObject.m_cItemExtra_extended_content_rating = (reader.IsDBNull(ordinal96) ? null : reader.GetValue(ordinal96) as string);
 	                }
                     if (ordinal97 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_movie_info = (string)(reader.IsDBNull(ordinal97) ? null : reader.GetValue(ordinal97) as string);
+	                    cItemExtraObject.m_cItemExtra_movie_info = (reader.IsDBNull(ordinal97) ? null : reader.GetValue(ordinal97) as string);
 	                }
                     if (ordinal98 >= 0)
                     {

@@ -103,21 +103,21 @@ namespace PhotoLibrary {
                         // A NULL becomes null, and so does a value that is not stored as an
                         // integer, because "as long?" yields null for any other type, such as a
                         // real.
-                        row.version = (reader.IsDBNull(versionOrdinal) ? (long?)null : reader.GetValue(versionOrdinal) as long?);
+                        row.version = (reader.IsDBNull(versionOrdinal) ? null : reader.GetValue(versionOrdinal) as long?);
                     }
                     if (defaultNumResultsOrdinal >= 0) {
                         // The field starts at 0, but a NULL in the column replaces that 0 with
                         // null, so the default survives only when the column is absent from the
                         // result.
-                        row.defaultNumResults = (reader.IsDBNull(defaultNumResultsOrdinal) ? (long?)null : reader.GetValue(defaultNumResultsOrdinal) as long?);
+                        row.defaultNumResults = (reader.IsDBNull(defaultNumResultsOrdinal) ? null : reader.GetValue(defaultNumResultsOrdinal) as long?);
                     }
                     if (minNumResultsOrdinal >= 0) {
-                        row.minNumResults = (reader.IsDBNull(minNumResultsOrdinal) ? (long?)null : reader.GetValue(minNumResultsOrdinal) as long?);
+                        row.minNumResults = (reader.IsDBNull(minNumResultsOrdinal) ? null : reader.GetValue(minNumResultsOrdinal) as long?);
                     }
                     if (dataOrdinal >= 0) {
                         // The blob is kept as the array the reader returned; a value stored as
                         // text rather than a blob becomes null through "as byte[]".
-                        row.data = (reader.IsDBNull(dataOrdinal) ? (byte[])null : reader.GetValue(dataOrdinal) as byte[]);
+                        row.data = (reader.IsDBNull(dataOrdinal) ? null : reader.GetValue(dataOrdinal) as byte[]);
                     }
                     // If the id column were absent, every row would keep the default key 0 and
                     // only the last row would survive.
@@ -216,21 +216,21 @@ namespace PhotoLibrary {
                         // The item_artist column is stored in artistName. A NULL value replaces
                         // the "" default with null, so callers cannot rely on ArtistName being
                         // non-null.
-                        row.artistName = (reader.IsDBNull(itemArtistOrdinal) ? (string)null : reader.GetValue(itemArtistOrdinal) as string);
+                        row.artistName = (reader.IsDBNull(itemArtistOrdinal) ? null : reader.GetValue(itemArtistOrdinal) as string);
                     }
                     if (sortItemArtistOrdinal >= 0) {
-                        row.sortItemArtist = (reader.IsDBNull(sortItemArtistOrdinal) ? (string)null : reader.GetValue(sortItemArtistOrdinal) as string);
+                        row.sortItemArtist = (reader.IsDBNull(sortItemArtistOrdinal) ? null : reader.GetValue(sortItemArtistOrdinal) as string);
                     }
                     if (seriesNameOrdinal >= 0) {
                         // As with the artist name, a NULL series_name turns the "" default into
                         // null.
-                        row.seriesName = (reader.IsDBNull(seriesNameOrdinal) ? (string)null : reader.GetValue(seriesNameOrdinal) as string);
+                        row.seriesName = (reader.IsDBNull(seriesNameOrdinal) ? null : reader.GetValue(seriesNameOrdinal) as string);
                     }
                     if (sortSeriesNameOrdinal >= 0) {
-                        row.sortSeriesName = (reader.IsDBNull(sortSeriesNameOrdinal) ? (string)null : reader.GetValue(sortSeriesNameOrdinal) as string);
+                        row.sortSeriesName = (reader.IsDBNull(sortSeriesNameOrdinal) ? null : reader.GetValue(sortSeriesNameOrdinal) as string);
                     }
                     if (groupingKeyOrdinal >= 0) {
-                        row.groupingKey = (reader.IsDBNull(groupingKeyOrdinal) ? (byte[])null : reader.GetValue(groupingKeyOrdinal) as byte[]);
+                        row.groupingKey = (reader.IsDBNull(groupingKeyOrdinal) ? null : reader.GetValue(groupingKeyOrdinal) as byte[]);
                     }
                     if (cloudStatusOrdinal >= 0) {
                         // cloud_status and representative_item_pid are cast directly, so a NULL in
@@ -293,12 +293,12 @@ namespace PhotoLibrary {
                     }
                     if (checksumOrdinal >= 0) {
                         // A checksum that is NULL or not stored as an integer loads as null.
-                        row.checksum = (reader.IsDBNull(checksumOrdinal) ? (long?)null : reader.GetValue(checksumOrdinal) as long?);
+                        row.checksum = (reader.IsDBNull(checksumOrdinal) ? null : reader.GetValue(checksumOrdinal) as long?);
                     }
                     if (lyricsOrdinal >= 0) {
                         // The lyrics column maps to lyricsText; a value that is not stored as
                         // text, such as a blob, becomes null.
-                        row.lyricsText = (reader.IsDBNull(lyricsOrdinal) ? (string)null : reader.GetValue(lyricsOrdinal) as string);
+                        row.lyricsText = (reader.IsDBNull(lyricsOrdinal) ? null : reader.GetValue(lyricsOrdinal) as string);
                     }
                     result[row.itemPid] = row;
                 }
@@ -345,7 +345,7 @@ namespace PhotoLibrary {
                     }
                     if (kindOrdinal >= 0) {
                         // A NULL kind is kept as null, so lookups by kind text must handle null.
-                        row.kind = (reader.IsDBNull(kindOrdinal) ? (string)null : reader.GetValue(kindOrdinal) as string);
+                        row.kind = (reader.IsDBNull(kindOrdinal) ? null : reader.GetValue(kindOrdinal) as string);
                     }
                     result[row.locationKindId] = row;
                 }
@@ -424,13 +424,13 @@ namespace PhotoLibrary {
                     }
                     if (composerOrdinal >= 0) {
                         // A NULL composer replaces the "" default with null.
-                        row.composerName = (reader.IsDBNull(composerOrdinal) ? (string)null : reader.GetValue(composerOrdinal) as string);
+                        row.composerName = (reader.IsDBNull(composerOrdinal) ? null : reader.GetValue(composerOrdinal) as string);
                     }
                     if (sortComposerOrdinal >= 0) {
-                        row.sortComposer = (reader.IsDBNull(sortComposerOrdinal) ? (string)null : reader.GetValue(sortComposerOrdinal) as string);
+                        row.sortComposer = (reader.IsDBNull(sortComposerOrdinal) ? null : reader.GetValue(sortComposerOrdinal) as string);
                     }
                     if (groupingKeyOrdinal >= 0) {
-                        row.groupingKey = (reader.IsDBNull(groupingKeyOrdinal) ? (byte[])null : reader.GetValue(groupingKeyOrdinal) as byte[]);
+                        row.groupingKey = (reader.IsDBNull(groupingKeyOrdinal) ? null : reader.GetValue(groupingKeyOrdinal) as byte[]);
                     }
                     if (cloudStatusOrdinal >= 0) {
                         // Both of these columns must be non-NULL integers, or the cast throws
@@ -534,27 +534,27 @@ namespace PhotoLibrary {
                     if (primaryContainerPidOrdinal >= 0) {
                         // Each nullable integer here loads as null when the value is NULL or is
                         // not stored as an integer.
-                        row.primaryContainerPid = (reader.IsDBNull(primaryContainerPidOrdinal) ? (long?)null : reader.GetValue(primaryContainerPidOrdinal) as long?);
+                        row.primaryContainerPid = (reader.IsDBNull(primaryContainerPidOrdinal) ? null : reader.GetValue(primaryContainerPidOrdinal) as long?);
                     }
                     if (mediaFolderUrlOrdinal >= 0) {
-                        row.mediaFolderUrl = (reader.IsDBNull(mediaFolderUrlOrdinal) ? (string)null : reader.GetValue(mediaFolderUrlOrdinal) as string);
+                        row.mediaFolderUrl = (reader.IsDBNull(mediaFolderUrlOrdinal) ? null : reader.GetValue(mediaFolderUrlOrdinal) as string);
                     }
                     if (audioLanguageOrdinal >= 0) {
-                        row.audioLanguage = (reader.IsDBNull(audioLanguageOrdinal) ? (long?)null : reader.GetValue(audioLanguageOrdinal) as long?);
+                        row.audioLanguage = (reader.IsDBNull(audioLanguageOrdinal) ? null : reader.GetValue(audioLanguageOrdinal) as long?);
                     }
                     if (subtitleLanguageOrdinal >= 0) {
-                        row.subtitleLanguage = (reader.IsDBNull(subtitleLanguageOrdinal) ? (long?)null : reader.GetValue(subtitleLanguageOrdinal) as long?);
+                        row.subtitleLanguage = (reader.IsDBNull(subtitleLanguageOrdinal) ? null : reader.GetValue(subtitleLanguageOrdinal) as long?);
                     }
                     if (geniusCuidOrdinal >= 0) {
-                        row.geniusCuid = (reader.IsDBNull(geniusCuidOrdinal) ? (string)null : reader.GetValue(geniusCuidOrdinal) as string);
+                        row.geniusCuid = (reader.IsDBNull(geniusCuidOrdinal) ? null : reader.GetValue(geniusCuidOrdinal) as string);
                     }
                     if (bibOrdinal >= 0) {
                         // bib and rib are kept as raw byte arrays without interpretation; a
                         // non-blob value becomes null.
-                        row.bib = (reader.IsDBNull(bibOrdinal) ? (byte[])null : reader.GetValue(bibOrdinal) as byte[]);
+                        row.bib = (reader.IsDBNull(bibOrdinal) ? null : reader.GetValue(bibOrdinal) as byte[]);
                     }
                     if (ribOrdinal >= 0) {
-                        row.rib = (reader.IsDBNull(ribOrdinal) ? (byte[])null : reader.GetValue(ribOrdinal) as byte[]);
+                        row.rib = (reader.IsDBNull(ribOrdinal) ? null : reader.GetValue(ribOrdinal) as byte[]);
                     }
                     result[row.dbPid] = row;
                 }
@@ -604,7 +604,7 @@ namespace PhotoLibrary {
                     if (lengthOrdinal >= 0) {
                         // A NULL length loads as null, so a slot's size may be unknown even though
                         // its offset is present.
-                        row.length = (reader.IsDBNull(lengthOrdinal) ? (long?)null : reader.GetValue(lengthOrdinal) as long?);
+                        row.length = (reader.IsDBNull(lengthOrdinal) ? null : reader.GetValue(lengthOrdinal) as long?);
                     }
                     result[row.offset] = row;
                 }

@@ -21,7 +21,7 @@ namespace PhotoLibrary {
     ///   Constructor
     /// </summary>
     public TrackGroup()
-            : this((string)null) {
+            : this(null) {
     }
 
     /// <summary>

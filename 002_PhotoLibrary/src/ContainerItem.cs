@@ -37,8 +37,7 @@ sealed internal class ContainerItem {
             using DbDataReader reader = cmd.ExecuteReader();
 
             int container_pid_ordinal = reader.GetOrdinal("container_pid");
-            // Despite the variable name, this ordinal is for the blob column item_pid_data.
-            int item_pid_ordinal = reader.GetOrdinal("item_pid_data");
+            int item_pid_data_ordinal = reader.GetOrdinal("item_pid_data");
 
 
             while (reader.Read()) {
@@ -49,9 +48,9 @@ sealed internal class ContainerItem {
                     row.containerPid = (long)(reader.GetValue(container_pid_ordinal));
                 }
 
-                if (item_pid_ordinal >= 0) {
+                if (item_pid_data_ordinal >= 0) {
                     // A NULL blob, or a value that is not a byte array, gives null.
-                    row.itemPidData = reader.IsDBNull(item_pid_ordinal) ? null : reader.GetValue(item_pid_ordinal) as byte[];
+                    row.itemPidData = reader.IsDBNull(item_pid_data_ordinal) ? null : reader.GetValue(item_pid_data_ordinal) as byte[];
                 }
 
                 rows[row.containerPid] = row;

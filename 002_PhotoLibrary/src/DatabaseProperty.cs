@@ -34,16 +34,16 @@ namespace PhotoLibrary
             using (DbCommand command = database.CreateCommand("SELECT * FROM _MLDatabaseProperties", connection, transaction))
             {
                 using DbDataReader reader = command.ExecuteReader();
-                int ordinal = reader.GetOrdinal("key");
+                int keyOrdinal = reader.GetOrdinal("key");
                 int valueOrdinal = reader.GetOrdinal("value");
                 while (reader.Read())
                 {
                     DatabaseProperty item = new DatabaseProperty();
                     // A negative ordinal leaves the field null; only string values are kept, and
                     // any other type also becomes null.
-                    if (ordinal >= 0)
+                    if (keyOrdinal >= 0)
                     {
-                        item.key = reader.IsDBNull(ordinal) ? null : (reader.GetValue(ordinal) as string);
+                        item.key = reader.IsDBNull(keyOrdinal) ? null : (reader.GetValue(keyOrdinal) as string);
                     }
                     if (valueOrdinal >= 0)
                     {

@@ -534,12 +534,12 @@ namespace PhotoLibrary
         /// an empty dictionary. The command runs on the given connection and, when one is passed,
         /// inside the given transaction.
         /// </summary>
-        internal static Dictionary<long, ItemExtra> LoadItemExtras(SqliteDatabase2 iProperties, DbConnection connection, DbTransaction transaction = null)
+        internal static Dictionary<long, ItemExtra> LoadItemExtras(SqliteDatabase2 database, DbConnection connection, DbTransaction transaction = null)
         {
             Dictionary<long, ItemExtra> result = new Dictionary<long, ItemExtra>();
             // SELECT * gives no fixed column order, so every column below is found by name and not
             // by position.
-            using (DbCommand cmd = iProperties.CreateCommand("SELECT * FROM item_extra", connection, transaction))
+            using (DbCommand cmd = database.CreateCommand("SELECT * FROM item_extra", connection, transaction))
             {
                 using DbDataReader reader = cmd.ExecuteReader();
                 // Column positions are looked up once, before the loop, and reused for every row.

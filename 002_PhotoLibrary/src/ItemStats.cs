@@ -96,7 +96,7 @@ sealed internal class ItemStats {
             int user_rating_ordinal = reader.GetOrdinal("user_rating");
             int hidden_ordinal = reader.GetOrdinal("hidden");
             int is_downloading_ordinal = reader.GetOrdinal("is_downloading");
-            int downloades_identifier_ordinal = reader.GetOrdinal("download_identifier");
+            int download_identifier_ordinal = reader.GetOrdinal("download_identifier");
 
 
             while (reader.Read()) {
@@ -160,8 +160,8 @@ sealed internal class ItemStats {
                     row.isDownloading = (long)(reader.GetValue(is_downloading_ordinal));
                 }
 
-                if (downloades_identifier_ordinal >= 0) {
-                    row.downloadIdentifier = reader.IsDBNull(downloades_identifier_ordinal) ? null : reader.GetValue(downloades_identifier_ordinal) as string;
+                if (download_identifier_ordinal >= 0) {
+                    row.downloadIdentifier = reader.IsDBNull(download_identifier_ordinal) ? null : reader.GetValue(download_identifier_ordinal) as string;
                 }
 
                 // The indexer assigns, so a repeated item_pid keeps the last row read. If the

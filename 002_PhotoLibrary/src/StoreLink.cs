@@ -34,16 +34,16 @@ namespace PhotoLibrary
             using (DbCommand command = database.CreateCommand("SELECT * FROM store_link", connection, transaction))
             {
                 using DbDataReader reader = command.ExecuteReader();
-                int ordinal = reader.GetOrdinal("store_link_id");
+                int storeLinkIdOrdinal = reader.GetOrdinal("store_link_id");
                 int urlOrdinal = reader.GetOrdinal("url");
                 while (reader.Read())
                 {
                     StoreLink item = new StoreLink();
-                    if (ordinal >= 0)
+                    if (storeLinkIdOrdinal >= 0)
                     {
                         // The cast expects a 64-bit integer. A NULL or differently typed value
                         // throws here instead of being skipped as the url column is.
-                        item.storeLinkId = (long) reader.GetValue(ordinal);
+                        item.storeLinkId = (long) reader.GetValue(storeLinkIdOrdinal);
                     }
                     if (urlOrdinal >= 0)
                     {

@@ -695,7 +695,7 @@ namespace PhotoLibrary
         /// <summary>
         /// The invalid characters depend on the platform and are read once per process.
         /// </summary>
-        private static char[] invalidPathChars = Path.GetInvalidFileNameChars();
+        private static char[] invalidFileNameChars = Path.GetInvalidFileNameChars();
 
         /// <summary>
         /// Builds FileName from Name plus the extension of FilePath, with each character not
@@ -709,12 +709,12 @@ namespace PhotoLibrary
                 _fileName = null;
                 return;
             }
-            string pathX = _name;
-            for (int i = 0; i < invalidPathChars.Length; i++)
+            string cleanedName = _name;
+            for (int i = 0; i < invalidFileNameChars.Length; i++)
             {
-                pathX = pathX.Replace(invalidPathChars[i], '_');
+                cleanedName = cleanedName.Replace(invalidFileNameChars[i], '_');
             }
-            this._fileName = pathX + Path.GetExtension(_filePath);
+            this._fileName = cleanedName + Path.GetExtension(_filePath);
         }
 
         public bool IsStandalone

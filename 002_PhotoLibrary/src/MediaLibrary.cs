@@ -165,14 +165,14 @@ namespace PhotoLibrary
 
         Boolean IRecordIndex.ContainsRecord(long id)
         {
-            IdMatcher classObject = new IdMatcher();
-            classObject.Id = id;
+            IdMatcher matcher = new IdMatcher();
+            matcher.Id = id;
 
             List<EntityRevision> list = new List<EntityRevision>(_entityRevisions.Values);
             // Returns true only when some revision for this id has Deleted set to a nonzero value.
             // An id whose revisions are all non-deleted, or that has no revision at all, gives
             // false. The search is a linear scan over a copy of the revision values.
-            return list.FindIndex(classObject.MatchesId) >= 0;
+            return list.FindIndex(matcher.MatchesId) >= 0;
         }
 
         long IRecordIndex.FirstId

@@ -6,13 +6,13 @@ namespace PhotoLibrary
 {
 	internal sealed class MetadataNode : ITrackMetadata
 	{
-		private long fileSize;
+		private long id;
 
 		private ITrackMetadata[] sources = new ITrackMetadata[0];
 
-		public MetadataNode(long fileSize, params ITrackMetadata[] sources)
+		public MetadataNode(long id, params ITrackMetadata[] sources)
 		{
-			this.fileSize = fileSize;
+			this.id = id;
 			// A null sources argument leaves the empty array in place, so the lookups never meet a
 			// null array.
 			if (sources != null)
@@ -46,7 +46,7 @@ namespace PhotoLibrary
 
 		public long FileSize()
 		{
-			return this.fileSize;
+			return this.id;
 		}
 
 		/// <summary>

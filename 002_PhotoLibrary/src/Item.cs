@@ -109,8 +109,7 @@ namespace PhotoLibrary
         {
             get
             {
-                var kind = Enum.IsDefined(typeof(ItemType), this.mediaType) ? (ItemType)this.mediaType : ItemType.Unknown;
-                return kind;
+                return Enum.IsDefined(typeof(ItemType), this.mediaType) ? (ItemType)this.mediaType : ItemType.Unknown;
             }
         }
 

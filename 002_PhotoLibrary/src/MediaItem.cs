@@ -613,7 +613,7 @@ namespace PhotoLibrary
         {
             // The flag is set whatever it was before, so calling Lock twice needs only one Unlock
             // to clear it.
-            int result = Interlocked.Exchange(ref _locked, 1);
+            Interlocked.Exchange(ref _locked, 1);
         }
 
         public bool Unlock()

@@ -34,8 +34,7 @@ namespace PhotoLibrary
 			ITrackMetadata[] array = this.sources;
 			for (int i = 0; i < array.Length; i++)
 			{
-				ITrackMetadata source = array[i];
-				result = source.GetDetails();
+				result = array[i].GetDetails();
 				if (result != null)
 				{
 					break;

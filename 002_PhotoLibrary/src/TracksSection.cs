@@ -82,14 +82,12 @@ namespace PhotoLibrary {
         }
 
         /// <summary>
-        /// Handles the specified newTrack.
+        /// Handles the specified track.
         /// </summary>
-        /// <param name="newTrack">New track.</param>
-        internal override void AddTrack(MediaItem newTrack) {
-            base.AddTrack(newTrack);
+        /// <param name="track">New track.</param>
+        internal override void AddTrack(MediaItem track) {
+            base.AddTrack(track);
 
-            MediaItem track = newTrack;
-            
             // Album
             track.Movie = this.GetOrCreateSubElement(albums, track.Title == null ? null : new UnknownAlbum2(track.Title), track.Movie);
 
@@ -115,17 +113,15 @@ namespace PhotoLibrary {
         }
 
         /// <summary>
-        /// Handles the specified trackRemoved.
+        /// Handles the specified track.
         /// </summary>
-        /// <param name="trackRemoved">Track removed.</param>
-        internal override bool RemoveTrack(MediaItem trackRemoved) {
+        /// <param name="track">Track removed.</param>
+        internal override bool RemoveTrack(MediaItem track) {
             // The track's group references are cleared only when the base removal succeeded, so a
             // track this section never held keeps its handlers and references.
-            bool ok = base.RemoveTrack(trackRemoved);
+            bool ok = base.RemoveTrack(track);
             
             if (ok) {
-                MediaItem track = trackRemoved;
-
                 // Detaching comes before the references are cleared. The handlers reassign those
                 // same references, so a tag event fired after removal would put the track back
                 // into groups.

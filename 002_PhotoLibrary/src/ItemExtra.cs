@@ -327,14 +327,9 @@ namespace PhotoLibrary
         {
             get { return m_cItemExtra_is_rental; }
         }
-        /// <summary>
-        /// This property reads the column named is_demo, which is stored in the field
-        /// m_cItemExtra_is_demo_purchased. Keep the column name, the field name and the property
-        /// name matched when renaming any of them.
-        /// </summary>
         internal long IsDemo
         {
-            get { return m_cItemExtra_is_demo_purchased; }
+            get { return m_cItemExtra_is_demo; }
         }
         internal long RentalDuration
         {
@@ -504,7 +499,7 @@ namespace PhotoLibrary
         private long m_cItemExtra_audio_fingerprint;
         private long m_cItemExtra_volume_normalization_energy;
         private long m_cItemExtra_is_rental;
-        private long m_cItemExtra_is_demo_purchased;
+        private long m_cItemExtra_is_demo;
         private long m_cItemExtra_rental_duration;
         private long m_cItemExtra_rental_playback_duration;
         private long m_cItemExtra_rental_playback_date_started;
@@ -981,9 +976,7 @@ namespace PhotoLibrary
 	                }
                     if (ordinal79 >= 0)
                     {
-	                    // The is_demo column fills the field named is_demo_purchased. The names
-	                    // differ on purpose, so that the IsDemo property matches.
-	                    cItemExtraObject.m_cItemExtra_is_demo_purchased = (long)reader.GetValue(ordinal79);
+	                    cItemExtraObject.m_cItemExtra_is_demo = (long)reader.GetValue(ordinal79);
 	                }
                     if (ordinal80 >= 0)
                     {

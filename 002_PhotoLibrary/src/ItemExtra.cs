@@ -641,7 +641,7 @@ namespace PhotoLibrary
                 int ordinal99 = reader.GetOrdinal("pending_genius_checksum");
                 while (reader.Read())
                 {
-                    ItemExtra cItemExtraObject = new ItemExtra();
+                    ItemExtra row = new ItemExtra();
                     // Each field is assigned only when its ordinal is not negative. A negative
                     // ordinal skips the assignment and leaves the field at its initializer value
                     // for every row.
@@ -652,107 +652,107 @@ namespace PhotoLibrary
 	                    // type, throws InvalidCastException and stops the whole load. The same
 	                    // rule holds for every field read with a plain (long) or (double) cast
 	                    // below.
-	                    cItemExtraObject.m_cItemExtra_Item_pid = (long)reader.GetValue(ordinal);
+	                    row.m_cItemExtra_Item_pid = (long)reader.GetValue(ordinal);
 	                }
                     if (ordinal2 >= 0)
                     {
 	                    // A string column goes through IsDBNull and then "as string". This turns
 	                    // NULL into null, and it also turns any value that is not a string into
 	                    // null without throwing.
-	                    cItemExtraObject.m_cItemExtra_title = (reader.IsDBNull(ordinal2) ? null : reader.GetValue(ordinal2) as string);
+	                    row.m_cItemExtra_title = (reader.IsDBNull(ordinal2) ? null : reader.GetValue(ordinal2) as string);
 	                }
                     if (ordinal3 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_sort_title = (reader.IsDBNull(ordinal3) ? null : reader.GetValue(ordinal3) as string);
+	                    row.m_cItemExtra_sort_title = (reader.IsDBNull(ordinal3) ? null : reader.GetValue(ordinal3) as string);
 	                }
                     if (ordinal4 >= 0)
                     {
 	                    // "as long?" gives null both for NULL and for a value that is not boxed as
 	                    // a 64-bit integer. Either way the count reads as missing, and no error is
 	                    // raised.
-	                    cItemExtraObject.m_cItemExtra_disc_count = (reader.IsDBNull(ordinal4) ? null : reader.GetValue(ordinal4) as long?);
+	                    row.m_cItemExtra_disc_count = (reader.IsDBNull(ordinal4) ? null : reader.GetValue(ordinal4) as long?);
 	                }
                     if (ordinal5 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_track_count = (reader.IsDBNull(ordinal5) ? null : reader.GetValue(ordinal5) as long?);
+	                    row.m_cItemExtra_track_count = (reader.IsDBNull(ordinal5) ? null : reader.GetValue(ordinal5) as long?);
 	                }
                     if (ordinal6 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_artwork_cache_id = (long)reader.GetValue(ordinal6);
+	                    row.m_cItemExtra_artwork_cache_id = (long)reader.GetValue(ordinal6);
 	                }
                     if (ordinal7 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_location_type = (long)reader.GetValue(ordinal7);
+	                    row.m_cItemExtra_location_type = (long)reader.GetValue(ordinal7);
 	                }
                     if (ordinal8 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_location = (reader.IsDBNull(ordinal8) ? null : reader.GetValue(ordinal8) as string);
+	                    row.m_cItemExtra_location = (reader.IsDBNull(ordinal8) ? null : reader.GetValue(ordinal8) as string);
 	                }
                     if (ordinal9 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_extension = (long)reader.GetValue(ordinal9);
+	                    row.m_cItemExtra_extension = (long)reader.GetValue(ordinal9);
 	                }
                     if (ordinal10 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_date_created = (long)reader.GetValue(ordinal10);
+	                    row.m_cItemExtra_date_created = (long)reader.GetValue(ordinal10);
 	                }
                     if (ordinal11 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_file_size = (long)reader.GetValue(ordinal11);
+	                    row.m_cItemExtra_file_size = (long)reader.GetValue(ordinal11);
 	                }
                     if (ordinal12 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_file_creator = (long)reader.GetValue(ordinal12);
+	                    row.m_cItemExtra_file_creator = (long)reader.GetValue(ordinal12);
 	                }
                     if (ordinal13 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_file_type = (long)reader.GetValue(ordinal13);
+	                    row.m_cItemExtra_file_type = (long)reader.GetValue(ordinal13);
 	                }
                     if (ordinal14 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_num_dir_levels_file = (long)reader.GetValue(ordinal14);
+	                    row.m_cItemExtra_num_dir_levels_file = (long)reader.GetValue(ordinal14);
 	                }
                     if (ordinal15 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_num_dir_levels_lib = (long)reader.GetValue(ordinal15);
+	                    row.m_cItemExtra_num_dir_levels_lib = (long)reader.GetValue(ordinal15);
 	                }
                     if (ordinal16 >= 0)
                     {
 	                    // The blob is kept as the array the reader returned. NULL, or a value that
 	                    // is not a byte array, becomes null.
-	                    cItemExtraObject.m_cItemExtra_integrity = (reader.IsDBNull(ordinal16) ? null : reader.GetValue(ordinal16) as byte[]);
+	                    row.m_cItemExtra_integrity = (reader.IsDBNull(ordinal16) ? null : reader.GetValue(ordinal16) as byte[]);
 	                }
                     if (ordinal17 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_media_kind = (long)reader.GetValue(ordinal17);
+	                    row.m_cItemExtra_media_kind = (long)reader.GetValue(ordinal17);
 	                }
                     if (ordinal18 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_date_modified = (long)reader.GetValue(ordinal18);
+	                    row.m_cItemExtra_date_modified = (long)reader.GetValue(ordinal18);
 	                }
                     if (ordinal19 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_year = (reader.IsDBNull(ordinal19) ? null : reader.GetValue(ordinal19) as long?);
+	                    row.m_cItemExtra_year = (reader.IsDBNull(ordinal19) ? null : reader.GetValue(ordinal19) as long?);
 	                }
                     if (ordinal20 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_content_rating = (long)reader.GetValue(ordinal20);
+	                    row.m_cItemExtra_content_rating = (long)reader.GetValue(ordinal20);
 	                }
                     if (ordinal21 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_content_rating_level = (long)reader.GetValue(ordinal21);
+	                    row.m_cItemExtra_content_rating_level = (long)reader.GetValue(ordinal21);
 	                }
                     if (ordinal22 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_is_user_disabled = (long)reader.GetValue(ordinal22);
+	                    row.m_cItemExtra_is_user_disabled = (long)reader.GetValue(ordinal22);
 	                }
                     if (ordinal23 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_remember_bookmark = (long)reader.GetValue(ordinal23);
+	                    row.m_cItemExtra_remember_bookmark = (long)reader.GetValue(ordinal23);
 	                }
                     if (ordinal24 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_exclude_from_shuffle = (long)reader.GetValue(ordinal24);
+	                    row.m_cItemExtra_exclude_from_shuffle = (long)reader.GetValue(ordinal24);
 	                }
                     if (ordinal25 >= 0)
                     {
@@ -760,308 +760,308 @@ namespace PhotoLibrary
 	                    // double. A NULL, or an integer stored in this column, throws
 	                    // InvalidCastException. This applies to all four *_time_ms fields and to
 	                    // sample_rate.
-	                    cItemExtraObject.m_cItemExtra_start_time_ms = (double)reader.GetValue(ordinal25);
+	                    row.m_cItemExtra_start_time_ms = (double)reader.GetValue(ordinal25);
 	                }
                     if (ordinal26 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_stop_time_ms = (double)reader.GetValue(ordinal26);
+	                    row.m_cItemExtra_stop_time_ms = (double)reader.GetValue(ordinal26);
 	                }
                     if (ordinal27 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_total_time_ms = (double)reader.GetValue(ordinal27);
+	                    row.m_cItemExtra_total_time_ms = (double)reader.GetValue(ordinal27);
 	                }
                     if (ordinal28 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_total_burn_time_ms = (double)reader.GetValue(ordinal28);
+	                    row.m_cItemExtra_total_burn_time_ms = (double)reader.GetValue(ordinal28);
 	                }
                     if (ordinal29 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_bpm = (reader.IsDBNull(ordinal29) ? null : reader.GetValue(ordinal29) as long?);
+	                    row.m_cItemExtra_bpm = (reader.IsDBNull(ordinal29) ? null : reader.GetValue(ordinal29) as long?);
 	                }
                     if (ordinal30 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_relative_volume = (reader.IsDBNull(ordinal30) ? null : reader.GetValue(ordinal30) as long?);
+	                    row.m_cItemExtra_relative_volume = (reader.IsDBNull(ordinal30) ? null : reader.GetValue(ordinal30) as long?);
 	                }
                     if (ordinal31 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_eq_preset = (reader.IsDBNull(ordinal31) ? null : reader.GetValue(ordinal31) as string);
+	                    row.m_cItemExtra_eq_preset = (reader.IsDBNull(ordinal31) ? null : reader.GetValue(ordinal31) as string);
 	                }
                     if (ordinal32 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_genius_id = (long)reader.GetValue(ordinal32);
+	                    row.m_cItemExtra_genius_id = (long)reader.GetValue(ordinal32);
 	                }
                     if (ordinal33 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_comment = (reader.IsDBNull(ordinal33) ? null : reader.GetValue(ordinal33) as string);
+	                    row.m_cItemExtra_comment = (reader.IsDBNull(ordinal33) ? null : reader.GetValue(ordinal33) as string);
 	                }
                     if (ordinal34 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_grouping = (reader.IsDBNull(ordinal34) ? null : reader.GetValue(ordinal34) as string);
+	                    row.m_cItemExtra_grouping = (reader.IsDBNull(ordinal34) ? null : reader.GetValue(ordinal34) as string);
 	                }
                     if (ordinal35 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_description = (reader.IsDBNull(ordinal35) ? null : reader.GetValue(ordinal35) as string);
+	                    row.m_cItemExtra_description = (reader.IsDBNull(ordinal35) ? null : reader.GetValue(ordinal35) as string);
 	                }
                     if (ordinal36 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_description_long = (reader.IsDBNull(ordinal36) ? null : reader.GetValue(ordinal36) as string);
+	                    row.m_cItemExtra_description_long = (reader.IsDBNull(ordinal36) ? null : reader.GetValue(ordinal36) as string);
 	                }
                     if (ordinal37 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_collection_description = (reader.IsDBNull(ordinal37) ? null : reader.GetValue(ordinal37) as string);
+	                    row.m_cItemExtra_collection_description = (reader.IsDBNull(ordinal37) ? null : reader.GetValue(ordinal37) as string);
 	                }
                     if (ordinal38 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_is_ota_purchased = (long)reader.GetValue(ordinal38);
+	                    row.m_cItemExtra_is_ota_purchased = (long)reader.GetValue(ordinal38);
 	                }
                     if (ordinal39 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_is_compilation = (long)reader.GetValue(ordinal39);
+	                    row.m_cItemExtra_is_compilation = (long)reader.GetValue(ordinal39);
 	                }
                     if (ordinal40 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_is_itunes_u = (long)reader.GetValue(ordinal40);
+	                    row.m_cItemExtra_is_itunes_u = (long)reader.GetValue(ordinal40);
 	                }
                     if (ordinal41 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_is_audible_audio_book = (long)reader.GetValue(ordinal41);
+	                    row.m_cItemExtra_is_audible_audio_book = (long)reader.GetValue(ordinal41);
 	                }
                     if (ordinal42 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_copyright = (reader.IsDBNull(ordinal42) ? null : reader.GetValue(ordinal42) as string);
+	                    row.m_cItemExtra_copyright = (reader.IsDBNull(ordinal42) ? null : reader.GetValue(ordinal42) as string);
 	                }
                     if (ordinal43 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_chosen_by_auto_fill = (long)reader.GetValue(ordinal43);
+	                    row.m_cItemExtra_chosen_by_auto_fill = (long)reader.GetValue(ordinal43);
 	                }
                     if (ordinal44 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_is_temporary_cloud_download = (long)reader.GetValue(ordinal44);
+	                    row.m_cItemExtra_is_temporary_cloud_download = (long)reader.GetValue(ordinal44);
 	                }
                     if (ordinal45 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_is_podcast = (long)reader.GetValue(ordinal45);
+	                    row.m_cItemExtra_is_podcast = (long)reader.GetValue(ordinal45);
 	                }
                     if (ordinal46 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_external_guid = (reader.IsDBNull(ordinal46) ? null : reader.GetValue(ordinal46) as string);
+	                    row.m_cItemExtra_external_guid = (reader.IsDBNull(ordinal46) ? null : reader.GetValue(ordinal46) as string);
 	                }
                     if (ordinal47 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_feed_url = (reader.IsDBNull(ordinal47) ? null : reader.GetValue(ordinal47) as string);
+	                    row.m_cItemExtra_feed_url = (reader.IsDBNull(ordinal47) ? null : reader.GetValue(ordinal47) as string);
 	                }
                     if (ordinal48 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_store_kind = (long)reader.GetValue(ordinal48);
+	                    row.m_cItemExtra_store_kind = (long)reader.GetValue(ordinal48);
 	                }
                     if (ordinal49 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_date_purchased = (long)reader.GetValue(ordinal49);
+	                    row.m_cItemExtra_date_purchased = (long)reader.GetValue(ordinal49);
 	                }
                     if (ordinal50 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_date_released = (long)reader.GetValue(ordinal50);
+	                    row.m_cItemExtra_date_released = (long)reader.GetValue(ordinal50);
 	                }
                     if (ordinal51 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_account_id = (long)reader.GetValue(ordinal51);
+	                    row.m_cItemExtra_account_id = (long)reader.GetValue(ordinal51);
 	                }
                     if (ordinal52 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_key_versions = (long)reader.GetValue(ordinal52);
+	                    row.m_cItemExtra_key_versions = (long)reader.GetValue(ordinal52);
 	                }
                     if (ordinal53 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_key_platform_id = (long)reader.GetValue(ordinal53);
+	                    row.m_cItemExtra_key_platform_id = (long)reader.GetValue(ordinal53);
 	                }
                     if (ordinal54 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_key_id = (long)reader.GetValue(ordinal54);
+	                    row.m_cItemExtra_key_id = (long)reader.GetValue(ordinal54);
 	                }
                     if (ordinal55 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_store_item_id = (long)reader.GetValue(ordinal55);
+	                    row.m_cItemExtra_store_item_id = (long)reader.GetValue(ordinal55);
 	                }
                     if (ordinal56 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_store_artist_id = (long)reader.GetValue(ordinal56);
+	                    row.m_cItemExtra_store_artist_id = (long)reader.GetValue(ordinal56);
 	                }
                     if (ordinal57 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_store_composer_id = (long)reader.GetValue(ordinal57);
+	                    row.m_cItemExtra_store_composer_id = (long)reader.GetValue(ordinal57);
 	                }
                     if (ordinal58 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_store_genre_id = (long)reader.GetValue(ordinal58);
+	                    row.m_cItemExtra_store_genre_id = (long)reader.GetValue(ordinal58);
 	                }
                     if (ordinal59 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_store_playlist_id = (long)reader.GetValue(ordinal59);
+	                    row.m_cItemExtra_store_playlist_id = (long)reader.GetValue(ordinal59);
 	                }
                     if (ordinal60 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_storefront_id = (long)reader.GetValue(ordinal60);
+	                    row.m_cItemExtra_storefront_id = (long)reader.GetValue(ordinal60);
 	                }
                     if (ordinal61 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_redownload_action_params = (reader.IsDBNull(ordinal61) ? null : reader.GetValue(ordinal61) as string);
+	                    row.m_cItemExtra_redownload_action_params = (reader.IsDBNull(ordinal61) ? null : reader.GetValue(ordinal61) as string);
 	                }
                     if (ordinal62 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_artwork_url = (reader.IsDBNull(ordinal62) ? null : reader.GetValue(ordinal62) as string);
+	                    row.m_cItemExtra_artwork_url = (reader.IsDBNull(ordinal62) ? null : reader.GetValue(ordinal62) as string);
 	                }
                     if (ordinal63 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_store_xid = (reader.IsDBNull(ordinal63) ? null : reader.GetValue(ordinal63) as string);
+	                    row.m_cItemExtra_store_xid = (reader.IsDBNull(ordinal63) ? null : reader.GetValue(ordinal63) as string);
 	                }
                     if (ordinal64 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_store_flavor = (reader.IsDBNull(ordinal64) ? null : reader.GetValue(ordinal64) as string);
+	                    row.m_cItemExtra_store_flavor = (reader.IsDBNull(ordinal64) ? null : reader.GetValue(ordinal64) as string);
 	                }
                     if (ordinal65 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_store_saga_id = (long)reader.GetValue(ordinal65);
+	                    row.m_cItemExtra_store_saga_id = (long)reader.GetValue(ordinal65);
 	                }
                     if (ordinal66 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_store_matched_status = (long)reader.GetValue(ordinal66);
+	                    row.m_cItemExtra_store_matched_status = (long)reader.GetValue(ordinal66);
 	                }
                     if (ordinal67 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_store_redownloaded_status = (long)reader.GetValue(ordinal67);
+	                    row.m_cItemExtra_store_redownloaded_status = (long)reader.GetValue(ordinal67);
 	                }
                     if (ordinal68 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_audio_format = (long)reader.GetValue(ordinal68);
+	                    row.m_cItemExtra_audio_format = (long)reader.GetValue(ordinal68);
 	                }
                     if (ordinal69 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_sample_rate = (double)reader.GetValue(ordinal69);
+	                    row.m_cItemExtra_sample_rate = (double)reader.GetValue(ordinal69);
 	                }
                     if (ordinal70 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_duration = (long)reader.GetValue(ordinal70);
+	                    row.m_cItemExtra_duration = (long)reader.GetValue(ordinal70);
 	                }
                     if (ordinal71 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_gapless_heuristic_info = (long)reader.GetValue(ordinal71);
+	                    row.m_cItemExtra_gapless_heuristic_info = (long)reader.GetValue(ordinal71);
 	                }
                     if (ordinal72 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_gapless_encoding_delay = (long)reader.GetValue(ordinal72);
+	                    row.m_cItemExtra_gapless_encoding_delay = (long)reader.GetValue(ordinal72);
 	                }
                     if (ordinal73 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_gapless_encoding_drain = (long)reader.GetValue(ordinal73);
+	                    row.m_cItemExtra_gapless_encoding_drain = (long)reader.GetValue(ordinal73);
 	                }
                     if (ordinal74 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_gapless_last_frame_resynch = (long)reader.GetValue(ordinal74);
+	                    row.m_cItemExtra_gapless_last_frame_resynch = (long)reader.GetValue(ordinal74);
 	                }
                     if (ordinal75 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_analysis_inhibit_flags = (long)reader.GetValue(ordinal75);
+	                    row.m_cItemExtra_analysis_inhibit_flags = (long)reader.GetValue(ordinal75);
 	                }
                     if (ordinal76 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_audio_fingerprint = (long)reader.GetValue(ordinal76);
+	                    row.m_cItemExtra_audio_fingerprint = (long)reader.GetValue(ordinal76);
 	                }
                     if (ordinal77 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_volume_normalization_energy = (long)reader.GetValue(ordinal77);
+	                    row.m_cItemExtra_volume_normalization_energy = (long)reader.GetValue(ordinal77);
 	                }
                     if (ordinal78 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_is_rental = (long)reader.GetValue(ordinal78);
+	                    row.m_cItemExtra_is_rental = (long)reader.GetValue(ordinal78);
 	                }
                     if (ordinal79 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_is_demo = (long)reader.GetValue(ordinal79);
+	                    row.m_cItemExtra_is_demo = (long)reader.GetValue(ordinal79);
 	                }
                     if (ordinal80 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_rental_duration = (long)reader.GetValue(ordinal80);
+	                    row.m_cItemExtra_rental_duration = (long)reader.GetValue(ordinal80);
 	                }
                     if (ordinal81 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_rental_playback_duration = (long)reader.GetValue(ordinal81);
+	                    row.m_cItemExtra_rental_playback_duration = (long)reader.GetValue(ordinal81);
 	                }
                     if (ordinal82 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_rental_playback_date_started = (long)reader.GetValue(ordinal82);
+	                    row.m_cItemExtra_rental_playback_date_started = (long)reader.GetValue(ordinal82);
 	                }
                     if (ordinal83 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_rental_date_started = (long)reader.GetValue(ordinal83);
+	                    row.m_cItemExtra_rental_date_started = (long)reader.GetValue(ordinal83);
 	                }
                     if (ordinal84 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_has_alternate_audio = (long)reader.GetValue(ordinal84);
+	                    row.m_cItemExtra_has_alternate_audio = (long)reader.GetValue(ordinal84);
 	                }
                     if (ordinal85 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_has_subtitles = (long)reader.GetValue(ordinal85);
+	                    row.m_cItemExtra_has_subtitles = (long)reader.GetValue(ordinal85);
 	                }
                     if (ordinal86 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_is_hd = (long)reader.GetValue(ordinal86);
+	                    row.m_cItemExtra_is_hd = (long)reader.GetValue(ordinal86);
 	                }
                     if (ordinal87 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_season_number = (long)reader.GetValue(ordinal87);
+	                    row.m_cItemExtra_season_number = (long)reader.GetValue(ordinal87);
 	                }
                     if (ordinal88 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_audio_language = (long)reader.GetValue(ordinal88);
+	                    row.m_cItemExtra_audio_language = (long)reader.GetValue(ordinal88);
 	                }
                     if (ordinal89 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_audio_track_index = (long)reader.GetValue(ordinal89);
+	                    row.m_cItemExtra_audio_track_index = (long)reader.GetValue(ordinal89);
 	                }
                     if (ordinal90 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_audio_track_id = (long)reader.GetValue(ordinal90);
+	                    row.m_cItemExtra_audio_track_id = (long)reader.GetValue(ordinal90);
 	                }
                     if (ordinal91 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_subtitle_language = (long)reader.GetValue(ordinal91);
+	                    row.m_cItemExtra_subtitle_language = (long)reader.GetValue(ordinal91);
 	                }
                     if (ordinal92 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_subtitle_track_index = (long)reader.GetValue(ordinal92);
+	                    row.m_cItemExtra_subtitle_track_index = (long)reader.GetValue(ordinal92);
 	                }
                     if (ordinal93 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_subtitle_track_id = (long)reader.GetValue(ordinal93);
+	                    row.m_cItemExtra_subtitle_track_id = (long)reader.GetValue(ordinal93);
 	                }
                     if (ordinal94 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_episode_id = (reader.IsDBNull(ordinal94) ? null : reader.GetValue(ordinal94) as string);
+	                    row.m_cItemExtra_episode_id = (reader.IsDBNull(ordinal94) ? null : reader.GetValue(ordinal94) as string);
 	                }
                     if (ordinal95 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_network_name = (reader.IsDBNull(ordinal95) ? null : reader.GetValue(ordinal95) as string);
+	                    row.m_cItemExtra_network_name = (reader.IsDBNull(ordinal95) ? null : reader.GetValue(ordinal95) as string);
 	                }
                     if (ordinal96 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_extended_content_rating = (reader.IsDBNull(ordinal96) ? null : reader.GetValue(ordinal96) as string);
+	                    row.m_cItemExtra_extended_content_rating = (reader.IsDBNull(ordinal96) ? null : reader.GetValue(ordinal96) as string);
 	                }
                     if (ordinal97 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_movie_info = (reader.IsDBNull(ordinal97) ? null : reader.GetValue(ordinal97) as string);
+	                    row.m_cItemExtra_movie_info = (reader.IsDBNull(ordinal97) ? null : reader.GetValue(ordinal97) as string);
 	                }
                     if (ordinal98 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_bit_rate = (long)reader.GetValue(ordinal98);
+	                    row.m_cItemExtra_bit_rate = (long)reader.GetValue(ordinal98);
 	                }
                     if (ordinal99 >= 0)
                     {
-	                    cItemExtraObject.m_cItemExtra_pending_genius_checksum = (long)reader.GetValue(ordinal99);
+	                    row.m_cItemExtra_pending_genius_checksum = (long)reader.GetValue(ordinal99);
 	                }
                     // The item id is the key. The indexer overwrites any earlier entry, so if two
                     // rows share an item_pid, the row read last wins. If item_pid is absent from
                     // the result set, every row gets key 0 and only the last one is kept.
-                    result[cItemExtraObject.m_cItemExtra_Item_pid] = cItemExtraObject;
+                    result[row.m_cItemExtra_Item_pid] = row;
                 }
             }
             return result;

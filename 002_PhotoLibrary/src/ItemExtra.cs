@@ -13,7 +13,7 @@ namespace PhotoLibrary
     {
         internal long ItemPid
         {
-            get { return m_cItemExtra_Item_pid; }
+            get { return m_cItemExtra_item_pid; }
         }
         internal string Title
         {
@@ -411,7 +411,7 @@ namespace PhotoLibrary
         {
             get { return m_cItemExtra_pending_genius_checksum; }
         }
-        private long m_cItemExtra_Item_pid;
+        private long m_cItemExtra_item_pid;
         /// <summary>
         /// A field keeps this initializer only when its column is absent from the result set. If
         /// the column is present and holds NULL, the loader writes null over it, so callers can see
@@ -652,7 +652,7 @@ namespace PhotoLibrary
 	                    // type, throws InvalidCastException and stops the whole load. The same
 	                    // rule holds for every field read with a plain (long) or (double) cast
 	                    // below.
-	                    row.m_cItemExtra_Item_pid = (long)reader.GetValue(ordinal);
+	                    row.m_cItemExtra_item_pid = (long)reader.GetValue(ordinal);
 	                }
                     if (ordinal2 >= 0)
                     {
@@ -1061,7 +1061,7 @@ namespace PhotoLibrary
                     // The item id is the key. The indexer overwrites any earlier entry, so if two
                     // rows share an item_pid, the row read last wins. If item_pid is absent from
                     // the result set, every row gets key 0 and only the last one is kept.
-                    result[row.m_cItemExtra_Item_pid] = row;
+                    result[row.m_cItemExtra_item_pid] = row;
                 }
             }
             return result;

@@ -103,7 +103,7 @@ namespace Tests
 
 
     [Fact]
-    public void TotalCountIsTheLargestArtworkCacheId()
+    public void MaxArtworkCacheIdIsTheLargestCacheId()
     {
       IRecordIndex media = OpenIndex( c =>
       {
@@ -111,7 +111,7 @@ namespace Tests
         foreach ( string id in new[] { "12", "abc", "7" } )
           Insert( c, "artwork_info", "cache_id", id );
       } );
-      Assert.Equal( 12, media.TotalCount );
+      Assert.Equal( 12, media.MaxArtworkCacheId );
     }
 
 

@@ -85,19 +85,19 @@ namespace PhotoLibrary
 
         // The ids and the count come from the first source that reports one; -1 means none.
 
-        public long FirstId
+        public long DatabaseId
         {
-            get { return FirstReported(source => source.FirstId); }
+            get { return FirstReported(source => source.DatabaseId); }
         }
 
-        public long LastId
+        public long PrimaryContainerId
         {
-            get { return FirstReported(source => source.LastId); }
+            get { return FirstReported(source => source.PrimaryContainerId); }
         }
 
-        public long TotalCount
+        public long MaxArtworkCacheId
         {
-            get { return FirstReported(source => source.TotalCount); }
+            get { return FirstReported(source => source.MaxArtworkCacheId); }
         }
 
         private long FirstReported(Func<IRecordIndex, long> read)

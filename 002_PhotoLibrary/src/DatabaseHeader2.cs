@@ -185,7 +185,7 @@ namespace PhotoLibrary
         /// <summary>
         /// The database id.
         /// </summary>
-        public long FirstId
+        public long DatabaseId
         {
             get { return (long)databaseId; }
         }
@@ -193,7 +193,7 @@ namespace PhotoLibrary
         /// <summary>
         /// The id of the master playlist, the primary container; -1 when there is none.
         /// </summary>
-        public long LastId
+        public long PrimaryContainerId
         {
             get
             {
@@ -205,7 +205,7 @@ namespace PhotoLibrary
         /// <summary>
         /// Always -1: the track records carry no artwork cache id.
         /// </summary>
-        public long TotalCount
+        public long MaxArtworkCacheId
         {
             get { return -1; }
         }

@@ -85,7 +85,7 @@ namespace PhotoLibrary
                     try
                     {
                         // Only the first DbInfo row is kept. If the table yields none, _dbInfo
-                        // stays null and FirstId and LastId then report -1.
+                        // stays null and DatabaseId and PrimaryContainerId then report -1.
                         foreach (KeyValuePair<long, DbInfo> pair in DbInfo.LoadAll(_database, dbConnection, transaction))
                         {
                             _dbInfo = pair.Value;
@@ -175,7 +175,7 @@ namespace PhotoLibrary
             return list.FindIndex(matcher.MatchesId) >= 0;
         }
 
-        long IRecordIndex.FirstId
+        long IRecordIndex.DatabaseId
         {
             get
             {
@@ -190,7 +190,7 @@ namespace PhotoLibrary
             }
         }
 
-        long IRecordIndex.LastId
+        long IRecordIndex.PrimaryContainerId
         {
             get
             {
@@ -214,7 +214,7 @@ namespace PhotoLibrary
             }
         }
 
-        long IRecordIndex.TotalCount
+        long IRecordIndex.MaxArtworkCacheId
         {
             get
             {

@@ -474,13 +474,13 @@ namespace PhotoLibrary {
   ITrackMetadata
    FindRecord(long id);
   bool ContainsRecord(long id);
-  long FirstId {
+  long DatabaseId {
    get;
   }
-  long LastId {
+  long PrimaryContainerId {
    get;
   }
-  long TotalCount {
+  long MaxArtworkCacheId {
    get;
   }
   DatabaseHeader2 Snapshot();

@@ -79,11 +79,11 @@ internal static AfcFileStream Open(HouseArrestClient client, string path, FileAc
 DeviceSession session = client.Device;
 Common.Core.Func<AfcFileStream, HouseArrestClient, string, FileAccess, FileShare, FileMode, Common.Core.Func<AfcFileStream, HouseArrestClient, string, IntPtr, bool, bool, FileShare>> open = new Common.Core.Func<AfcFileStream, HouseArrestClient, string, FileAccess, FileShare, FileMode, Common.Core.Func<AfcFileStream, HouseArrestClient, string, IntPtr, bool, bool, FileShare>>(OpenCore);
 Common.Core.Func<AfcFileStream, HouseArrestClient, string, IntPtr, bool, bool, FileShare> streamCreator = creator ?? ((owner, filePath, fileHandle, readable, writable, fileShare) => new AfcFileStream(owner, filePath, fileHandle, readable, writable, fileShare));
-return (AfcFileStream)session.InvokeOnDispatcher((Delegate)open, new object[] { client, path, access, share, mode, streamCreator });
+return (AfcFileStream)session.InvokeOnDispatcher(open, new object[] { client, path, access, share, mode, streamCreator });
 }
 private static AfcFileStream OpenCore(HouseArrestClient client, string path, FileAccess access, FileShare share, FileMode mode, Common.Core.Func<AfcFileStream, HouseArrestClient, string, IntPtr, bool, bool, FileShare> creator) {
 AfcFileStream stream = null;
-AfcOpenMode? openMode = default(AfcOpenMode?);
+AfcOpenMode? openMode = null;
 // FileMode maps to a device open mode. Any combination left unmapped keeps openMode null, and
 // OpenCore then returns null instead of throwing. OpenOrCreate always gives null, and so do Open
 // with an access value outside Read, Write and ReadWrite, and Append without Write-only access.
@@ -92,32 +92,32 @@ case FileMode.CreateNew:
 case FileMode.Create:
 case FileMode.Truncate:
 if (access == FileAccess.Write) {
-openMode = new AfcOpenMode?(AfcOpenMode.CreateWrite);
+openMode = AfcOpenMode.CreateWrite;
 }
 else if (access == FileAccess.ReadWrite) {
-openMode = new AfcOpenMode?(AfcOpenMode.CreateReadWrite);
+openMode = AfcOpenMode.CreateReadWrite;
 }
 else {
 // Read-only access with a create or truncate mode still opens the file read-write. The create
 // modes come only as write or read-write variants.
-openMode = new AfcOpenMode?(AfcOpenMode.CreateReadWrite);
+openMode = AfcOpenMode.CreateReadWrite;
 }
 break;
 case FileMode.Open:
 if (access == FileAccess.Read) {
-openMode = new AfcOpenMode?(AfcOpenMode.Read);
+openMode = AfcOpenMode.Read;
 }
 else if (access == FileAccess.Write) {
-openMode = new AfcOpenMode?(AfcOpenMode.Write);
+openMode = AfcOpenMode.Write;
 }
 else if (access == FileAccess.ReadWrite) {
-openMode = new AfcOpenMode?(AfcOpenMode.ReadWrite);
+openMode = AfcOpenMode.ReadWrite;
 }
 break;
 case FileMode.Append:
 if (access == FileAccess.Write) {
 // Append opens the file in plain Write mode, so the position is not moved to the end here.
-openMode = new AfcOpenMode?(AfcOpenMode.Write);
+openMode = AfcOpenMode.Write;
 }
 break;
 }
@@ -144,10 +144,10 @@ CoreFoundationNative.ReleaseCFObject(cfPath);
 return stream;
 }
 public bool ImportFrom(Stream stream, int bufferSize = 4096, bool closeStream = false) {
-return client.DownloadFile(this, stream, bufferSize, closeStream, (Common.Core.Synchronization.CancelationObject)null);
+return client.DownloadFile(this, stream, bufferSize, closeStream, null);
 }
 public bool ExportTo(Stream stream, int bufferSize = 4096, bool closeStream = true) {
-return client.UploadFile(this, stream, bufferSize, closeStream, (Common.Core.Synchronization.CancelationObject)null);
+return client.UploadFile(this, stream, bufferSize, closeStream, null);
 }
 /// <summary>
 /// The file's content as a Stream positioned at its start: the device file is read whole into
@@ -215,7 +215,7 @@ private byte[] ReadBytesCore(long offset, uint count) {
 byte[] data = null;
 // Counts at or above int.MaxValue are refused because the unmanaged buffer size is passed to
 // AllocHGlobal as an int; such a call returns null.
-if (count < 2147483647u) {
+if (count < int.MaxValue) {
 // A seek is sent only when the device position differs from the requested offset, which saves a
 // round trip for sequential reads. If the seek fails, the read is skipped and null is returned.
 if (GetPositionCore() == offset || SeekCore(offset, SeekOrigin.Begin)) {

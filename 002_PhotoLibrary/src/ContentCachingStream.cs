@@ -231,7 +231,7 @@ namespace PhotoLibrary
                    
                         // The cursor advances by bytesToCopy even if Read returns fewer bytes; the
                         // ranges list is relied on to match what the stream holds.
-                        int read = fsContentCached.Read(byteBufferRead, (int)intCurrentReadOffset, (int)bytesToCopy);
+                        fsContentCached.Read(byteBufferRead, (int)intCurrentReadOffset, (int)bytesToCopy);
                         oIntCounter += bytesToCopy;
                     }
                 }

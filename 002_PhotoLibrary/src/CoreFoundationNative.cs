@@ -1072,51 +1072,51 @@ namespace PhotoLibrary
 
         public static IntPtr CreateCFNumber(Double obj)
         {
-            return CreateCFNumber((object)obj, NumberType.Float64);
+            return CreateCFNumber(obj, NumberType.Float64);
         }
 
         public static IntPtr CreateCFNumber(Single obj)
         {
-            return CreateCFNumber((object)obj, NumberType.Float32);
+            return CreateCFNumber(obj, NumberType.Float32);
         }
 
         public static IntPtr CreateCFNumber(Int64 obj)
         {
-            return CreateCFNumber((object)obj, NumberType.SInt64);
+            return CreateCFNumber(obj, NumberType.SInt64);
         }
 
         public static IntPtr CreateCFNumber(UInt64 obj)
         {
             // The bit pattern is stored as signed 64-bit, so values above long.MaxValue read back
             // negative. For example, ulong.MaxValue comes back as -1.
-            return CreateCFNumber((object)obj, NumberType.SInt64);
+            return CreateCFNumber(obj, NumberType.SInt64);
         }
 
         public static IntPtr CreateCFNumber(Int32 obj)
         {
-            return CreateCFNumber((object)obj, NumberType.SInt32);
+            return CreateCFNumber(obj, NumberType.SInt32);
         }
 
         public static IntPtr CreateCFNumber(UInt32 obj)
         {
             // The bit pattern is stored as signed 32-bit, so 4294967295 reads back as -1.
-            return CreateCFNumber((object)obj, NumberType.SInt32);
+            return CreateCFNumber(obj, NumberType.SInt32);
         }
 
         public static IntPtr CreateCFNumber(Int16 obj)
         {
-            return CreateCFNumber((object)obj, NumberType.SInt16);
+            return CreateCFNumber(obj, NumberType.SInt16);
         }
 
         public static IntPtr CreateCFNumber(UInt16 obj)
         {
             // The bit pattern is stored as signed 16-bit, so 40000 reads back as -25536.
-            return CreateCFNumber((object)obj, NumberType.SInt16);
+            return CreateCFNumber(obj, NumberType.SInt16);
         }
 
         public static IntPtr CreateCFNumber(Byte obj)
         {
-            return CreateCFNumber((object)obj, NumberType.SInt8);
+            return CreateCFNumber(obj, NumberType.SInt8);
         }
 
         #endregion

@@ -349,7 +349,7 @@ namespace PhotoLibrary
                     CloseFilesForCore(keys[i]);
                 }
 
-                int result = AFCConnectionClose(afcConnection);
+                AFCConnectionClose(afcConnection);
                 // Zeroing the field marks the client as closed and keeps a later call from closing
                 // the same handle twice.
                 afcConnection = IntPtr.Zero;
@@ -826,7 +826,7 @@ namespace PhotoLibrary
 			// A null factory lets AfcFileStream.Open choose its default stream type.
 			return AttachedDevice.InvokeOnDispatcher<AfcFileStream,
                 string, FileAccess, FileShare, FileMode, Common.Core.Func<AfcFileStream, HouseArrestClient, string, nint, bool, bool, FileShare>>(OpenFileCore,
-					path, access, share, mode, (Common.Core.Func<AfcFileStream, HouseArrestClient, string, nint, bool, bool, FileShare>)null);
+					path, access, share, mode, null);
 		}
 
 
@@ -1294,11 +1294,11 @@ namespace PhotoLibrary
 			{
 				if (files != null)
 				{
-					bool removed = files.Remove(file);
+					files.Remove(file);
 					// The emptied list is removed so closed paths do not stay as keys.
 					if (files.Count == 0)
 					{
-						bool pathRemoved = openFiles.Remove(path);
+						openFiles.Remove(path);
 					}
 				}
 			}
@@ -1323,7 +1323,7 @@ namespace PhotoLibrary
 			{
 				file.Close();
 			}
-			bool removed = openFiles.Remove(path);
+			openFiles.Remove(path);
 		}
 		#endregion public methods
 

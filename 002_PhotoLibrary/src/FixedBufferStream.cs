@@ -26,18 +26,18 @@ namespace PhotoLibrary
 		/// <param name="share">
 		/// A <see cref="FileShare"/> value passed to the base stream.
 		/// </param>
-		/// <param name="firstOption">
+		/// <param name="canRead">
 		/// A <see cref="bool"/> value passed to the base stream.
 		/// </param>
-		/// <param name="secondOption">
+		/// <param name="canWrite">
 		/// A <see cref="bool"/> value passed to the base stream.
 		/// </param>
 		public FixedBufferStream (HouseArrestClient client,
 		                  string path,FileShare share,
-		                  bool firstOption = true,
-		                  bool secondOption = true)
+		                  bool canRead = true,
+		                  bool canWrite = true)
 			: base(client, path, IntPtr.Zero,
-			       firstOption, secondOption,share)
+			       canRead, canWrite,share)
 		{
 		}
 		#endregion
@@ -115,10 +115,10 @@ namespace PhotoLibrary
 			case SeekOrigin.End:
 				// Seeking past the end is allowed; later reads there return an empty buffer and
 				// writes extend the length.
-				long temp = Length + offset;
-				if (temp < 0)
+				long indexFromEnd = Length + offset;
+				if (indexFromEnd < 0)
 					return false;
-				CurrentIndex = temp;
+				CurrentIndex = indexFromEnd;
 				break;
 				
 			default:

@@ -163,7 +163,7 @@ namespace PhotoLibrary
 		/// Locking is not supported by a plain stream, so both Lock and Unlock always report
 		/// failure.
 		/// </summary>
-		public override bool Lock(bool blocking = true)
+		public override bool Lock(bool exclusive = true)
 		{
 			return false;
 		}

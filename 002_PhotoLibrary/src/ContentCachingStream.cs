@@ -13,7 +13,7 @@ namespace PhotoLibrary
 {
     public sealed class ContentCachingStream : AfcFileStream
     {
-        private bool dispose;
+        private bool keepCache;
         
         private List<Int64Range> m_rngContentCached;
         private Stream m_fsContentCached;
@@ -26,10 +26,10 @@ namespace PhotoLibrary
 
         /*CONSTRUCTOR*/
         internal ContentCachingStream(HouseArrestClient parent, string path, IntPtr contextHandle, 
-            bool canRead, bool canWrite, FileShare fileShare, bool dispose = true)
+            bool canRead, bool canWrite, FileShare fileShare, bool keepCache = true)
             : base(parent, path, contextHandle, canRead, canWrite, fileShare)
         {
-            this.dispose = dispose;
+            this.keepCache = keepCache;
             m_fsContentCached = m_msContentCached;
             m_rngContentCached = m_rngCachedInMemory;
         }
@@ -76,7 +76,7 @@ namespace PhotoLibrary
         {
             if (!Closed)
             {
-                purgeReadAheadCache();
+                cacheWholeFile();
             }
 
             return m_fsContentCached;
@@ -349,8 +349,8 @@ namespace PhotoLibrary
 
         private bool setLengthLogic(ulong length)
         {
-            long lengthA = GetFileSize();
-            long lengthB = (long)length;
+            long oldLength = GetFileSize();
+            long newLength = (long)length;
 
             bool rtn = base.SetLength(length);
 
@@ -358,9 +358,9 @@ namespace PhotoLibrary
             {
                 // Repeated calls with the same length change nothing, so cache ranges are not
                 // altered twice.
-                if (lengthB != lengthA) //This check is for successive calls of SetLength with same value...
+                if (newLength != oldLength) //This check is for successive calls of SetLength with same value...
                 {
-                    if (lengthB > m_maxCacheSize)
+                    if (newLength > m_maxCacheSize)
                     {
                         startStorePreparation();
                     }
@@ -372,28 +372,28 @@ namespace PhotoLibrary
                         m_cOperationDone.WaitForFinished();
                     }
 
-                    m_fsContentCached.SetLength(lengthB);
+                    m_fsContentCached.SetLength(newLength);
                     
                     // Growing the file adds the new tail as a cached range; the underlying stream
                     // was extended just above, so those bytes read as zeros.
-                    if (lengthB > lengthA)
+                    if (newLength > oldLength)
                     {
-                        m_rngContentCached.Add(new Int64Range(lengthA, lengthB));
+                        m_rngContentCached.Add(new Int64Range(oldLength, newLength));
                     } //\IF
                     else //If setlength is SHORTER then before we need to swipe the cache bytes blocks
                     {                        
                         //Remove Fake bytes from Cached bytes
                         for (int i = 0; i < m_rngCachedInMemory.Count; )
                         {
-                            if (m_rngCachedInMemory[i].From >= lengthB)
+                            if (m_rngCachedInMemory[i].From >= newLength)
                             {
                                 m_rngCachedInMemory.RemoveAt(i);
                             }
                             else
                             {
-                                if (m_rngCachedInMemory[i].Contains(lengthB))
+                                if (m_rngCachedInMemory[i].Contains(newLength))
                                 {
-                                    m_rngCachedInMemory[i] = Int64Range.FromRange(m_rngCachedInMemory[i].Split(lengthB)[0]);
+                                    m_rngCachedInMemory[i] = Int64Range.FromRange(m_rngCachedInMemory[i].Split(newLength)[0]);
                                     i++;
                                 }
                                 else
@@ -408,15 +408,15 @@ namespace PhotoLibrary
                             //Remove Fake bytes from Content Cached
                             for (int i = 0; i < m_rngContentCached.Count; )
                             {
-                                if (m_rngContentCached[i].From >= lengthB)
+                                if (m_rngContentCached[i].From >= newLength)
                                 {
                                     m_rngContentCached.RemoveAt(i);
                                 }
                                 else
                                 {
-                                    if (m_rngContentCached[i].Contains(lengthB))
+                                    if (m_rngContentCached[i].Contains(newLength))
                                     {
-                                        m_rngContentCached[i] = Int64Range.FromRange(m_rngContentCached[i].Split(lengthB)[0]);
+                                        m_rngContentCached[i] = Int64Range.FromRange(m_rngContentCached[i].Split(newLength)[0]);
                                         i++;
                                     }
                                     else
@@ -451,10 +451,10 @@ namespace PhotoLibrary
         {
             try
             {
-                // When dispose is false the cache is discarded and its temporary file deleted;
+                // When keepCache is false the cache is discarded and its temporary file deleted;
                 // otherwise the whole file is read into the cache so CreateStream can still return
                 // it after closing.
-                if (!dispose)
+                if (!keepCache)
                 {
                     if (hasFileCached)
                     {
@@ -483,7 +483,7 @@ namespace PhotoLibrary
                 }
                 else
                 {
-                    purgeReadAheadCache();
+                    cacheWholeFile();
                 }
             }
             catch { }
@@ -492,7 +492,7 @@ namespace PhotoLibrary
         }
 
         //Fills every gap of the file that is not cached yet, so the cache holds the whole file
-        private void purgeReadAheadCache()
+        private void cacheWholeFile()
         {
             List<Int64Range> rngAll = new List<Int64Range>(m_rngCachedInMemory.Count + m_rngContentCached.Count);
 
@@ -580,7 +580,7 @@ namespace PhotoLibrary
                         // The file starts with an empty range list; the memory ranges move over
                         // only in storeOperationFinished, after the copy is complete.
                         m_rngContentCached = new List<Int64Range>();
-                        startOperationDone();
+                        startCopyMemoryToFile();
                     }
                     catch
                     {
@@ -589,13 +589,13 @@ namespace PhotoLibrary
             } //\IF
         }
 
-        private void startOperationDone()
+        private void startCopyMemoryToFile()
         {
-            new Thread(operationDone) { IsBackground = true }.Start(); 
+            new Thread(copyMemoryToFile) { IsBackground = true }.Start(); 
         }
         
         //This method runs on a background thread after the store buffer is full; it copies the blocks in memory to the cache file
-        private void operationDone()
+        private void copyMemoryToFile()
         {
             // setting jump size
             int intJmp = 65536;
@@ -710,9 +710,9 @@ namespace PhotoLibrary
 			private Int64Range m_rngBlock;
 			private byte[] m_blkBytes;
 			
-			public CacheEntry(long offset, byte[] blkBytes, long bytesToRead)
+			public CacheEntry(long offset, byte[] blkBytes, long length)
 			{
-				m_rngBlock = new Int64Range(offset, offset + bytesToRead);
+				m_rngBlock = new Int64Range(offset, offset + length);
 				this.m_blkBytes = blkBytes;
 			}
 

@@ -837,17 +837,17 @@ namespace PhotoLibrary
 		/// <param name="access">Desired access to file.</param>
 		/// <param name="share">Desired file share mode.</param>
 		/// <param name="mode">Desired file mode.</param>
-		/// <param name="exclusive">True to handle filesystem cache, false otherwise.</param>
+		/// <param name="keepCache">True to keep the cached content once the file is closed, false to discard it.</param>
 		/// <returns>Opened file object when succeed, null otherwise.</returns>
 		public AfcFileStream OpenFileWithFlag(string path, FileAccess access,
-			FileShare share, FileMode mode, bool exclusive)
+			FileShare share, FileMode mode, bool keepCache)
 		{
             Common.Core.Func<AfcFileStream, HouseArrestClient, string, nint, bool, bool, FileShare> streamFactory;
-            // The factory captures exclusive, so each stream opened through this path is a
+            // The factory captures keepCache, so each stream opened through this path is a
             // ContentCachingStream carrying that flag.
             streamFactory = delegate(HouseArrestClient client, string filePath, nint fileHandle, bool canRead, bool canWrite, FileShare fileShare)
                 {
-                    return new ContentCachingStream(client, filePath, fileHandle, canRead, canWrite, fileShare, exclusive);
+                    return new ContentCachingStream(client, filePath, fileHandle, canRead, canWrite, fileShare, keepCache);
                 }
             ;
             return AttachedDevice.InvokeOnDispatcher<AfcFileStream,

@@ -173,7 +173,7 @@ namespace PhotoLibrary
             return __CFStringMakeConstantString(GetCStringBytes(s));
         }
 
-        private static IntPtr CStringToCFString_Alt(string s)
+        private static IntPtr CreateCFStringFromCString(string s)
         {
             byte[] bytes = GetCStringBytes(s);
 
@@ -449,22 +449,22 @@ namespace PhotoLibrary
                 try
                 {
                     retVal = new Dictionary<string, string>();
-                    IntPtr k, q;
+                    IntPtr keyPtr, valuePtr;
 
                     // Ownership of the handle passes to this method. The finally block closes it
                     // even when Add throws on a duplicate key.
-                    while ((AFCKeyValueRead(handle, out k, out q) == 0))
+                    while ((AFCKeyValueRead(handle, out keyPtr, out valuePtr) == 0))
                     {
-                        string k2 = ReadNativeString(k), q2;
+                        string key = ReadNativeString(keyPtr), value;
 
                         // The value is read only when the key is non-empty. Reading stops at the
                         // first empty key or null value, and any pairs already read are returned.
-                        if (string.IsNullOrEmpty(k2) || (q2 = ReadNativeString(q)) == null)
+                        if (string.IsNullOrEmpty(key) || (value = ReadNativeString(valuePtr)) == null)
                         {
                             break;
                         }
 
-                        retVal.Add(k2, q2);
+                        retVal.Add(key, value);
                     }
                 }
                 finally
@@ -845,19 +845,19 @@ namespace PhotoLibrary
             if (handle != IntPtr.Zero)
             {
                 int count = CFArrayGetCount(handle);
-                NativeRange64 r = new NativeRange64 { Location = 0, Length = count };
-                NativeRange32 q = new NativeRange32 { Location = 0, Length = count };
+                NativeRange64 range64 = new NativeRange64 { Location = 0, Length = count };
+                NativeRange32 range32 = new NativeRange32 { Location = 0, Length = count };
                 IntPtr[] vals = new IntPtr[count];
 
                 // Only the range struct that matches the platform is passed. On any other platform
                 // vals stays all zero, so every element converts to null.
                 if (PlistReader.CurrentPlatform.Equals(Platform.X64))
                 {
-                    CFArrayGetValues(handle, r, vals);
+                    CFArrayGetValues(handle, range64, vals);
                 }
                 else if (PlistReader.CurrentPlatform.Equals(Platform.X86))
                 {
-                    CFArrayGetValues(handle, q, vals);
+                    CFArrayGetValues(handle, range32, vals);
                 }
 
                 retVal = new object[count];
@@ -881,23 +881,23 @@ namespace PhotoLibrary
             return retVal;
         }
 
-        public static IntPtr CreateCFArrayFromArray(Array d)
+        public static IntPtr CreateCFArrayFromArray(Array array)
         {
             IntPtr retVal;
 
-            if (d != null)
+            if (array != null)
             {
                 // Only one-dimensional arrays are converted. Any other rank gives IntPtr.Zero.
-                if (d.Rank == 1)
+                if (array.Rank == 1)
                 {
                     List<IntPtr> objs = new List<IntPtr>();
-                    for (var i = 0; i < d.Length; i++)
+                    for (var i = 0; i < array.Length; i++)
                     {
                         IntPtr obj;
 
                         // Elements that fail to convert are skipped, so indexes shift. For
                         // example, { 1, null, 3 } becomes a two-element CF array.
-                        if ((obj = ConvertObjectToCFType(d.GetValue(i))) != IntPtr.Zero)
+                        if ((obj = ConvertObjectToCFType(array.GetValue(i))) != IntPtr.Zero)
                         {
                             objs.Add(obj);
                         }
@@ -950,9 +950,9 @@ namespace PhotoLibrary
             return retVal;
         }
 
-        public static IntPtr GetCFBooleanConstant(bool obj)
+        public static IntPtr GetCFBooleanConstant(bool value)
         {
-            return GetConstant(obj ? "kCFBooleanTrue" : "kCFBooleanFalse");
+            return GetConstant(value ? "kCFBooleanTrue" : "kCFBooleanFalse");
         }
 
         #endregion

@@ -630,7 +630,7 @@ namespace PhotoLibrary
                                     m_fsContentCached.Position = intRead;
                                 }
                                 m_fsContentCached.Write(seqBytes, 0, intBr);
-                            } // \locck
+                            } // \lock
                         } // \if
                     } // \lock
 

@@ -177,7 +177,7 @@ namespace PhotoLibrary
 		Dictionary<string, List<AfcFileStream>> openFiles = new Dictionary<string, List<AfcFileStream>>();
 		#endregion private fields
 
-		#region contructor
+		#region constructor
 
 		/// <summary>
 		/// Only CreateCore builds instances, so a client always starts with a connection the native
@@ -191,7 +191,7 @@ namespace PhotoLibrary
 			this.bundleId = bundleId;
 			this.afcConnection = afcConnection;
 		}
-		#endregion contructor
+		#endregion constructor
 
 		#region public properties
 
@@ -760,7 +760,7 @@ namespace PhotoLibrary
 		/// Renames or moves folder from one place to another.
 		/// </summary>
 		/// <param name="sourcePath">Source path to move.</param>
-		/// <param name="destinationPath">Destiantion path.</param>
+		/// <param name="destinationPath">Destination path.</param>
 		/// <returns>True when success, false otherwise.</returns>
 		public bool RenamePath(string sourcePath, string destinationPath)
 		{
@@ -813,7 +813,7 @@ namespace PhotoLibrary
 		}
 
 		/// <summary>
-		/// Opens specified file on target device for reading or writing.>
+		/// Opens specified file on target device for reading or writing.
 		/// </summary>
 		/// <param name="path">Path to file to open.</param>
 		/// <param name="access">Desired access to file.</param>
@@ -831,7 +831,7 @@ namespace PhotoLibrary
 
 
 		/// <summary>
-		/// Opens specified file on target device for reading or writing.>
+		/// Opens specified file on target device for reading or writing.
 		/// </summary>
 		/// <param name="path">Path to file to open.</param>
 		/// <param name="access">Desired access to file.</param>

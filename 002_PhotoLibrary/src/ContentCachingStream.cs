@@ -25,9 +25,9 @@ namespace PhotoLibrary
         private CancelationObject m_cOperationDone = new CancelationObject();
 
         /*CONSTRUCTOR*/
-        internal ContentCachingStream(HouseArrestClient parent, string path, IntPtr contextHandle, 
+        internal ContentCachingStream(HouseArrestClient parent, string path, IntPtr fileHandle, 
             bool canRead, bool canWrite, FileShare fileShare, bool keepCache = true)
-            : base(parent, path, contextHandle, canRead, canWrite, fileShare)
+            : base(parent, path, fileHandle, canRead, canWrite, fileShare)
         {
             this.keepCache = keepCache;
             m_fsContentCached = m_msContentCached;

@@ -1123,15 +1123,15 @@ namespace PhotoLibrary
 
         #region CFPropertyListRef
 
-        public static object ConvertCFPropertyListFromStream(AfcFileStream obj)
+        public static object ConvertCFPropertyListFromStream(AfcFileStream file)
         {
             object retVal;
             MemoryStream ms = new MemoryStream();
             try
             {
-                if (obj != null)
+                if (file != null)
                 {
-                    if (obj.ImportFrom(ms, 4096, false))
+                    if (file.ImportFrom(ms, 4096, false))
                     {
                         // The CFData made from the buffer is released inside
                         // ConvertCFPropertyListData, because release is passed as true.
@@ -1181,11 +1181,11 @@ namespace PhotoLibrary
             return retVal;
         }
 
-        public static bool WritePropertyListToStream(AfcFileStream obj, object oPLData, bool isBinary = false)
+        public static bool WritePropertyListToStream(AfcFileStream file, object oPLData, bool isBinary = false)
         {
             bool retVal;
 
-            if (obj != null)
+            if (file != null)
             {
                 // The serialized CFData is released after being copied out. A value that cannot be
                 // converted gives null data and a false result.
@@ -1193,7 +1193,7 @@ namespace PhotoLibrary
 
                 if (data != null)
                 {
-                    retVal = obj.ExportTo(new MemoryStream(data), 4096, true);
+                    retVal = file.ExportTo(new MemoryStream(data), 4096, true);
                 }
                 else
                 {

@@ -263,140 +263,140 @@ namespace PhotoLibrary
 			{
 				// All ordinals are resolved once, before the loop, and reused for every row.
 				using DbDataReader dbDataReader = dbCommand.ExecuteReader();
-				int ordinal = dbDataReader.GetOrdinal("Z_PK");
-				int ordinal2 = dbDataReader.GetOrdinal("Z_ENT");
-				int ordinal3 = dbDataReader.GetOrdinal("Z_OPT");
-				int ordinal4 = dbDataReader.GetOrdinal("ZCOMPLETE");
-				int ordinal5 = dbDataReader.GetOrdinal("ZFLAGGED");
-				int ordinal6 = dbDataReader.GetOrdinal("ZHEIGHT");
-				int ordinal7 = dbDataReader.GetOrdinal("ZKIND");
-				int ordinal8 = dbDataReader.GetOrdinal("ZORIENTATION");
-				int ordinal9 = dbDataReader.GetOrdinal("ZSAVEDASSETTYPE");
-				int ordinal10 = dbDataReader.GetOrdinal("ZTHUMBNAILINDEX");
-				int ordinal11 = dbDataReader.GetOrdinal("ZWIDTH");
-				int ordinal12 = dbDataReader.GetOrdinal("ZADDITIONALATTRIBUTES");
-				int ordinal13 = dbDataReader.GetOrdinal("ZDATECREATED");
-				int ordinal14 = dbDataReader.GetOrdinal("ZMODIFICATIONDATE");
-				int ordinal15 = dbDataReader.GetOrdinal("ZSORTTOKEN");
-				int ordinal16 = dbDataReader.GetOrdinal("ZDIRECTORY");
-				int ordinal17 = dbDataReader.GetOrdinal("ZFILENAME");
-				int ordinal18 = dbDataReader.GetOrdinal("ZTITLE");
-				int ordinal19 = dbDataReader.GetOrdinal("ZUNIFORMTYPEIDENTIFIER");
-				int ordinal20 = dbDataReader.GetOrdinal("ZFACERECTANGLES");
-				int ordinal21 = dbDataReader.GetOrdinal("ZUUID");
-				int ordinal22 = dbDataReader.GetOrdinal("ZLOCATIONDATA");
-				int ordinal23 = dbDataReader.GetOrdinal("ZIMAGEURLDATA");
-				int ordinal24 = dbDataReader.GetOrdinal("ZTHUMBNAILURLDATA");
+				int pkOrdinal = dbDataReader.GetOrdinal("Z_PK");
+				int entityIdOrdinal = dbDataReader.GetOrdinal("Z_ENT");
+				int optionsIdOrdinal = dbDataReader.GetOrdinal("Z_OPT");
+				int completeOrdinal = dbDataReader.GetOrdinal("ZCOMPLETE");
+				int flaggedOrdinal = dbDataReader.GetOrdinal("ZFLAGGED");
+				int heightOrdinal = dbDataReader.GetOrdinal("ZHEIGHT");
+				int kindOrdinal = dbDataReader.GetOrdinal("ZKIND");
+				int orientationOrdinal = dbDataReader.GetOrdinal("ZORIENTATION");
+				int savedAssetTypeOrdinal = dbDataReader.GetOrdinal("ZSAVEDASSETTYPE");
+				int thumbnailIndexOrdinal = dbDataReader.GetOrdinal("ZTHUMBNAILINDEX");
+				int widthOrdinal = dbDataReader.GetOrdinal("ZWIDTH");
+				int additionalAttributesOrdinal = dbDataReader.GetOrdinal("ZADDITIONALATTRIBUTES");
+				int dateCreatedOrdinal = dbDataReader.GetOrdinal("ZDATECREATED");
+				int modificationDateOrdinal = dbDataReader.GetOrdinal("ZMODIFICATIONDATE");
+				int sortTokenOrdinal = dbDataReader.GetOrdinal("ZSORTTOKEN");
+				int directoryOrdinal = dbDataReader.GetOrdinal("ZDIRECTORY");
+				int fileNameOrdinal = dbDataReader.GetOrdinal("ZFILENAME");
+				int titleOrdinal = dbDataReader.GetOrdinal("ZTITLE");
+				int uniformTypeIdentifierOrdinal = dbDataReader.GetOrdinal("ZUNIFORMTYPEIDENTIFIER");
+				int faceRectanglesOrdinal = dbDataReader.GetOrdinal("ZFACERECTANGLES");
+				int uuidOrdinal = dbDataReader.GetOrdinal("ZUUID");
+				int locationDataOrdinal = dbDataReader.GetOrdinal("ZLOCATIONDATA");
+				int imageUrlDataOrdinal = dbDataReader.GetOrdinal("ZIMAGEURLDATA");
+				int thumbnailUrlDataOrdinal = dbDataReader.GetOrdinal("ZTHUMBNAILURLDATA");
 				while (dbDataReader.Read())
 				{
 					GenericAsset genericAsset = new GenericAsset();
 					// Each column is read only when its ordinal is non-negative. A skipped column
 					// leaves the field at its default: 0 for the key, null for the rest.
-					if (ordinal >= 0)
+					if (pkOrdinal >= 0)
 					{
 						// Unboxing needs the value to be a boxed Int64, so a NULL or non-integer
 						// Z_PK throws InvalidCastException and ends the whole load.
-						genericAsset.pk = (long)dbDataReader.GetValue(ordinal);
+						genericAsset.pk = (long)dbDataReader.GetValue(pkOrdinal);
 					}
-					if (ordinal2 >= 0)
+					if (entityIdOrdinal >= 0)
 					{
 						// The "as long?" form turns a value stored with another SQLite type (for
 						// example a real or text in this column) into null without an error, the
 						// same as a SQL NULL.
-						genericAsset.entityId = (dbDataReader.IsDBNull(ordinal2) ? null : (dbDataReader.GetValue(ordinal2) as long?));
+						genericAsset.entityId = (dbDataReader.IsDBNull(entityIdOrdinal) ? null : (dbDataReader.GetValue(entityIdOrdinal) as long?));
 					}
-					if (ordinal3 >= 0)
+					if (optionsIdOrdinal >= 0)
 					{
-						genericAsset.optionsId = (dbDataReader.IsDBNull(ordinal3) ? null : (dbDataReader.GetValue(ordinal3) as long?));
+						genericAsset.optionsId = (dbDataReader.IsDBNull(optionsIdOrdinal) ? null : (dbDataReader.GetValue(optionsIdOrdinal) as long?));
 					}
-					if (ordinal4 >= 0)
+					if (completeOrdinal >= 0)
 					{
-						genericAsset.complete = (dbDataReader.IsDBNull(ordinal4) ? null : (dbDataReader.GetValue(ordinal4) as long?));
+						genericAsset.complete = (dbDataReader.IsDBNull(completeOrdinal) ? null : (dbDataReader.GetValue(completeOrdinal) as long?));
 					}
-					if (ordinal5 >= 0)
+					if (flaggedOrdinal >= 0)
 					{
-						genericAsset.flagged = (dbDataReader.IsDBNull(ordinal5) ? null : (dbDataReader.GetValue(ordinal5) as long?));
+						genericAsset.flagged = (dbDataReader.IsDBNull(flaggedOrdinal) ? null : (dbDataReader.GetValue(flaggedOrdinal) as long?));
 					}
-					if (ordinal6 >= 0)
+					if (heightOrdinal >= 0)
 					{
-						genericAsset.height = (dbDataReader.IsDBNull(ordinal6) ? null : (dbDataReader.GetValue(ordinal6) as long?));
+						genericAsset.height = (dbDataReader.IsDBNull(heightOrdinal) ? null : (dbDataReader.GetValue(heightOrdinal) as long?));
 					}
-					if (ordinal7 >= 0)
+					if (kindOrdinal >= 0)
 					{
-						genericAsset.kind = (dbDataReader.IsDBNull(ordinal7) ? null : (dbDataReader.GetValue(ordinal7) as long?));
+						genericAsset.kind = (dbDataReader.IsDBNull(kindOrdinal) ? null : (dbDataReader.GetValue(kindOrdinal) as long?));
 					}
-					if (ordinal8 >= 0)
+					if (orientationOrdinal >= 0)
 					{
-						genericAsset.orientation = (dbDataReader.IsDBNull(ordinal8) ? null : (dbDataReader.GetValue(ordinal8) as long?));
+						genericAsset.orientation = (dbDataReader.IsDBNull(orientationOrdinal) ? null : (dbDataReader.GetValue(orientationOrdinal) as long?));
 					}
-					if (ordinal9 >= 0)
+					if (savedAssetTypeOrdinal >= 0)
 					{
-						genericAsset.savedAssetType = (dbDataReader.IsDBNull(ordinal9) ? null : (dbDataReader.GetValue(ordinal9) as long?));
+						genericAsset.savedAssetType = (dbDataReader.IsDBNull(savedAssetTypeOrdinal) ? null : (dbDataReader.GetValue(savedAssetTypeOrdinal) as long?));
 					}
-					if (ordinal10 >= 0)
+					if (thumbnailIndexOrdinal >= 0)
 					{
-						genericAsset.thumbnailIndex = (dbDataReader.IsDBNull(ordinal10) ? null : (dbDataReader.GetValue(ordinal10) as long?));
+						genericAsset.thumbnailIndex = (dbDataReader.IsDBNull(thumbnailIndexOrdinal) ? null : (dbDataReader.GetValue(thumbnailIndexOrdinal) as long?));
 					}
-					if (ordinal11 >= 0)
+					if (widthOrdinal >= 0)
 					{
-						genericAsset.width = (dbDataReader.IsDBNull(ordinal11) ? null : (dbDataReader.GetValue(ordinal11) as long?));
+						genericAsset.width = (dbDataReader.IsDBNull(widthOrdinal) ? null : (dbDataReader.GetValue(widthOrdinal) as long?));
 					}
-					if (ordinal12 >= 0)
+					if (additionalAttributesOrdinal >= 0)
 					{
-						genericAsset.additionalAttributes = (dbDataReader.IsDBNull(ordinal12) ? null : (dbDataReader.GetValue(ordinal12) as long?));
+						genericAsset.additionalAttributes = (dbDataReader.IsDBNull(additionalAttributesOrdinal) ? null : (dbDataReader.GetValue(additionalAttributesOrdinal) as long?));
 					}
-					if (ordinal13 >= 0)
+					if (dateCreatedOrdinal >= 0)
 					{
 						// GetDouble is used for both date columns, so a date that is not a real is
 						// converted by the reader instead of becoming null the way sortToken does
 						// below.
-						genericAsset.dateCreated = (dbDataReader.IsDBNull(ordinal13) ? null : new double?(dbDataReader.GetDouble(ordinal13)));
+						genericAsset.dateCreated = (dbDataReader.IsDBNull(dateCreatedOrdinal) ? null : new double?(dbDataReader.GetDouble(dateCreatedOrdinal)));
 					}
-					if (ordinal14 >= 0)
+					if (modificationDateOrdinal >= 0)
 					{
-						genericAsset.modificationDate = (dbDataReader.IsDBNull(ordinal14) ? null : new double?(dbDataReader.GetDouble(ordinal14)));
+						genericAsset.modificationDate = (dbDataReader.IsDBNull(modificationDateOrdinal) ? null : new double?(dbDataReader.GetDouble(modificationDateOrdinal)));
 					}
-					if (ordinal15 >= 0)
+					if (sortTokenOrdinal >= 0)
 					{
 						// Unlike the dates, a sort token stored as an integer is not a boxed
 						// double, so "as double?" yields null for it.
-						genericAsset.sortToken = (dbDataReader.IsDBNull(ordinal15) ? null : (dbDataReader.GetValue(ordinal15) as double?));
+						genericAsset.sortToken = (dbDataReader.IsDBNull(sortTokenOrdinal) ? null : (dbDataReader.GetValue(sortTokenOrdinal) as double?));
 					}
-					if (ordinal16 >= 0)
+					if (directoryOrdinal >= 0)
 					{
-						genericAsset.directory = (dbDataReader.IsDBNull(ordinal16) ? null : (dbDataReader.GetValue(ordinal16) as string));
+						genericAsset.directory = (dbDataReader.IsDBNull(directoryOrdinal) ? null : (dbDataReader.GetValue(directoryOrdinal) as string));
 					}
-					if (ordinal17 >= 0)
+					if (fileNameOrdinal >= 0)
 					{
-						genericAsset.fileName = (dbDataReader.IsDBNull(ordinal17) ? null : (dbDataReader.GetValue(ordinal17) as string));
+						genericAsset.fileName = (dbDataReader.IsDBNull(fileNameOrdinal) ? null : (dbDataReader.GetValue(fileNameOrdinal) as string));
 					}
-					if (ordinal18 >= 0)
+					if (titleOrdinal >= 0)
 					{
-						genericAsset.title = (dbDataReader.IsDBNull(ordinal18) ? null : (dbDataReader.GetValue(ordinal18) as string));
+						genericAsset.title = (dbDataReader.IsDBNull(titleOrdinal) ? null : (dbDataReader.GetValue(titleOrdinal) as string));
 					}
-					if (ordinal19 >= 0)
+					if (uniformTypeIdentifierOrdinal >= 0)
 					{
-						genericAsset.uniformTypeIdentifier = (dbDataReader.IsDBNull(ordinal19) ? null : (dbDataReader.GetValue(ordinal19) as string));
+						genericAsset.uniformTypeIdentifier = (dbDataReader.IsDBNull(uniformTypeIdentifierOrdinal) ? null : (dbDataReader.GetValue(uniformTypeIdentifierOrdinal) as string));
 					}
-					if (ordinal20 >= 0)
+					if (faceRectanglesOrdinal >= 0)
 					{
-						genericAsset.faceRectangles = (dbDataReader.IsDBNull(ordinal20) ? null : (dbDataReader.GetValue(ordinal20) as byte[]));
+						genericAsset.faceRectangles = (dbDataReader.IsDBNull(faceRectanglesOrdinal) ? null : (dbDataReader.GetValue(faceRectanglesOrdinal) as byte[]));
 					}
-					if (ordinal21 >= 0)
+					if (uuidOrdinal >= 0)
 					{
-						genericAsset.uuid = (dbDataReader.IsDBNull(ordinal21) ? null : (dbDataReader.GetValue(ordinal21) as byte[]));
+						genericAsset.uuid = (dbDataReader.IsDBNull(uuidOrdinal) ? null : (dbDataReader.GetValue(uuidOrdinal) as byte[]));
 					}
-					if (ordinal22 >= 0)
+					if (locationDataOrdinal >= 0)
 					{
-						genericAsset.locationData = (dbDataReader.IsDBNull(ordinal22) ? null : (dbDataReader.GetValue(ordinal22) as byte[]));
+						genericAsset.locationData = (dbDataReader.IsDBNull(locationDataOrdinal) ? null : (dbDataReader.GetValue(locationDataOrdinal) as byte[]));
 					}
-					if (ordinal23 >= 0)
+					if (imageUrlDataOrdinal >= 0)
 					{
-						genericAsset.imageUrlData = (dbDataReader.IsDBNull(ordinal23) ? null : (dbDataReader.GetValue(ordinal23) as byte[]));
+						genericAsset.imageUrlData = (dbDataReader.IsDBNull(imageUrlDataOrdinal) ? null : (dbDataReader.GetValue(imageUrlDataOrdinal) as byte[]));
 					}
-					if (ordinal24 >= 0)
+					if (thumbnailUrlDataOrdinal >= 0)
 					{
-						genericAsset.thumbnailUrlData = (dbDataReader.IsDBNull(ordinal24) ? null : (dbDataReader.GetValue(ordinal24) as byte[]));
+						genericAsset.thumbnailUrlData = (dbDataReader.IsDBNull(thumbnailUrlDataOrdinal) ? null : (dbDataReader.GetValue(thumbnailUrlDataOrdinal) as byte[]));
 					}
 					// The indexer overwrites rather than throws, so a repeated Z_PK keeps only the
 					// last row read. If the Z_PK column was skipped, every asset keys under 0 and
@@ -462,30 +462,30 @@ namespace PhotoLibrary
 			using (DbCommand dbCommand = database.CreateCommand("SELECT * FROM ZKEYWORD", connection, transaction))
 			{
 				using DbDataReader dbDataReader = dbCommand.ExecuteReader();
-				int ordinal = dbDataReader.GetOrdinal("Z_PK");
-				int ordinal2 = dbDataReader.GetOrdinal("Z_ENT");
-				int ordinal3 = dbDataReader.GetOrdinal("Z_OPT");
-				int ordinal4 = dbDataReader.GetOrdinal("ZTITLE");
+				int pkOrdinal = dbDataReader.GetOrdinal("Z_PK");
+				int entityIdOrdinal = dbDataReader.GetOrdinal("Z_ENT");
+				int optionsIdOrdinal = dbDataReader.GetOrdinal("Z_OPT");
+				int titleOrdinal = dbDataReader.GetOrdinal("ZTITLE");
 				while (dbDataReader.Read())
 				{
 					Keyword keyword = new Keyword();
-					if (ordinal >= 0)
+					if (pkOrdinal >= 0)
 					{
 						// A NULL or non-integer Z_PK throws here, and a repeated key keeps only
 						// the last keyword read.
-						keyword.pk = (long)dbDataReader.GetValue(ordinal);
+						keyword.pk = (long)dbDataReader.GetValue(pkOrdinal);
 					}
-					if (ordinal2 >= 0)
+					if (entityIdOrdinal >= 0)
 					{
-						keyword.entityId = (dbDataReader.IsDBNull(ordinal2) ? null : (dbDataReader.GetValue(ordinal2) as long?));
+						keyword.entityId = (dbDataReader.IsDBNull(entityIdOrdinal) ? null : (dbDataReader.GetValue(entityIdOrdinal) as long?));
 					}
-					if (ordinal3 >= 0)
+					if (optionsIdOrdinal >= 0)
 					{
-						keyword.optionsId = (dbDataReader.IsDBNull(ordinal3) ? null : (dbDataReader.GetValue(ordinal3) as long?));
+						keyword.optionsId = (dbDataReader.IsDBNull(optionsIdOrdinal) ? null : (dbDataReader.GetValue(optionsIdOrdinal) as long?));
 					}
-					if (ordinal4 >= 0)
+					if (titleOrdinal >= 0)
 					{
-						keyword.title = (dbDataReader.IsDBNull(ordinal4) ? null : (dbDataReader.GetValue(ordinal4) as string));
+						keyword.title = (dbDataReader.IsDBNull(titleOrdinal) ? null : (dbDataReader.GetValue(titleOrdinal) as string));
 					}
 					dictionary[keyword.pk] = keyword;
 				}
@@ -537,25 +537,25 @@ namespace PhotoLibrary
 			using (DbCommand dbCommand = database.CreateCommand("SELECT * FROM Z_METADATA", connection, transaction))
 			{
 				using DbDataReader dbDataReader = dbCommand.ExecuteReader();
-				int ordinal = dbDataReader.GetOrdinal("Z_VERSION");
-				int ordinal2 = dbDataReader.GetOrdinal("Z_UUID");
-				int ordinal3 = dbDataReader.GetOrdinal("Z_PLIST");
+				int versionOrdinal = dbDataReader.GetOrdinal("Z_VERSION");
+				int uuidOrdinal = dbDataReader.GetOrdinal("Z_UUID");
+				int propertyListOrdinal = dbDataReader.GetOrdinal("Z_PLIST");
 				while (dbDataReader.Read())
 				{
 					Metadata2 metadata = new Metadata2();
-					if (ordinal >= 0)
+					if (versionOrdinal >= 0)
 					{
 						// The version is the key here, so it is unboxed directly and a NULL throws
 						// instead of becoming null.
-						metadata.version = (long)dbDataReader.GetValue(ordinal);
+						metadata.version = (long)dbDataReader.GetValue(versionOrdinal);
 					}
-					if (ordinal2 >= 0)
+					if (uuidOrdinal >= 0)
 					{
-						metadata.uuid = (dbDataReader.IsDBNull(ordinal2) ? null : (dbDataReader.GetValue(ordinal2) as string));
+						metadata.uuid = (dbDataReader.IsDBNull(uuidOrdinal) ? null : (dbDataReader.GetValue(uuidOrdinal) as string));
 					}
-					if (ordinal3 >= 0)
+					if (propertyListOrdinal >= 0)
 					{
-						metadata.propertyList = (dbDataReader.IsDBNull(ordinal3) ? null : (dbDataReader.GetValue(ordinal3) as byte[]));
+						metadata.propertyList = (dbDataReader.IsDBNull(propertyListOrdinal) ? null : (dbDataReader.GetValue(propertyListOrdinal) as byte[]));
 					}
 					// The map is keyed by Z_VERSION, so rows that share a version collapse into
 					// the last one read.
@@ -620,29 +620,29 @@ namespace PhotoLibrary
 			using (DbCommand dbCommand = database.CreateCommand("SELECT * FROM Z_PRIMARYKEY", connection, transaction))
 			{
 				using DbDataReader dbDataReader = dbCommand.ExecuteReader();
-				int ordinal = dbDataReader.GetOrdinal("Z_ENT");
-				int ordinal2 = dbDataReader.GetOrdinal("Z_NAME");
-				int ordinal3 = dbDataReader.GetOrdinal("Z_SUPER");
-				int ordinal4 = dbDataReader.GetOrdinal("Z_MAX");
+				int entityIdOrdinal = dbDataReader.GetOrdinal("Z_ENT");
+				int nameOrdinal = dbDataReader.GetOrdinal("Z_NAME");
+				int superOrdinal = dbDataReader.GetOrdinal("Z_SUPER");
+				int maxOrdinal = dbDataReader.GetOrdinal("Z_MAX");
 				while (dbDataReader.Read())
 				{
 					PrimaryKey primaryKey = new PrimaryKey();
-					if (ordinal >= 0)
+					if (entityIdOrdinal >= 0)
 					{
 						// Z_ENT must be a stored integer; a NULL here throws.
-						primaryKey.entityId = (long)dbDataReader.GetValue(ordinal);
+						primaryKey.entityId = (long)dbDataReader.GetValue(entityIdOrdinal);
 					}
-					if (ordinal2 >= 0)
+					if (nameOrdinal >= 0)
 					{
-						primaryKey.name = (dbDataReader.IsDBNull(ordinal2) ? null : (dbDataReader.GetValue(ordinal2) as string));
+						primaryKey.name = (dbDataReader.IsDBNull(nameOrdinal) ? null : (dbDataReader.GetValue(nameOrdinal) as string));
 					}
-					if (ordinal3 >= 0)
+					if (superOrdinal >= 0)
 					{
-						primaryKey.super = (dbDataReader.IsDBNull(ordinal3) ? null : (dbDataReader.GetValue(ordinal3) as long?));
+						primaryKey.super = (dbDataReader.IsDBNull(superOrdinal) ? null : (dbDataReader.GetValue(superOrdinal) as long?));
 					}
-					if (ordinal4 >= 0)
+					if (maxOrdinal >= 0)
 					{
-						primaryKey.max = (dbDataReader.IsDBNull(ordinal4) ? null : (dbDataReader.GetValue(ordinal4) as long?));
+						primaryKey.max = (dbDataReader.IsDBNull(maxOrdinal) ? null : (dbDataReader.GetValue(maxOrdinal) as long?));
 					}
 					// Keyed by Z_ENT. Callers can look up a counter by the same entity number that
 					// assets and keywords carry in EntityId.

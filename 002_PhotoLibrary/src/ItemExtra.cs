@@ -540,523 +540,523 @@ namespace PhotoLibrary
                 // Column positions are looked up once, before the loop, and reused for every row.
                 // Adding a column means adding both an ordinal here and a matching block inside
                 // the loop.
-                int ordinal = reader.GetOrdinal("item_pid");
-                int ordinal2 = reader.GetOrdinal("title");
-                int ordinal3 = reader.GetOrdinal("sort_title");
-                int ordinal4 = reader.GetOrdinal("disc_count");
-                int ordinal5 = reader.GetOrdinal("track_count");
-                int ordinal6 = reader.GetOrdinal("artwork_cache_id");
-                int ordinal7 = reader.GetOrdinal("location_type");
-                int ordinal8 = reader.GetOrdinal("location");
-                int ordinal9 = reader.GetOrdinal("extension");
-                int ordinal10 = reader.GetOrdinal("date_created");
-                int ordinal11 = reader.GetOrdinal("file_size");
-                int ordinal12 = reader.GetOrdinal("file_creator");
-                int ordinal13 = reader.GetOrdinal("file_type");
-                int ordinal14 = reader.GetOrdinal("num_dir_levels_file");
-                int ordinal15 = reader.GetOrdinal("num_dir_levels_lib");
-                int ordinal16 = reader.GetOrdinal("integrity");
-                int ordinal17 = reader.GetOrdinal("media_kind");
-                int ordinal18 = reader.GetOrdinal("date_modified");
-                int ordinal19 = reader.GetOrdinal("year");
-                int ordinal20 = reader.GetOrdinal("content_rating");
-                int ordinal21 = reader.GetOrdinal("content_rating_level");
-                int ordinal22 = reader.GetOrdinal("is_user_disabled");
-                int ordinal23 = reader.GetOrdinal("remember_bookmark");
-                int ordinal24 = reader.GetOrdinal("exclude_from_shuffle");
-                int ordinal25 = reader.GetOrdinal("start_time_ms");
-                int ordinal26 = reader.GetOrdinal("stop_time_ms");
-                int ordinal27 = reader.GetOrdinal("total_time_ms");
-                int ordinal28 = reader.GetOrdinal("total_burn_time_ms");
-                int ordinal29 = reader.GetOrdinal("bpm");
-                int ordinal30 = reader.GetOrdinal("relative_volume");
-                int ordinal31 = reader.GetOrdinal("eq_preset");
-                int ordinal32 = reader.GetOrdinal("genius_id");
-                int ordinal33 = reader.GetOrdinal("comment");
-                int ordinal34 = reader.GetOrdinal("grouping");
-                int ordinal35 = reader.GetOrdinal("description");
-                int ordinal36 = reader.GetOrdinal("description_long");
-                int ordinal37 = reader.GetOrdinal("collection_description");
-                int ordinal38 = reader.GetOrdinal("is_ota_purchased");
-                int ordinal39 = reader.GetOrdinal("is_compilation");
-                int ordinal40 = reader.GetOrdinal("is_itunes_u");
-                int ordinal41 = reader.GetOrdinal("is_audible_audio_book");
-                int ordinal42 = reader.GetOrdinal("copyright");
-                int ordinal43 = reader.GetOrdinal("chosen_by_auto_fill");
-                int ordinal44 = reader.GetOrdinal("is_temporary_cloud_download");
-                int ordinal45 = reader.GetOrdinal("is_podcast");
-                int ordinal46 = reader.GetOrdinal("external_guid");
-                int ordinal47 = reader.GetOrdinal("feed_url");
-                int ordinal48 = reader.GetOrdinal("store_kind");
-                int ordinal49 = reader.GetOrdinal("date_purchased");
-                int ordinal50 = reader.GetOrdinal("date_released");
-                int ordinal51 = reader.GetOrdinal("account_id");
-                int ordinal52 = reader.GetOrdinal("key_versions");
-                int ordinal53 = reader.GetOrdinal("key_platform_id");
-                int ordinal54 = reader.GetOrdinal("key_id");
-                int ordinal55 = reader.GetOrdinal("store_item_id");
-                int ordinal56 = reader.GetOrdinal("store_artist_id");
-                int ordinal57 = reader.GetOrdinal("store_composer_id");
-                int ordinal58 = reader.GetOrdinal("store_genre_id");
-                int ordinal59 = reader.GetOrdinal("store_playlist_id");
-                int ordinal60 = reader.GetOrdinal("storefront_id");
-                int ordinal61 = reader.GetOrdinal("redownload_action_params");
-                int ordinal62 = reader.GetOrdinal("artwork_url");
-                int ordinal63 = reader.GetOrdinal("store_xid");
-                int ordinal64 = reader.GetOrdinal("store_flavor");
-                int ordinal65 = reader.GetOrdinal("store_saga_id");
-                int ordinal66 = reader.GetOrdinal("store_matched_status");
-                int ordinal67 = reader.GetOrdinal("store_redownloaded_status");
-                int ordinal68 = reader.GetOrdinal("audio_format");
-                int ordinal69 = reader.GetOrdinal("sample_rate");
-                int ordinal70 = reader.GetOrdinal("duration");
-                int ordinal71 = reader.GetOrdinal("gapless_heuristic_info");
-                int ordinal72 = reader.GetOrdinal("gapless_encoding_delay");
-                int ordinal73 = reader.GetOrdinal("gapless_encoding_drain");
-                int ordinal74 = reader.GetOrdinal("gapless_last_frame_resynch");
-                int ordinal75 = reader.GetOrdinal("analysis_inhibit_flags");
-                int ordinal76 = reader.GetOrdinal("audio_fingerprint");
-                int ordinal77 = reader.GetOrdinal("volume_normalization_energy");
-                int ordinal78 = reader.GetOrdinal("is_rental");
-                int ordinal79 = reader.GetOrdinal("is_demo");
-                int ordinal80 = reader.GetOrdinal("rental_duration");
-                int ordinal81 = reader.GetOrdinal("rental_playback_duration");
-                int ordinal82 = reader.GetOrdinal("rental_playback_date_started");
-                int ordinal83 = reader.GetOrdinal("rental_date_started");
-                int ordinal84 = reader.GetOrdinal("has_alternate_audio");
-                int ordinal85 = reader.GetOrdinal("has_subtitles");
-                int ordinal86 = reader.GetOrdinal("is_hd");
-                int ordinal87 = reader.GetOrdinal("season_number");
-                int ordinal88 = reader.GetOrdinal("audio_language");
-                int ordinal89 = reader.GetOrdinal("audio_track_index");
-                int ordinal90 = reader.GetOrdinal("audio_track_id");
-                int ordinal91 = reader.GetOrdinal("subtitle_language");
-                int ordinal92 = reader.GetOrdinal("subtitle_track_index");
-                int ordinal93 = reader.GetOrdinal("subtitle_track_id");
-                int ordinal94 = reader.GetOrdinal("episode_id");
-                int ordinal95 = reader.GetOrdinal("network_name");
-                int ordinal96 = reader.GetOrdinal("extended_content_rating");
-                int ordinal97 = reader.GetOrdinal("movie_info");
-                int ordinal98 = reader.GetOrdinal("bit_rate");
-                int ordinal99 = reader.GetOrdinal("pending_genius_checksum");
+                int item_pid_ordinal = reader.GetOrdinal("item_pid");
+                int title_ordinal = reader.GetOrdinal("title");
+                int sort_title_ordinal = reader.GetOrdinal("sort_title");
+                int disc_count_ordinal = reader.GetOrdinal("disc_count");
+                int track_count_ordinal = reader.GetOrdinal("track_count");
+                int artwork_cache_id_ordinal = reader.GetOrdinal("artwork_cache_id");
+                int location_type_ordinal = reader.GetOrdinal("location_type");
+                int location_ordinal = reader.GetOrdinal("location");
+                int extension_ordinal = reader.GetOrdinal("extension");
+                int date_created_ordinal = reader.GetOrdinal("date_created");
+                int file_size_ordinal = reader.GetOrdinal("file_size");
+                int file_creator_ordinal = reader.GetOrdinal("file_creator");
+                int file_type_ordinal = reader.GetOrdinal("file_type");
+                int num_dir_levels_file_ordinal = reader.GetOrdinal("num_dir_levels_file");
+                int num_dir_levels_lib_ordinal = reader.GetOrdinal("num_dir_levels_lib");
+                int integrity_ordinal = reader.GetOrdinal("integrity");
+                int media_kind_ordinal = reader.GetOrdinal("media_kind");
+                int date_modified_ordinal = reader.GetOrdinal("date_modified");
+                int year_ordinal = reader.GetOrdinal("year");
+                int content_rating_ordinal = reader.GetOrdinal("content_rating");
+                int content_rating_level_ordinal = reader.GetOrdinal("content_rating_level");
+                int is_user_disabled_ordinal = reader.GetOrdinal("is_user_disabled");
+                int remember_bookmark_ordinal = reader.GetOrdinal("remember_bookmark");
+                int exclude_from_shuffle_ordinal = reader.GetOrdinal("exclude_from_shuffle");
+                int start_time_ms_ordinal = reader.GetOrdinal("start_time_ms");
+                int stop_time_ms_ordinal = reader.GetOrdinal("stop_time_ms");
+                int total_time_ms_ordinal = reader.GetOrdinal("total_time_ms");
+                int total_burn_time_ms_ordinal = reader.GetOrdinal("total_burn_time_ms");
+                int bpm_ordinal = reader.GetOrdinal("bpm");
+                int relative_volume_ordinal = reader.GetOrdinal("relative_volume");
+                int eq_preset_ordinal = reader.GetOrdinal("eq_preset");
+                int genius_id_ordinal = reader.GetOrdinal("genius_id");
+                int comment_ordinal = reader.GetOrdinal("comment");
+                int grouping_ordinal = reader.GetOrdinal("grouping");
+                int description_ordinal = reader.GetOrdinal("description");
+                int description_long_ordinal = reader.GetOrdinal("description_long");
+                int collection_description_ordinal = reader.GetOrdinal("collection_description");
+                int is_ota_purchased_ordinal = reader.GetOrdinal("is_ota_purchased");
+                int is_compilation_ordinal = reader.GetOrdinal("is_compilation");
+                int is_itunes_u_ordinal = reader.GetOrdinal("is_itunes_u");
+                int is_audible_audio_book_ordinal = reader.GetOrdinal("is_audible_audio_book");
+                int copyright_ordinal = reader.GetOrdinal("copyright");
+                int chosen_by_auto_fill_ordinal = reader.GetOrdinal("chosen_by_auto_fill");
+                int is_temporary_cloud_download_ordinal = reader.GetOrdinal("is_temporary_cloud_download");
+                int is_podcast_ordinal = reader.GetOrdinal("is_podcast");
+                int external_guid_ordinal = reader.GetOrdinal("external_guid");
+                int feed_url_ordinal = reader.GetOrdinal("feed_url");
+                int store_kind_ordinal = reader.GetOrdinal("store_kind");
+                int date_purchased_ordinal = reader.GetOrdinal("date_purchased");
+                int date_released_ordinal = reader.GetOrdinal("date_released");
+                int account_id_ordinal = reader.GetOrdinal("account_id");
+                int key_versions_ordinal = reader.GetOrdinal("key_versions");
+                int key_platform_id_ordinal = reader.GetOrdinal("key_platform_id");
+                int key_id_ordinal = reader.GetOrdinal("key_id");
+                int store_item_id_ordinal = reader.GetOrdinal("store_item_id");
+                int store_artist_id_ordinal = reader.GetOrdinal("store_artist_id");
+                int store_composer_id_ordinal = reader.GetOrdinal("store_composer_id");
+                int store_genre_id_ordinal = reader.GetOrdinal("store_genre_id");
+                int store_playlist_id_ordinal = reader.GetOrdinal("store_playlist_id");
+                int storefront_id_ordinal = reader.GetOrdinal("storefront_id");
+                int redownload_action_params_ordinal = reader.GetOrdinal("redownload_action_params");
+                int artwork_url_ordinal = reader.GetOrdinal("artwork_url");
+                int store_xid_ordinal = reader.GetOrdinal("store_xid");
+                int store_flavor_ordinal = reader.GetOrdinal("store_flavor");
+                int store_saga_id_ordinal = reader.GetOrdinal("store_saga_id");
+                int store_matched_status_ordinal = reader.GetOrdinal("store_matched_status");
+                int store_redownloaded_status_ordinal = reader.GetOrdinal("store_redownloaded_status");
+                int audio_format_ordinal = reader.GetOrdinal("audio_format");
+                int sample_rate_ordinal = reader.GetOrdinal("sample_rate");
+                int duration_ordinal = reader.GetOrdinal("duration");
+                int gapless_heuristic_info_ordinal = reader.GetOrdinal("gapless_heuristic_info");
+                int gapless_encoding_delay_ordinal = reader.GetOrdinal("gapless_encoding_delay");
+                int gapless_encoding_drain_ordinal = reader.GetOrdinal("gapless_encoding_drain");
+                int gapless_last_frame_resynch_ordinal = reader.GetOrdinal("gapless_last_frame_resynch");
+                int analysis_inhibit_flags_ordinal = reader.GetOrdinal("analysis_inhibit_flags");
+                int audio_fingerprint_ordinal = reader.GetOrdinal("audio_fingerprint");
+                int volume_normalization_energy_ordinal = reader.GetOrdinal("volume_normalization_energy");
+                int is_rental_ordinal = reader.GetOrdinal("is_rental");
+                int is_demo_ordinal = reader.GetOrdinal("is_demo");
+                int rental_duration_ordinal = reader.GetOrdinal("rental_duration");
+                int rental_playback_duration_ordinal = reader.GetOrdinal("rental_playback_duration");
+                int rental_playback_date_started_ordinal = reader.GetOrdinal("rental_playback_date_started");
+                int rental_date_started_ordinal = reader.GetOrdinal("rental_date_started");
+                int has_alternate_audio_ordinal = reader.GetOrdinal("has_alternate_audio");
+                int has_subtitles_ordinal = reader.GetOrdinal("has_subtitles");
+                int is_hd_ordinal = reader.GetOrdinal("is_hd");
+                int season_number_ordinal = reader.GetOrdinal("season_number");
+                int audio_language_ordinal = reader.GetOrdinal("audio_language");
+                int audio_track_index_ordinal = reader.GetOrdinal("audio_track_index");
+                int audio_track_id_ordinal = reader.GetOrdinal("audio_track_id");
+                int subtitle_language_ordinal = reader.GetOrdinal("subtitle_language");
+                int subtitle_track_index_ordinal = reader.GetOrdinal("subtitle_track_index");
+                int subtitle_track_id_ordinal = reader.GetOrdinal("subtitle_track_id");
+                int episode_id_ordinal = reader.GetOrdinal("episode_id");
+                int network_name_ordinal = reader.GetOrdinal("network_name");
+                int extended_content_rating_ordinal = reader.GetOrdinal("extended_content_rating");
+                int movie_info_ordinal = reader.GetOrdinal("movie_info");
+                int bit_rate_ordinal = reader.GetOrdinal("bit_rate");
+                int pending_genius_checksum_ordinal = reader.GetOrdinal("pending_genius_checksum");
                 while (reader.Read())
                 {
                     ItemExtra row = new ItemExtra();
                     // Each field is assigned only when its ordinal is not negative. A negative
                     // ordinal skips the assignment and leaves the field at its initializer value
                     // for every row.
-                    if (ordinal >= 0)
+                    if (item_pid_ordinal >= 0)
                     {
 	                    // Casting the boxed value straight to long requires it to be a non-null
 	                    // 64-bit integer. A NULL value, or a value boxed as any other numeric
 	                    // type, throws InvalidCastException and stops the whole load. The same
 	                    // rule holds for every field read with a plain (long) or (double) cast
 	                    // below.
-	                    row.m_cItemExtra_item_pid = (long)reader.GetValue(ordinal);
+	                    row.m_cItemExtra_item_pid = (long)reader.GetValue(item_pid_ordinal);
 	                }
-                    if (ordinal2 >= 0)
+                    if (title_ordinal >= 0)
                     {
 	                    // A string column goes through IsDBNull and then "as string". This turns
 	                    // NULL into null, and it also turns any value that is not a string into
 	                    // null without throwing.
-	                    row.m_cItemExtra_title = (reader.IsDBNull(ordinal2) ? null : reader.GetValue(ordinal2) as string);
+	                    row.m_cItemExtra_title = (reader.IsDBNull(title_ordinal) ? null : reader.GetValue(title_ordinal) as string);
 	                }
-                    if (ordinal3 >= 0)
+                    if (sort_title_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_sort_title = (reader.IsDBNull(ordinal3) ? null : reader.GetValue(ordinal3) as string);
+	                    row.m_cItemExtra_sort_title = (reader.IsDBNull(sort_title_ordinal) ? null : reader.GetValue(sort_title_ordinal) as string);
 	                }
-                    if (ordinal4 >= 0)
+                    if (disc_count_ordinal >= 0)
                     {
 	                    // "as long?" gives null both for NULL and for a value that is not boxed as
 	                    // a 64-bit integer. Either way the count reads as missing, and no error is
 	                    // raised.
-	                    row.m_cItemExtra_disc_count = (reader.IsDBNull(ordinal4) ? null : reader.GetValue(ordinal4) as long?);
+	                    row.m_cItemExtra_disc_count = (reader.IsDBNull(disc_count_ordinal) ? null : reader.GetValue(disc_count_ordinal) as long?);
 	                }
-                    if (ordinal5 >= 0)
+                    if (track_count_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_track_count = (reader.IsDBNull(ordinal5) ? null : reader.GetValue(ordinal5) as long?);
+	                    row.m_cItemExtra_track_count = (reader.IsDBNull(track_count_ordinal) ? null : reader.GetValue(track_count_ordinal) as long?);
 	                }
-                    if (ordinal6 >= 0)
+                    if (artwork_cache_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_artwork_cache_id = (long)reader.GetValue(ordinal6);
+	                    row.m_cItemExtra_artwork_cache_id = (long)reader.GetValue(artwork_cache_id_ordinal);
 	                }
-                    if (ordinal7 >= 0)
+                    if (location_type_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_location_type = (long)reader.GetValue(ordinal7);
+	                    row.m_cItemExtra_location_type = (long)reader.GetValue(location_type_ordinal);
 	                }
-                    if (ordinal8 >= 0)
+                    if (location_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_location = (reader.IsDBNull(ordinal8) ? null : reader.GetValue(ordinal8) as string);
+	                    row.m_cItemExtra_location = (reader.IsDBNull(location_ordinal) ? null : reader.GetValue(location_ordinal) as string);
 	                }
-                    if (ordinal9 >= 0)
+                    if (extension_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_extension = (long)reader.GetValue(ordinal9);
+	                    row.m_cItemExtra_extension = (long)reader.GetValue(extension_ordinal);
 	                }
-                    if (ordinal10 >= 0)
+                    if (date_created_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_date_created = (long)reader.GetValue(ordinal10);
+	                    row.m_cItemExtra_date_created = (long)reader.GetValue(date_created_ordinal);
 	                }
-                    if (ordinal11 >= 0)
+                    if (file_size_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_file_size = (long)reader.GetValue(ordinal11);
+	                    row.m_cItemExtra_file_size = (long)reader.GetValue(file_size_ordinal);
 	                }
-                    if (ordinal12 >= 0)
+                    if (file_creator_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_file_creator = (long)reader.GetValue(ordinal12);
+	                    row.m_cItemExtra_file_creator = (long)reader.GetValue(file_creator_ordinal);
 	                }
-                    if (ordinal13 >= 0)
+                    if (file_type_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_file_type = (long)reader.GetValue(ordinal13);
+	                    row.m_cItemExtra_file_type = (long)reader.GetValue(file_type_ordinal);
 	                }
-                    if (ordinal14 >= 0)
+                    if (num_dir_levels_file_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_num_dir_levels_file = (long)reader.GetValue(ordinal14);
+	                    row.m_cItemExtra_num_dir_levels_file = (long)reader.GetValue(num_dir_levels_file_ordinal);
 	                }
-                    if (ordinal15 >= 0)
+                    if (num_dir_levels_lib_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_num_dir_levels_lib = (long)reader.GetValue(ordinal15);
+	                    row.m_cItemExtra_num_dir_levels_lib = (long)reader.GetValue(num_dir_levels_lib_ordinal);
 	                }
-                    if (ordinal16 >= 0)
+                    if (integrity_ordinal >= 0)
                     {
 	                    // The blob is kept as the array the reader returned. NULL, or a value that
 	                    // is not a byte array, becomes null.
-	                    row.m_cItemExtra_integrity = (reader.IsDBNull(ordinal16) ? null : reader.GetValue(ordinal16) as byte[]);
+	                    row.m_cItemExtra_integrity = (reader.IsDBNull(integrity_ordinal) ? null : reader.GetValue(integrity_ordinal) as byte[]);
 	                }
-                    if (ordinal17 >= 0)
+                    if (media_kind_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_media_kind = (long)reader.GetValue(ordinal17);
+	                    row.m_cItemExtra_media_kind = (long)reader.GetValue(media_kind_ordinal);
 	                }
-                    if (ordinal18 >= 0)
+                    if (date_modified_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_date_modified = (long)reader.GetValue(ordinal18);
+	                    row.m_cItemExtra_date_modified = (long)reader.GetValue(date_modified_ordinal);
 	                }
-                    if (ordinal19 >= 0)
+                    if (year_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_year = (reader.IsDBNull(ordinal19) ? null : reader.GetValue(ordinal19) as long?);
+	                    row.m_cItemExtra_year = (reader.IsDBNull(year_ordinal) ? null : reader.GetValue(year_ordinal) as long?);
 	                }
-                    if (ordinal20 >= 0)
+                    if (content_rating_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_content_rating = (long)reader.GetValue(ordinal20);
+	                    row.m_cItemExtra_content_rating = (long)reader.GetValue(content_rating_ordinal);
 	                }
-                    if (ordinal21 >= 0)
+                    if (content_rating_level_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_content_rating_level = (long)reader.GetValue(ordinal21);
+	                    row.m_cItemExtra_content_rating_level = (long)reader.GetValue(content_rating_level_ordinal);
 	                }
-                    if (ordinal22 >= 0)
+                    if (is_user_disabled_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_is_user_disabled = (long)reader.GetValue(ordinal22);
+	                    row.m_cItemExtra_is_user_disabled = (long)reader.GetValue(is_user_disabled_ordinal);
 	                }
-                    if (ordinal23 >= 0)
+                    if (remember_bookmark_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_remember_bookmark = (long)reader.GetValue(ordinal23);
+	                    row.m_cItemExtra_remember_bookmark = (long)reader.GetValue(remember_bookmark_ordinal);
 	                }
-                    if (ordinal24 >= 0)
+                    if (exclude_from_shuffle_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_exclude_from_shuffle = (long)reader.GetValue(ordinal24);
+	                    row.m_cItemExtra_exclude_from_shuffle = (long)reader.GetValue(exclude_from_shuffle_ordinal);
 	                }
-                    if (ordinal25 >= 0)
+                    if (start_time_ms_ordinal >= 0)
                     {
 	                    // A plain (double) cast requires the stored value to come back boxed as a
 	                    // double. A NULL, or an integer stored in this column, throws
 	                    // InvalidCastException. This applies to all four *_time_ms fields and to
 	                    // sample_rate.
-	                    row.m_cItemExtra_start_time_ms = (double)reader.GetValue(ordinal25);
+	                    row.m_cItemExtra_start_time_ms = (double)reader.GetValue(start_time_ms_ordinal);
 	                }
-                    if (ordinal26 >= 0)
+                    if (stop_time_ms_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_stop_time_ms = (double)reader.GetValue(ordinal26);
+	                    row.m_cItemExtra_stop_time_ms = (double)reader.GetValue(stop_time_ms_ordinal);
 	                }
-                    if (ordinal27 >= 0)
+                    if (total_time_ms_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_total_time_ms = (double)reader.GetValue(ordinal27);
+	                    row.m_cItemExtra_total_time_ms = (double)reader.GetValue(total_time_ms_ordinal);
 	                }
-                    if (ordinal28 >= 0)
+                    if (total_burn_time_ms_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_total_burn_time_ms = (double)reader.GetValue(ordinal28);
+	                    row.m_cItemExtra_total_burn_time_ms = (double)reader.GetValue(total_burn_time_ms_ordinal);
 	                }
-                    if (ordinal29 >= 0)
+                    if (bpm_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_bpm = (reader.IsDBNull(ordinal29) ? null : reader.GetValue(ordinal29) as long?);
+	                    row.m_cItemExtra_bpm = (reader.IsDBNull(bpm_ordinal) ? null : reader.GetValue(bpm_ordinal) as long?);
 	                }
-                    if (ordinal30 >= 0)
+                    if (relative_volume_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_relative_volume = (reader.IsDBNull(ordinal30) ? null : reader.GetValue(ordinal30) as long?);
+	                    row.m_cItemExtra_relative_volume = (reader.IsDBNull(relative_volume_ordinal) ? null : reader.GetValue(relative_volume_ordinal) as long?);
 	                }
-                    if (ordinal31 >= 0)
+                    if (eq_preset_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_eq_preset = (reader.IsDBNull(ordinal31) ? null : reader.GetValue(ordinal31) as string);
+	                    row.m_cItemExtra_eq_preset = (reader.IsDBNull(eq_preset_ordinal) ? null : reader.GetValue(eq_preset_ordinal) as string);
 	                }
-                    if (ordinal32 >= 0)
+                    if (genius_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_genius_id = (long)reader.GetValue(ordinal32);
+	                    row.m_cItemExtra_genius_id = (long)reader.GetValue(genius_id_ordinal);
 	                }
-                    if (ordinal33 >= 0)
+                    if (comment_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_comment = (reader.IsDBNull(ordinal33) ? null : reader.GetValue(ordinal33) as string);
+	                    row.m_cItemExtra_comment = (reader.IsDBNull(comment_ordinal) ? null : reader.GetValue(comment_ordinal) as string);
 	                }
-                    if (ordinal34 >= 0)
+                    if (grouping_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_grouping = (reader.IsDBNull(ordinal34) ? null : reader.GetValue(ordinal34) as string);
+	                    row.m_cItemExtra_grouping = (reader.IsDBNull(grouping_ordinal) ? null : reader.GetValue(grouping_ordinal) as string);
 	                }
-                    if (ordinal35 >= 0)
+                    if (description_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_description = (reader.IsDBNull(ordinal35) ? null : reader.GetValue(ordinal35) as string);
+	                    row.m_cItemExtra_description = (reader.IsDBNull(description_ordinal) ? null : reader.GetValue(description_ordinal) as string);
 	                }
-                    if (ordinal36 >= 0)
+                    if (description_long_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_description_long = (reader.IsDBNull(ordinal36) ? null : reader.GetValue(ordinal36) as string);
+	                    row.m_cItemExtra_description_long = (reader.IsDBNull(description_long_ordinal) ? null : reader.GetValue(description_long_ordinal) as string);
 	                }
-                    if (ordinal37 >= 0)
+                    if (collection_description_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_collection_description = (reader.IsDBNull(ordinal37) ? null : reader.GetValue(ordinal37) as string);
+	                    row.m_cItemExtra_collection_description = (reader.IsDBNull(collection_description_ordinal) ? null : reader.GetValue(collection_description_ordinal) as string);
 	                }
-                    if (ordinal38 >= 0)
+                    if (is_ota_purchased_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_is_ota_purchased = (long)reader.GetValue(ordinal38);
+	                    row.m_cItemExtra_is_ota_purchased = (long)reader.GetValue(is_ota_purchased_ordinal);
 	                }
-                    if (ordinal39 >= 0)
+                    if (is_compilation_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_is_compilation = (long)reader.GetValue(ordinal39);
+	                    row.m_cItemExtra_is_compilation = (long)reader.GetValue(is_compilation_ordinal);
 	                }
-                    if (ordinal40 >= 0)
+                    if (is_itunes_u_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_is_itunes_u = (long)reader.GetValue(ordinal40);
+	                    row.m_cItemExtra_is_itunes_u = (long)reader.GetValue(is_itunes_u_ordinal);
 	                }
-                    if (ordinal41 >= 0)
+                    if (is_audible_audio_book_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_is_audible_audio_book = (long)reader.GetValue(ordinal41);
+	                    row.m_cItemExtra_is_audible_audio_book = (long)reader.GetValue(is_audible_audio_book_ordinal);
 	                }
-                    if (ordinal42 >= 0)
+                    if (copyright_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_copyright = (reader.IsDBNull(ordinal42) ? null : reader.GetValue(ordinal42) as string);
+	                    row.m_cItemExtra_copyright = (reader.IsDBNull(copyright_ordinal) ? null : reader.GetValue(copyright_ordinal) as string);
 	                }
-                    if (ordinal43 >= 0)
+                    if (chosen_by_auto_fill_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_chosen_by_auto_fill = (long)reader.GetValue(ordinal43);
+	                    row.m_cItemExtra_chosen_by_auto_fill = (long)reader.GetValue(chosen_by_auto_fill_ordinal);
 	                }
-                    if (ordinal44 >= 0)
+                    if (is_temporary_cloud_download_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_is_temporary_cloud_download = (long)reader.GetValue(ordinal44);
+	                    row.m_cItemExtra_is_temporary_cloud_download = (long)reader.GetValue(is_temporary_cloud_download_ordinal);
 	                }
-                    if (ordinal45 >= 0)
+                    if (is_podcast_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_is_podcast = (long)reader.GetValue(ordinal45);
+	                    row.m_cItemExtra_is_podcast = (long)reader.GetValue(is_podcast_ordinal);
 	                }
-                    if (ordinal46 >= 0)
+                    if (external_guid_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_external_guid = (reader.IsDBNull(ordinal46) ? null : reader.GetValue(ordinal46) as string);
+	                    row.m_cItemExtra_external_guid = (reader.IsDBNull(external_guid_ordinal) ? null : reader.GetValue(external_guid_ordinal) as string);
 	                }
-                    if (ordinal47 >= 0)
+                    if (feed_url_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_feed_url = (reader.IsDBNull(ordinal47) ? null : reader.GetValue(ordinal47) as string);
+	                    row.m_cItemExtra_feed_url = (reader.IsDBNull(feed_url_ordinal) ? null : reader.GetValue(feed_url_ordinal) as string);
 	                }
-                    if (ordinal48 >= 0)
+                    if (store_kind_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_store_kind = (long)reader.GetValue(ordinal48);
+	                    row.m_cItemExtra_store_kind = (long)reader.GetValue(store_kind_ordinal);
 	                }
-                    if (ordinal49 >= 0)
+                    if (date_purchased_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_date_purchased = (long)reader.GetValue(ordinal49);
+	                    row.m_cItemExtra_date_purchased = (long)reader.GetValue(date_purchased_ordinal);
 	                }
-                    if (ordinal50 >= 0)
+                    if (date_released_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_date_released = (long)reader.GetValue(ordinal50);
+	                    row.m_cItemExtra_date_released = (long)reader.GetValue(date_released_ordinal);
 	                }
-                    if (ordinal51 >= 0)
+                    if (account_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_account_id = (long)reader.GetValue(ordinal51);
+	                    row.m_cItemExtra_account_id = (long)reader.GetValue(account_id_ordinal);
 	                }
-                    if (ordinal52 >= 0)
+                    if (key_versions_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_key_versions = (long)reader.GetValue(ordinal52);
+	                    row.m_cItemExtra_key_versions = (long)reader.GetValue(key_versions_ordinal);
 	                }
-                    if (ordinal53 >= 0)
+                    if (key_platform_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_key_platform_id = (long)reader.GetValue(ordinal53);
+	                    row.m_cItemExtra_key_platform_id = (long)reader.GetValue(key_platform_id_ordinal);
 	                }
-                    if (ordinal54 >= 0)
+                    if (key_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_key_id = (long)reader.GetValue(ordinal54);
+	                    row.m_cItemExtra_key_id = (long)reader.GetValue(key_id_ordinal);
 	                }
-                    if (ordinal55 >= 0)
+                    if (store_item_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_store_item_id = (long)reader.GetValue(ordinal55);
+	                    row.m_cItemExtra_store_item_id = (long)reader.GetValue(store_item_id_ordinal);
 	                }
-                    if (ordinal56 >= 0)
+                    if (store_artist_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_store_artist_id = (long)reader.GetValue(ordinal56);
+	                    row.m_cItemExtra_store_artist_id = (long)reader.GetValue(store_artist_id_ordinal);
 	                }
-                    if (ordinal57 >= 0)
+                    if (store_composer_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_store_composer_id = (long)reader.GetValue(ordinal57);
+	                    row.m_cItemExtra_store_composer_id = (long)reader.GetValue(store_composer_id_ordinal);
 	                }
-                    if (ordinal58 >= 0)
+                    if (store_genre_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_store_genre_id = (long)reader.GetValue(ordinal58);
+	                    row.m_cItemExtra_store_genre_id = (long)reader.GetValue(store_genre_id_ordinal);
 	                }
-                    if (ordinal59 >= 0)
+                    if (store_playlist_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_store_playlist_id = (long)reader.GetValue(ordinal59);
+	                    row.m_cItemExtra_store_playlist_id = (long)reader.GetValue(store_playlist_id_ordinal);
 	                }
-                    if (ordinal60 >= 0)
+                    if (storefront_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_storefront_id = (long)reader.GetValue(ordinal60);
+	                    row.m_cItemExtra_storefront_id = (long)reader.GetValue(storefront_id_ordinal);
 	                }
-                    if (ordinal61 >= 0)
+                    if (redownload_action_params_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_redownload_action_params = (reader.IsDBNull(ordinal61) ? null : reader.GetValue(ordinal61) as string);
+	                    row.m_cItemExtra_redownload_action_params = (reader.IsDBNull(redownload_action_params_ordinal) ? null : reader.GetValue(redownload_action_params_ordinal) as string);
 	                }
-                    if (ordinal62 >= 0)
+                    if (artwork_url_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_artwork_url = (reader.IsDBNull(ordinal62) ? null : reader.GetValue(ordinal62) as string);
+	                    row.m_cItemExtra_artwork_url = (reader.IsDBNull(artwork_url_ordinal) ? null : reader.GetValue(artwork_url_ordinal) as string);
 	                }
-                    if (ordinal63 >= 0)
+                    if (store_xid_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_store_xid = (reader.IsDBNull(ordinal63) ? null : reader.GetValue(ordinal63) as string);
+	                    row.m_cItemExtra_store_xid = (reader.IsDBNull(store_xid_ordinal) ? null : reader.GetValue(store_xid_ordinal) as string);
 	                }
-                    if (ordinal64 >= 0)
+                    if (store_flavor_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_store_flavor = (reader.IsDBNull(ordinal64) ? null : reader.GetValue(ordinal64) as string);
+	                    row.m_cItemExtra_store_flavor = (reader.IsDBNull(store_flavor_ordinal) ? null : reader.GetValue(store_flavor_ordinal) as string);
 	                }
-                    if (ordinal65 >= 0)
+                    if (store_saga_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_store_saga_id = (long)reader.GetValue(ordinal65);
+	                    row.m_cItemExtra_store_saga_id = (long)reader.GetValue(store_saga_id_ordinal);
 	                }
-                    if (ordinal66 >= 0)
+                    if (store_matched_status_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_store_matched_status = (long)reader.GetValue(ordinal66);
+	                    row.m_cItemExtra_store_matched_status = (long)reader.GetValue(store_matched_status_ordinal);
 	                }
-                    if (ordinal67 >= 0)
+                    if (store_redownloaded_status_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_store_redownloaded_status = (long)reader.GetValue(ordinal67);
+	                    row.m_cItemExtra_store_redownloaded_status = (long)reader.GetValue(store_redownloaded_status_ordinal);
 	                }
-                    if (ordinal68 >= 0)
+                    if (audio_format_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_audio_format = (long)reader.GetValue(ordinal68);
+	                    row.m_cItemExtra_audio_format = (long)reader.GetValue(audio_format_ordinal);
 	                }
-                    if (ordinal69 >= 0)
+                    if (sample_rate_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_sample_rate = (double)reader.GetValue(ordinal69);
+	                    row.m_cItemExtra_sample_rate = (double)reader.GetValue(sample_rate_ordinal);
 	                }
-                    if (ordinal70 >= 0)
+                    if (duration_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_duration = (long)reader.GetValue(ordinal70);
+	                    row.m_cItemExtra_duration = (long)reader.GetValue(duration_ordinal);
 	                }
-                    if (ordinal71 >= 0)
+                    if (gapless_heuristic_info_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_gapless_heuristic_info = (long)reader.GetValue(ordinal71);
+	                    row.m_cItemExtra_gapless_heuristic_info = (long)reader.GetValue(gapless_heuristic_info_ordinal);
 	                }
-                    if (ordinal72 >= 0)
+                    if (gapless_encoding_delay_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_gapless_encoding_delay = (long)reader.GetValue(ordinal72);
+	                    row.m_cItemExtra_gapless_encoding_delay = (long)reader.GetValue(gapless_encoding_delay_ordinal);
 	                }
-                    if (ordinal73 >= 0)
+                    if (gapless_encoding_drain_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_gapless_encoding_drain = (long)reader.GetValue(ordinal73);
+	                    row.m_cItemExtra_gapless_encoding_drain = (long)reader.GetValue(gapless_encoding_drain_ordinal);
 	                }
-                    if (ordinal74 >= 0)
+                    if (gapless_last_frame_resynch_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_gapless_last_frame_resynch = (long)reader.GetValue(ordinal74);
+	                    row.m_cItemExtra_gapless_last_frame_resynch = (long)reader.GetValue(gapless_last_frame_resynch_ordinal);
 	                }
-                    if (ordinal75 >= 0)
+                    if (analysis_inhibit_flags_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_analysis_inhibit_flags = (long)reader.GetValue(ordinal75);
+	                    row.m_cItemExtra_analysis_inhibit_flags = (long)reader.GetValue(analysis_inhibit_flags_ordinal);
 	                }
-                    if (ordinal76 >= 0)
+                    if (audio_fingerprint_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_audio_fingerprint = (long)reader.GetValue(ordinal76);
+	                    row.m_cItemExtra_audio_fingerprint = (long)reader.GetValue(audio_fingerprint_ordinal);
 	                }
-                    if (ordinal77 >= 0)
+                    if (volume_normalization_energy_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_volume_normalization_energy = (long)reader.GetValue(ordinal77);
+	                    row.m_cItemExtra_volume_normalization_energy = (long)reader.GetValue(volume_normalization_energy_ordinal);
 	                }
-                    if (ordinal78 >= 0)
+                    if (is_rental_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_is_rental = (long)reader.GetValue(ordinal78);
+	                    row.m_cItemExtra_is_rental = (long)reader.GetValue(is_rental_ordinal);
 	                }
-                    if (ordinal79 >= 0)
+                    if (is_demo_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_is_demo = (long)reader.GetValue(ordinal79);
+	                    row.m_cItemExtra_is_demo = (long)reader.GetValue(is_demo_ordinal);
 	                }
-                    if (ordinal80 >= 0)
+                    if (rental_duration_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_rental_duration = (long)reader.GetValue(ordinal80);
+	                    row.m_cItemExtra_rental_duration = (long)reader.GetValue(rental_duration_ordinal);
 	                }
-                    if (ordinal81 >= 0)
+                    if (rental_playback_duration_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_rental_playback_duration = (long)reader.GetValue(ordinal81);
+	                    row.m_cItemExtra_rental_playback_duration = (long)reader.GetValue(rental_playback_duration_ordinal);
 	                }
-                    if (ordinal82 >= 0)
+                    if (rental_playback_date_started_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_rental_playback_date_started = (long)reader.GetValue(ordinal82);
+	                    row.m_cItemExtra_rental_playback_date_started = (long)reader.GetValue(rental_playback_date_started_ordinal);
 	                }
-                    if (ordinal83 >= 0)
+                    if (rental_date_started_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_rental_date_started = (long)reader.GetValue(ordinal83);
+	                    row.m_cItemExtra_rental_date_started = (long)reader.GetValue(rental_date_started_ordinal);
 	                }
-                    if (ordinal84 >= 0)
+                    if (has_alternate_audio_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_has_alternate_audio = (long)reader.GetValue(ordinal84);
+	                    row.m_cItemExtra_has_alternate_audio = (long)reader.GetValue(has_alternate_audio_ordinal);
 	                }
-                    if (ordinal85 >= 0)
+                    if (has_subtitles_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_has_subtitles = (long)reader.GetValue(ordinal85);
+	                    row.m_cItemExtra_has_subtitles = (long)reader.GetValue(has_subtitles_ordinal);
 	                }
-                    if (ordinal86 >= 0)
+                    if (is_hd_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_is_hd = (long)reader.GetValue(ordinal86);
+	                    row.m_cItemExtra_is_hd = (long)reader.GetValue(is_hd_ordinal);
 	                }
-                    if (ordinal87 >= 0)
+                    if (season_number_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_season_number = (long)reader.GetValue(ordinal87);
+	                    row.m_cItemExtra_season_number = (long)reader.GetValue(season_number_ordinal);
 	                }
-                    if (ordinal88 >= 0)
+                    if (audio_language_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_audio_language = (long)reader.GetValue(ordinal88);
+	                    row.m_cItemExtra_audio_language = (long)reader.GetValue(audio_language_ordinal);
 	                }
-                    if (ordinal89 >= 0)
+                    if (audio_track_index_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_audio_track_index = (long)reader.GetValue(ordinal89);
+	                    row.m_cItemExtra_audio_track_index = (long)reader.GetValue(audio_track_index_ordinal);
 	                }
-                    if (ordinal90 >= 0)
+                    if (audio_track_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_audio_track_id = (long)reader.GetValue(ordinal90);
+	                    row.m_cItemExtra_audio_track_id = (long)reader.GetValue(audio_track_id_ordinal);
 	                }
-                    if (ordinal91 >= 0)
+                    if (subtitle_language_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_subtitle_language = (long)reader.GetValue(ordinal91);
+	                    row.m_cItemExtra_subtitle_language = (long)reader.GetValue(subtitle_language_ordinal);
 	                }
-                    if (ordinal92 >= 0)
+                    if (subtitle_track_index_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_subtitle_track_index = (long)reader.GetValue(ordinal92);
+	                    row.m_cItemExtra_subtitle_track_index = (long)reader.GetValue(subtitle_track_index_ordinal);
 	                }
-                    if (ordinal93 >= 0)
+                    if (subtitle_track_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_subtitle_track_id = (long)reader.GetValue(ordinal93);
+	                    row.m_cItemExtra_subtitle_track_id = (long)reader.GetValue(subtitle_track_id_ordinal);
 	                }
-                    if (ordinal94 >= 0)
+                    if (episode_id_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_episode_id = (reader.IsDBNull(ordinal94) ? null : reader.GetValue(ordinal94) as string);
+	                    row.m_cItemExtra_episode_id = (reader.IsDBNull(episode_id_ordinal) ? null : reader.GetValue(episode_id_ordinal) as string);
 	                }
-                    if (ordinal95 >= 0)
+                    if (network_name_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_network_name = (reader.IsDBNull(ordinal95) ? null : reader.GetValue(ordinal95) as string);
+	                    row.m_cItemExtra_network_name = (reader.IsDBNull(network_name_ordinal) ? null : reader.GetValue(network_name_ordinal) as string);
 	                }
-                    if (ordinal96 >= 0)
+                    if (extended_content_rating_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_extended_content_rating = (reader.IsDBNull(ordinal96) ? null : reader.GetValue(ordinal96) as string);
+	                    row.m_cItemExtra_extended_content_rating = (reader.IsDBNull(extended_content_rating_ordinal) ? null : reader.GetValue(extended_content_rating_ordinal) as string);
 	                }
-                    if (ordinal97 >= 0)
+                    if (movie_info_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_movie_info = (reader.IsDBNull(ordinal97) ? null : reader.GetValue(ordinal97) as string);
+	                    row.m_cItemExtra_movie_info = (reader.IsDBNull(movie_info_ordinal) ? null : reader.GetValue(movie_info_ordinal) as string);
 	                }
-                    if (ordinal98 >= 0)
+                    if (bit_rate_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_bit_rate = (long)reader.GetValue(ordinal98);
+	                    row.m_cItemExtra_bit_rate = (long)reader.GetValue(bit_rate_ordinal);
 	                }
-                    if (ordinal99 >= 0)
+                    if (pending_genius_checksum_ordinal >= 0)
                     {
-	                    row.m_cItemExtra_pending_genius_checksum = (long)reader.GetValue(ordinal99);
+	                    row.m_cItemExtra_pending_genius_checksum = (long)reader.GetValue(pending_genius_checksum_ordinal);
 	                }
                     // The item id is the key. The indexer overwrites any earlier entry, so if two
                     // rows share an item_pid, the row read last wins. If item_pid is absent from

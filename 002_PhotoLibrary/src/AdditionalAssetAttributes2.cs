@@ -80,45 +80,45 @@ namespace PhotoLibrary {
 					// Each "as long?" turns both SQL NULL and any non-Int64 value into null, so a
 					// value stored as REAL in an integer column is silently lost.
 					if (entityIdOrdinal >= 0)
-						row.entityId = reader.IsDBNull(entityIdOrdinal)?((long?)null):(reader.GetValue(entityIdOrdinal) as long?);
+						row.entityId = reader.IsDBNull(entityIdOrdinal)?null:(reader.GetValue(entityIdOrdinal) as long?);
 					
 					if (optimisticLockOrdinal >= 0)
-						row.optimisticLock = reader.IsDBNull(optimisticLockOrdinal)?((long?)null):(reader.GetValue(optimisticLockOrdinal) as long?);
+						row.optimisticLock = reader.IsDBNull(optimisticLockOrdinal)?null:(reader.GetValue(optimisticLockOrdinal) as long?);
 					
 					// The thumbnail height, length, offset and width are read independently, so
 					// any one of them may be null while the others are set.
 					if (embeddedThumbnailHeightOrdinal >= 0)
-						row.embeddedThumbnailHeight = reader.IsDBNull(embeddedThumbnailHeightOrdinal)?((long?)null):(reader.GetValue(embeddedThumbnailHeightOrdinal) as long?);
+						row.embeddedThumbnailHeight = reader.IsDBNull(embeddedThumbnailHeightOrdinal)?null:(reader.GetValue(embeddedThumbnailHeightOrdinal) as long?);
 					
 					if (embeddedThumbnailLengthOrdinal >= 0)
-						row.embeddedThumbnailLength = reader.IsDBNull(embeddedThumbnailLengthOrdinal)?((long?)null):(reader.GetValue(embeddedThumbnailLengthOrdinal) as long?);
+						row.embeddedThumbnailLength = reader.IsDBNull(embeddedThumbnailLengthOrdinal)?null:(reader.GetValue(embeddedThumbnailLengthOrdinal) as long?);
 					
 					if (embeddedThumbnailOffsetOrdinal >= 0)
-						row.embeddedThumbnailOffset = reader.IsDBNull(embeddedThumbnailOffsetOrdinal)?((long?)null):(reader.GetValue(embeddedThumbnailOffsetOrdinal) as long?);
+						row.embeddedThumbnailOffset = reader.IsDBNull(embeddedThumbnailOffsetOrdinal)?null:(reader.GetValue(embeddedThumbnailOffsetOrdinal) as long?);
 					
 					if (embeddedThumbnailWidthOrdinal >= 0)
-						row.embeddedThumbnailWidth = reader.IsDBNull(embeddedThumbnailWidthOrdinal)?((long?)null):(reader.GetValue(embeddedThumbnailWidthOrdinal) as long?);
+						row.embeddedThumbnailWidth = reader.IsDBNull(embeddedThumbnailWidthOrdinal)?null:(reader.GetValue(embeddedThumbnailWidthOrdinal) as long?);
 					
 					if (highDynamicRangeTypeOrdinal >= 0)
-						row.highDynamicRangeType = reader.IsDBNull(highDynamicRangeTypeOrdinal)?((long?)null):(reader.GetValue(highDynamicRangeTypeOrdinal) as long?);
+						row.highDynamicRangeType = reader.IsDBNull(highDynamicRangeTypeOrdinal)?null:(reader.GetValue(highDynamicRangeTypeOrdinal) as long?);
 					
 					if (originalFileSizeOrdinal >= 0)
-						row.originalFileSize = reader.IsDBNull(originalFileSizeOrdinal)?((long?)null):(reader.GetValue(originalFileSizeOrdinal) as long?);
+						row.originalFileSize = reader.IsDBNull(originalFileSizeOrdinal)?null:(reader.GetValue(originalFileSizeOrdinal) as long?);
 					
 					if (originalHeightOrdinal >= 0)
-						row.originalHeight = reader.IsDBNull(originalHeightOrdinal)?((long?)null):(reader.GetValue(originalHeightOrdinal) as long?);
+						row.originalHeight = reader.IsDBNull(originalHeightOrdinal)?null:(reader.GetValue(originalHeightOrdinal) as long?);
 					
 					if (originalOrientationOrdinal >= 0)
-						row.originalOrientation = reader.IsDBNull(originalOrientationOrdinal)?((long?)null):(reader.GetValue(originalOrientationOrdinal) as long?);
+						row.originalOrientation = reader.IsDBNull(originalOrientationOrdinal)?null:(reader.GetValue(originalOrientationOrdinal) as long?);
 					
 					if (originalWidthOrdinal >= 0)
-						row.originalWidth = reader.IsDBNull(originalWidthOrdinal)?((long?)null):(reader.GetValue(originalWidthOrdinal) as long?);
+						row.originalWidth = reader.IsDBNull(originalWidthOrdinal)?null:(reader.GetValue(originalWidthOrdinal) as long?);
 					
 					if (assetIdOrdinal >= 0)
-						row.assetId = reader.IsDBNull(assetIdOrdinal)?((long?)null):(reader.GetValue(assetIdOrdinal) as long?);
+						row.assetId = reader.IsDBNull(assetIdOrdinal)?null:(reader.GetValue(assetIdOrdinal) as long?);
 					
 					if (asset11IdOrdinal >= 0)
-						row.asset11Id = reader.IsDBNull(asset11IdOrdinal)?((long?)null):(reader.GetValue(asset11IdOrdinal) as long?);
+						row.asset11Id = reader.IsDBNull(asset11IdOrdinal)?null:(reader.GetValue(asset11IdOrdinal) as long?);
 					
 					// Only a stored double survives "as double?". An integer value such as 5 is a
 					// boxed long and comes back as null, not 5.0.

@@ -178,46 +178,46 @@ namespace PhotoLibrary {
                         album.primaryKey = ((long)(rdr.GetValue(i_Z_PK)));
                     }
                     if ((0 <= i_Z_ENT)) {
-                        album.entityId = rdr.IsDBNull(i_Z_ENT) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_Z_ENT) as System.Nullable<long>;
+                        album.entityId = rdr.IsDBNull(i_Z_ENT) ? null : rdr.GetValue(i_Z_ENT) as System.Nullable<long>;
                     }
                     if ((0 <= i_Z_OPT)) {
-                        album.optimisticLock = rdr.IsDBNull(i_Z_OPT) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_Z_OPT) as System.Nullable<long>;
+                        album.optimisticLock = rdr.IsDBNull(i_Z_OPT) ? null : rdr.GetValue(i_Z_OPT) as System.Nullable<long>;
                     }
                     if ((0 <= i_ZCACHEDCOUNT)) {
                         // The counts are copied exactly as stored and are never recomputed from
                         // the link tables. A value that is not an integer, for example a REAL,
                         // becomes null through the "as" cast.
-                        album.cachedCount = rdr.IsDBNull(i_ZCACHEDCOUNT) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_ZCACHEDCOUNT) as System.Nullable<long>;
+                        album.cachedCount = rdr.IsDBNull(i_ZCACHEDCOUNT) ? null : rdr.GetValue(i_ZCACHEDCOUNT) as System.Nullable<long>;
                     }
                     if ((0 <= i_ZCACHEDPHOTOSCOUNT)) {
-                        album.cachedPhotosCount = rdr.IsDBNull(i_ZCACHEDPHOTOSCOUNT) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_ZCACHEDPHOTOSCOUNT) as System.Nullable<long>;
+                        album.cachedPhotosCount = rdr.IsDBNull(i_ZCACHEDPHOTOSCOUNT) ? null : rdr.GetValue(i_ZCACHEDPHOTOSCOUNT) as System.Nullable<long>;
                     }
                     if ((0 <= i_ZCACHEDVIDEOSCOUNT)) {
-                        album.cachedVideosCount = rdr.IsDBNull(i_ZCACHEDVIDEOSCOUNT) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_ZCACHEDVIDEOSCOUNT) as System.Nullable<long>;
+                        album.cachedVideosCount = rdr.IsDBNull(i_ZCACHEDVIDEOSCOUNT) ? null : rdr.GetValue(i_ZCACHEDVIDEOSCOUNT) as System.Nullable<long>;
                     }
                     if ((0 <= i_ZKIND)) {
-                        album.kind = rdr.IsDBNull(i_ZKIND) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_ZKIND) as System.Nullable<long>;
+                        album.kind = rdr.IsDBNull(i_ZKIND) ? null : rdr.GetValue(i_ZKIND) as System.Nullable<long>;
                     }
                     if ((0 <= i_ZPENDINGITEMSCOUNT)) {
-                        album.pendingItemsCount = rdr.IsDBNull(i_ZPENDINGITEMSCOUNT) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_ZPENDINGITEMSCOUNT) as System.Nullable<long>;
+                        album.pendingItemsCount = rdr.IsDBNull(i_ZPENDINGITEMSCOUNT) ? null : rdr.GetValue(i_ZPENDINGITEMSCOUNT) as System.Nullable<long>;
                     }
                     if ((0 <= i_ZPENDINGITEMSTYPE)) {
-                        album.pendingItemsType = rdr.IsDBNull(i_ZPENDINGITEMSTYPE) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_ZPENDINGITEMSTYPE) as System.Nullable<long>;
+                        album.pendingItemsType = rdr.IsDBNull(i_ZPENDINGITEMSTYPE) ? null : rdr.GetValue(i_ZPENDINGITEMSTYPE) as System.Nullable<long>;
                     }
                     if ((0 <= i_ZKEYASSET)) {
                         // KeyAsset and KeyAssetForeignKey are read from separate columns and
                         // stored side by side. Nothing here checks that either one points to an
                         // existing row.
-                        album.keyAsset = rdr.IsDBNull(i_ZKEYASSET) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_ZKEYASSET) as System.Nullable<long>;
+                        album.keyAsset = rdr.IsDBNull(i_ZKEYASSET) ? null : rdr.GetValue(i_ZKEYASSET) as System.Nullable<long>;
                     }
                     if ((0 <= i_Z11_KEYASSET)) {
-                        album.keyAssetForeignKey = rdr.IsDBNull(i_Z11_KEYASSET) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_Z11_KEYASSET) as System.Nullable<long>;
+                        album.keyAssetForeignKey = rdr.IsDBNull(i_Z11_KEYASSET) ? null : rdr.GetValue(i_Z11_KEYASSET) as System.Nullable<long>;
                     }
                     if ((0 <= i_ZKEYASSETFACEIDENTIFIER)) {
-                        album.keyAssetFaceIdentifier = rdr.IsDBNull(i_ZKEYASSETFACEIDENTIFIER) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_ZKEYASSETFACEIDENTIFIER) as System.Nullable<long>;
+                        album.keyAssetFaceIdentifier = rdr.IsDBNull(i_ZKEYASSETFACEIDENTIFIER) ? null : rdr.GetValue(i_ZKEYASSETFACEIDENTIFIER) as System.Nullable<long>;
                     }
                     if ((0 <= i_ZKEYASSETFACETHUMBNAILINDEX)) {
-                        album.keyAssetFaceThumbnailIndex = rdr.IsDBNull(i_ZKEYASSETFACETHUMBNAILINDEX) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_ZKEYASSETFACETHUMBNAILINDEX) as System.Nullable<long>;
+                        album.keyAssetFaceThumbnailIndex = rdr.IsDBNull(i_ZKEYASSETFACETHUMBNAILINDEX) ? null : rdr.GetValue(i_ZKEYASSETFACETHUMBNAILINDEX) as System.Nullable<long>;
                     }
                     if ((0 <= i_ZTITLE)) {
                         // A title stored as a blob or as a number becomes null through the "as"

@@ -60,7 +60,7 @@ namespace PhotoLibrary {
                     }
                     if ((0 <= i_Z_FOK_11ASSETS)) {
                         // Null here covers both SQL NULL and a value of any non-integer type.
-                        link.assetOrdering = rdr.IsDBNull(i_Z_FOK_11ASSETS) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_Z_FOK_11ASSETS) as System.Nullable<long>;
+                        link.assetOrdering = rdr.IsDBNull(i_Z_FOK_11ASSETS) ? null : rdr.GetValue(i_Z_FOK_11ASSETS) as System.Nullable<long>;
                     }
                     ret.Add(link);
                 }

@@ -54,7 +54,7 @@ namespace PhotoLibrary
                     {
                         // Z_FOK_14ASSETS maps to null both when it is NULL and when its value is
                         // not an integer.
-                        item.fokAssetId = reader.IsDBNull(fokAssetIdOrdinal) ? ((long?) null) : (reader.GetValue(fokAssetIdOrdinal) as long?);
+                        item.fokAssetId = reader.IsDBNull(fokAssetIdOrdinal) ? null : (reader.GetValue(fokAssetIdOrdinal) as long?);
                     }
                     list.Add(item);
                 }

@@ -40,7 +40,7 @@ namespace PhotoLibrary {
 					
 					// Z_FOK_17ASSETS can be null; a non-integer stored value also reads as null.
 					if (assetOrderOrdinal >= 0)
-						row.assetOrder = reader.IsDBNull(assetOrderOrdinal)?((long?)null):(reader.GetValue(assetOrderOrdinal) as long?);
+						row.assetOrder = reader.IsDBNull(assetOrderOrdinal)?null:(reader.GetValue(assetOrderOrdinal) as long?);
 					
 					result.Add(row);
 				}

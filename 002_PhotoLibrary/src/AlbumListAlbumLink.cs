@@ -41,7 +41,7 @@ namespace PhotoLibrary {
 					// Z_FOK_10ALBUMS is nullable; a value that is not an integer also becomes null
 					// through "as long?".
 					if (albumOrderOrdinal >= 0)
-						row.albumOrder = reader.IsDBNull(albumOrderOrdinal)?((long?)null):(reader.GetValue(albumOrderOrdinal) as long?);
+						row.albumOrder = reader.IsDBNull(albumOrderOrdinal)?null:(reader.GetValue(albumOrderOrdinal) as long?);
 					
 					result.Add(row);
 				}

@@ -62,7 +62,7 @@ namespace PhotoLibrary {
                     if ((0 <= i_Z_FOK_5ALBUMS)) {
                         // A NULL ordering, or one stored as a non-integer, ends up as null.
                         // Callers that sort by it must place nulls themselves.
-                        link.albumOrdering = rdr.IsDBNull(i_Z_FOK_5ALBUMS) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_Z_FOK_5ALBUMS) as System.Nullable<long>;
+                        link.albumOrdering = rdr.IsDBNull(i_Z_FOK_5ALBUMS) ? null : rdr.GetValue(i_Z_FOK_5ALBUMS) as System.Nullable<long>;
                     }
                     ret.Add(link);
                 }

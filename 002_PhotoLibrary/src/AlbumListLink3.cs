@@ -54,7 +54,7 @@ namespace PhotoLibrary
                     {
                         // The optional Z_FOK_7ALBUMS value becomes null for database NULL and for
                         // any non-integer value.
-                        item.fokAlbumId = reader.IsDBNull(fokAlbumIdOrdinal) ? ((long?) null) : (reader.GetValue(fokAlbumIdOrdinal) as long?);
+                        item.fokAlbumId = reader.IsDBNull(fokAlbumIdOrdinal) ? null : (reader.GetValue(fokAlbumIdOrdinal) as long?);
                     }
                     // A list is used because this table has no single primary key. Callers must
                     // not assume AlbumId or AlbumListId is unique.

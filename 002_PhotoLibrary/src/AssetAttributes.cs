@@ -121,57 +121,57 @@ namespace PhotoLibrary
                     }
                     if (entityIdOrdinal >= 0)
                     {
-                        item.entityId = reader.IsDBNull(entityIdOrdinal) ? ((long?) null) : (reader.GetValue(entityIdOrdinal) as long?);
+                        item.entityId = reader.IsDBNull(entityIdOrdinal) ? null : (reader.GetValue(entityIdOrdinal) as long?);
                     }
                     if (versionOrdinal >= 0)
                     {
-                        item.version = reader.IsDBNull(versionOrdinal) ? ((long?) null) : (reader.GetValue(versionOrdinal) as long?);
+                        item.version = reader.IsDBNull(versionOrdinal) ? null : (reader.GetValue(versionOrdinal) as long?);
                     }
                     if (embeddedThumbnailHeightOrdinal >= 0)
                     {
-                        item.embeddedThumbnailHeight = reader.IsDBNull(embeddedThumbnailHeightOrdinal) ? ((long?) null) : (reader.GetValue(embeddedThumbnailHeightOrdinal) as long?);
+                        item.embeddedThumbnailHeight = reader.IsDBNull(embeddedThumbnailHeightOrdinal) ? null : (reader.GetValue(embeddedThumbnailHeightOrdinal) as long?);
                     }
                     if (embeddedThumbnailLengthOrdinal >= 0)
                     {
-                        item.embeddedThumbnailLength = reader.IsDBNull(embeddedThumbnailLengthOrdinal) ? ((long?) null) : (reader.GetValue(embeddedThumbnailLengthOrdinal) as long?);
+                        item.embeddedThumbnailLength = reader.IsDBNull(embeddedThumbnailLengthOrdinal) ? null : (reader.GetValue(embeddedThumbnailLengthOrdinal) as long?);
                     }
                     if (embeddedThumbnailOffsetOrdinal >= 0)
                     {
-                        item.embeddedThumbnailOffset = reader.IsDBNull(embeddedThumbnailOffsetOrdinal) ? ((long?) null) : (reader.GetValue(embeddedThumbnailOffsetOrdinal) as long?);
+                        item.embeddedThumbnailOffset = reader.IsDBNull(embeddedThumbnailOffsetOrdinal) ? null : (reader.GetValue(embeddedThumbnailOffsetOrdinal) as long?);
                     }
                     if (embeddedThumbnailWidthOrdinal >= 0)
                     {
-                        item.embeddedThumbnailWidth = reader.IsDBNull(embeddedThumbnailWidthOrdinal) ? ((long?) null) : (reader.GetValue(embeddedThumbnailWidthOrdinal) as long?);
+                        item.embeddedThumbnailWidth = reader.IsDBNull(embeddedThumbnailWidthOrdinal) ? null : (reader.GetValue(embeddedThumbnailWidthOrdinal) as long?);
                     }
                     if (highDynamicRangeTypeOrdinal >= 0)
                     {
-                        item.highDynamicRangeType = reader.IsDBNull(highDynamicRangeTypeOrdinal) ? ((long?) null) : (reader.GetValue(highDynamicRangeTypeOrdinal) as long?);
+                        item.highDynamicRangeType = reader.IsDBNull(highDynamicRangeTypeOrdinal) ? null : (reader.GetValue(highDynamicRangeTypeOrdinal) as long?);
                     }
                     if (originalFileSizeOrdinal >= 0)
                     {
-                        item.originalFileSize = reader.IsDBNull(originalFileSizeOrdinal) ? ((long?) null) : (reader.GetValue(originalFileSizeOrdinal) as long?);
+                        item.originalFileSize = reader.IsDBNull(originalFileSizeOrdinal) ? null : (reader.GetValue(originalFileSizeOrdinal) as long?);
                     }
                     if (originalHeightOrdinal >= 0)
                     {
-                        item.originalHeight = reader.IsDBNull(originalHeightOrdinal) ? ((long?) null) : (reader.GetValue(originalHeightOrdinal) as long?);
+                        item.originalHeight = reader.IsDBNull(originalHeightOrdinal) ? null : (reader.GetValue(originalHeightOrdinal) as long?);
                     }
                     if (originalOrientationOrdinal >= 0)
                     {
-                        item.originalOrientation = reader.IsDBNull(originalOrientationOrdinal) ? ((long?) null) : (reader.GetValue(originalOrientationOrdinal) as long?);
+                        item.originalOrientation = reader.IsDBNull(originalOrientationOrdinal) ? null : (reader.GetValue(originalOrientationOrdinal) as long?);
                     }
                     if (originalWidthOrdinal >= 0)
                     {
-                        item.originalWidth = reader.IsDBNull(originalWidthOrdinal) ? ((long?) null) : (reader.GetValue(originalWidthOrdinal) as long?);
+                        item.originalWidth = reader.IsDBNull(originalWidthOrdinal) ? null : (reader.GetValue(originalWidthOrdinal) as long?);
                     }
                     if (assetIdOrdinal >= 0)
                     {
                         // ZASSET and Z11_ASSET are read independently. Either may be null while
                         // the other holds a value.
-                        item.assetId = reader.IsDBNull(assetIdOrdinal) ? ((long?) null) : (reader.GetValue(assetIdOrdinal) as long?);
+                        item.assetId = reader.IsDBNull(assetIdOrdinal) ? null : (reader.GetValue(assetIdOrdinal) as long?);
                     }
                     if (assetReferenceOrdinal >= 0)
                     {
-                        item.assetReference = reader.IsDBNull(assetReferenceOrdinal) ? ((long?) null) : (reader.GetValue(assetReferenceOrdinal) as long?);
+                        item.assetReference = reader.IsDBNull(assetReferenceOrdinal) ? null : (reader.GetValue(assetReferenceOrdinal) as long?);
                     }
                     if (durationOrdinal >= 0)
                     {

@@ -107,19 +107,19 @@ namespace PhotoLibrary {
                     if ((0 <= i_Z_ENT)) {
                         // The "as" cast gives null both for SQL NULL and for a value stored as a
                         // non-integer type, so the two cases cannot be told apart afterwards.
-                        face.entityId = rdr.IsDBNull(i_Z_ENT) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_Z_ENT) as System.Nullable<long>;
+                        face.entityId = rdr.IsDBNull(i_Z_ENT) ? null : rdr.GetValue(i_Z_ENT) as System.Nullable<long>;
                     }
                     if ((0 <= i_Z_OPT)) {
-                        face.optimisticLock = rdr.IsDBNull(i_Z_OPT) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_Z_OPT) as System.Nullable<long>;
+                        face.optimisticLock = rdr.IsDBNull(i_Z_OPT) ? null : rdr.GetValue(i_Z_OPT) as System.Nullable<long>;
                     }
                     if ((0 <= i_ZIDENTIFIER)) {
-                        face.identifier = rdr.IsDBNull(i_ZIDENTIFIER) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_ZIDENTIFIER) as System.Nullable<long>;
+                        face.identifier = rdr.IsDBNull(i_ZIDENTIFIER) ? null : rdr.GetValue(i_ZIDENTIFIER) as System.Nullable<long>;
                     }
                     if ((0 <= i_ZASSET)) {
-                        face.assetId = rdr.IsDBNull(i_ZASSET) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_ZASSET) as System.Nullable<long>;
+                        face.assetId = rdr.IsDBNull(i_ZASSET) ? null : rdr.GetValue(i_ZASSET) as System.Nullable<long>;
                     }
                     if ((0 <= i_Z11_ASSET)) {
-                        face.assetForeignKey = rdr.IsDBNull(i_Z11_ASSET) ? ((System.Nullable<long>)(null)) : rdr.GetValue(i_Z11_ASSET) as System.Nullable<long>;
+                        face.assetForeignKey = rdr.IsDBNull(i_Z11_ASSET) ? null : rdr.GetValue(i_Z11_ASSET) as System.Nullable<long>;
                     }
                     if ((0 <= i_ZALBUMUUID)) {
                         // Blob columns come back as byte arrays. Any other stored type becomes

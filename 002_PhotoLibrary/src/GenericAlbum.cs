@@ -64,27 +64,27 @@ sealed class Adjustment3
                     // "as long?" yields null for any stored value that is not an Int64, such as a
                     // REAL or TEXT cell. A type mismatch therefore reads the same as a NULL cell
                     // instead of throwing. The same holds for every optional integer column below.
-                    item._entityId = reader.IsDBNull(entIndex) ? (long?)null : reader.GetValue(entIndex) as long?;
+                    item._entityId = reader.IsDBNull(entIndex) ? null : reader.GetValue(entIndex) as long?;
                 }
                 if (optIndex >= 0)
                 {
-                    item._optionVersion = reader.IsDBNull(optIndex) ? (long?)null : reader.GetValue(optIndex) as long?;
+                    item._optionVersion = reader.IsDBNull(optIndex) ? null : reader.GetValue(optIndex) as long?;
                 }
                 if (identifierIndex >= 0)
                 {
-                    item._identifier = reader.IsDBNull(identifierIndex) ? (long?)null : reader.GetValue(identifierIndex) as long?;
+                    item._identifier = reader.IsDBNull(identifierIndex) ? null : reader.GetValue(identifierIndex) as long?;
                 }
                 if (assetIndex >= 0)
                 {
-                    item._assetPk = reader.IsDBNull(assetIndex) ? (long?)null : reader.GetValue(assetIndex) as long?;
+                    item._assetPk = reader.IsDBNull(assetIndex) ? null : reader.GetValue(assetIndex) as long?;
                 }
                 if (assetOwnerIndex >= 0)
                 {
-                    item._assetOwnerPk = reader.IsDBNull(assetOwnerIndex) ? (long?)null : reader.GetValue(assetOwnerIndex) as long?;
+                    item._assetOwnerPk = reader.IsDBNull(assetOwnerIndex) ? null : reader.GetValue(assetOwnerIndex) as long?;
                 }
                 if (fokAssetIndex >= 0)
                 {
-                    item._fokAssetPk = reader.IsDBNull(fokAssetIndex) ? (long?)null : reader.GetValue(fokAssetIndex) as long?;
+                    item._fokAssetPk = reader.IsDBNull(fokAssetIndex) ? null : reader.GetValue(fokAssetIndex) as long?;
                 }
                 if (filterNameIndex >= 0)
                 {
@@ -145,21 +145,21 @@ sealed class AlbumList3
                 }
                 if (entIndex >= 0)
                 {
-                    item._entityId = reader.IsDBNull(entIndex) ? (long?)null : reader.GetValue(entIndex) as long?;
+                    item._entityId = reader.IsDBNull(entIndex) ? null : reader.GetValue(entIndex) as long?;
                 }
                 if (optIndex >= 0)
                 {
-                    item._optionVersion = reader.IsDBNull(optIndex) ? (long?)null : reader.GetValue(optIndex) as long?;
+                    item._optionVersion = reader.IsDBNull(optIndex) ? null : reader.GetValue(optIndex) as long?;
                 }
                 if (identifierIndex >= 0)
                 {
-                    item._identifier = reader.IsDBNull(identifierIndex) ? (long?)null : reader.GetValue(identifierIndex) as long?;
+                    item._identifier = reader.IsDBNull(identifierIndex) ? null : reader.GetValue(identifierIndex) as long?;
                 }
                 if (pendingItemsCountIndex >= 0)
                 {
                     // A mistyped value reads as null here, so a null count does not prove the cell
                     // was NULL.
-                    item._pendingItemsCount = reader.IsDBNull(pendingItemsCountIndex) ? (long?)null : reader.GetValue(pendingItemsCountIndex) as long?;
+                    item._pendingItemsCount = reader.IsDBNull(pendingItemsCountIndex) ? null : reader.GetValue(pendingItemsCountIndex) as long?;
                 }
                 // Duplicate keys are resolved by the last row read.
                 result[item._primaryKey] = item;
@@ -215,23 +215,23 @@ sealed class Face2
                 }
                 if (entIndex >= 0)
                 {
-                    item._entityId = reader.IsDBNull(entIndex) ? (long?)null : reader.GetValue(entIndex) as long?;
+                    item._entityId = reader.IsDBNull(entIndex) ? null : reader.GetValue(entIndex) as long?;
                 }
                 if (optIndex >= 0)
                 {
-                    item._optionVersion = reader.IsDBNull(optIndex) ? (long?)null : reader.GetValue(optIndex) as long?;
+                    item._optionVersion = reader.IsDBNull(optIndex) ? null : reader.GetValue(optIndex) as long?;
                 }
                 if (identifierIndex >= 0)
                 {
-                    item._identifier = reader.IsDBNull(identifierIndex) ? (long?)null : reader.GetValue(identifierIndex) as long?;
+                    item._identifier = reader.IsDBNull(identifierIndex) ? null : reader.GetValue(identifierIndex) as long?;
                 }
                 if (assetIndex >= 0)
                 {
-                    item._assetPk = reader.IsDBNull(assetIndex) ? (long?)null : reader.GetValue(assetIndex) as long?;
+                    item._assetPk = reader.IsDBNull(assetIndex) ? null : reader.GetValue(assetIndex) as long?;
                 }
                 if (assetOwnerIndex >= 0)
                 {
-                    item._assetOwnerPk = reader.IsDBNull(assetOwnerIndex) ? (long?)null : reader.GetValue(assetOwnerIndex) as long?;
+                    item._assetOwnerPk = reader.IsDBNull(assetOwnerIndex) ? null : reader.GetValue(assetOwnerIndex) as long?;
                 }
                 if (albumUuidIndex >= 0)
                 {
@@ -322,56 +322,56 @@ sealed class GenericAlbum
                 }
                 if (entIndex >= 0)
                 {
-                    item._entityId = reader.IsDBNull(entIndex) ? (long?)null : reader.GetValue(entIndex) as long?;
+                    item._entityId = reader.IsDBNull(entIndex) ? null : reader.GetValue(entIndex) as long?;
                 }
                 if (optIndex >= 0)
                 {
-                    item._optionVersion = reader.IsDBNull(optIndex) ? (long?)null : reader.GetValue(optIndex) as long?;
+                    item._optionVersion = reader.IsDBNull(optIndex) ? null : reader.GetValue(optIndex) as long?;
                 }
                 if (cachedCountIndex >= 0)
                 {
                     // The cached counts are copied as stored and never checked against each other.
                     // For example, a stored total of 5 with 3 photos and 1 video comes through
                     // unchanged.
-                    item._cachedCount = reader.IsDBNull(cachedCountIndex) ? (long?)null : reader.GetValue(cachedCountIndex) as long?;
+                    item._cachedCount = reader.IsDBNull(cachedCountIndex) ? null : reader.GetValue(cachedCountIndex) as long?;
                 }
                 if (cachedPhotosCountIndex >= 0)
                 {
-                    item._cachedPhotosCount = reader.IsDBNull(cachedPhotosCountIndex) ? (long?)null : reader.GetValue(cachedPhotosCountIndex) as long?;
+                    item._cachedPhotosCount = reader.IsDBNull(cachedPhotosCountIndex) ? null : reader.GetValue(cachedPhotosCountIndex) as long?;
                 }
                 if (cachedVideosCountIndex >= 0)
                 {
-                    item._cachedVideosCount = reader.IsDBNull(cachedVideosCountIndex) ? (long?)null : reader.GetValue(cachedVideosCountIndex) as long?;
+                    item._cachedVideosCount = reader.IsDBNull(cachedVideosCountIndex) ? null : reader.GetValue(cachedVideosCountIndex) as long?;
                 }
                 if (kindIndex >= 0)
                 {
-                    item._kind = reader.IsDBNull(kindIndex) ? (long?)null : reader.GetValue(kindIndex) as long?;
+                    item._kind = reader.IsDBNull(kindIndex) ? null : reader.GetValue(kindIndex) as long?;
                 }
                 if (pendingItemsCountIndex >= 0)
                 {
-                    item._pendingItemsCount = reader.IsDBNull(pendingItemsCountIndex) ? (long?)null : reader.GetValue(pendingItemsCountIndex) as long?;
+                    item._pendingItemsCount = reader.IsDBNull(pendingItemsCountIndex) ? null : reader.GetValue(pendingItemsCountIndex) as long?;
                 }
                 if (pendingItemsTypeIndex >= 0)
                 {
-                    item._pendingItemsType = reader.IsDBNull(pendingItemsTypeIndex) ? (long?)null : reader.GetValue(pendingItemsTypeIndex) as long?;
+                    item._pendingItemsType = reader.IsDBNull(pendingItemsTypeIndex) ? null : reader.GetValue(pendingItemsTypeIndex) as long?;
                 }
                 if (keyAssetIndex >= 0)
                 {
                     // ZKEYASSET and Z11_KEYASSET are read into separate fields and are not
                     // cross-checked, so either one can be null while the other has a value.
-                    item._keyAsset = reader.IsDBNull(keyAssetIndex) ? (long?)null : reader.GetValue(keyAssetIndex) as long?;
+                    item._keyAsset = reader.IsDBNull(keyAssetIndex) ? null : reader.GetValue(keyAssetIndex) as long?;
                 }
                 if (keyAssetOwnerIndex >= 0)
                 {
-                    item._keyAssetOwner = reader.IsDBNull(keyAssetOwnerIndex) ? (long?)null : reader.GetValue(keyAssetOwnerIndex) as long?;
+                    item._keyAssetOwner = reader.IsDBNull(keyAssetOwnerIndex) ? null : reader.GetValue(keyAssetOwnerIndex) as long?;
                 }
                 if (keyAssetFaceIdentifierIndex >= 0)
                 {
-                    item._keyAssetFaceIdentifier = reader.IsDBNull(keyAssetFaceIdentifierIndex) ? (long?)null : reader.GetValue(keyAssetFaceIdentifierIndex) as long?;
+                    item._keyAssetFaceIdentifier = reader.IsDBNull(keyAssetFaceIdentifierIndex) ? null : reader.GetValue(keyAssetFaceIdentifierIndex) as long?;
                 }
                 if (keyAssetFaceThumbnailIndexIndex >= 0)
                 {
-                    item._keyAssetFaceThumbnailIndex = reader.IsDBNull(keyAssetFaceThumbnailIndexIndex) ? (long?)null : reader.GetValue(keyAssetFaceThumbnailIndexIndex) as long?;
+                    item._keyAssetFaceThumbnailIndex = reader.IsDBNull(keyAssetFaceThumbnailIndexIndex) ? null : reader.GetValue(keyAssetFaceThumbnailIndexIndex) as long?;
                 }
                 if (titleIndex >= 0)
                 {

@@ -406,11 +406,11 @@ namespace PhotoLibrary
                     if (primaryKeyOrdinal >= 0)
                         album.primaryKey = (long)reader.GetValue(primaryKeyOrdinal);
                     if (kindOrdinal >= 0)
-                        album.kind = reader.IsDBNull(kindOrdinal) ? (long?)null : reader.GetValue(kindOrdinal) as long?;
+                        album.kind = reader.IsDBNull(kindOrdinal) ? null : reader.GetValue(kindOrdinal) as long?;
                     if (keyPhotoKeyOrdinal >= 0)
-                        album.keyPhotoKey = reader.IsDBNull(keyPhotoKeyOrdinal) ? (long?)null : reader.GetValue(keyPhotoKeyOrdinal) as long?;
+                        album.keyPhotoKey = reader.IsDBNull(keyPhotoKeyOrdinal) ? null : reader.GetValue(keyPhotoKeyOrdinal) as long?;
                     if (manualSortOrderOrdinal >= 0)
-                        album.manualSortOrder = reader.IsDBNull(manualSortOrderOrdinal) ? (long?)null : reader.GetValue(manualSortOrderOrdinal) as long?;
+                        album.manualSortOrder = reader.IsDBNull(manualSortOrderOrdinal) ? null : reader.GetValue(manualSortOrderOrdinal) as long?;
                     if (titleOrdinal >= 0)
                         album.title = reader.IsDBNull(titleOrdinal) ? null : reader.GetValue(titleOrdinal) as string;
                     if (uidOrdinal >= 0)
@@ -484,11 +484,11 @@ namespace PhotoLibrary
                     if (primaryKeyOrdinal >= 0)
                         join.primaryKey = (long)reader.GetValue(primaryKeyOrdinal);
                     if (leftOrdinal >= 0)
-                        join.left = reader.IsDBNull(leftOrdinal) ? (long?)null : reader.GetValue(leftOrdinal) as long?;
+                        join.left = reader.IsDBNull(leftOrdinal) ? null : reader.GetValue(leftOrdinal) as long?;
                     if (rightOrdinal >= 0)
-                        join.right = reader.IsDBNull(rightOrdinal) ? (long?)null : reader.GetValue(rightOrdinal) as long?;
+                        join.right = reader.IsDBNull(rightOrdinal) ? null : reader.GetValue(rightOrdinal) as long?;
                     if (rightOrderOrdinal >= 0)
-                        join.rightOrder = reader.IsDBNull(rightOrderOrdinal) ? (long?)null : reader.GetValue(rightOrderOrdinal) as long?;
+                        join.rightOrder = reader.IsDBNull(rightOrderOrdinal) ? null : reader.GetValue(rightOrderOrdinal) as long?;
 
                     // Duplicate keys keep the last row read.
                     result[join.primaryKey] = join;

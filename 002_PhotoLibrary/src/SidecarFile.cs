@@ -94,35 +94,35 @@ namespace PhotoLibrary
                         // The "as long?" cast yields null both for database NULL and for a value
                         // stored with another type, such as text or real. A null here therefore
                         // does not prove the column was empty.
-                        item.entityId = reader.IsDBNull(entityIdOrdinal) ? ((long?) null) : (reader.GetValue(entityIdOrdinal) as long?);
+                        item.entityId = reader.IsDBNull(entityIdOrdinal) ? null : (reader.GetValue(entityIdOrdinal) as long?);
                     }
                     if (versionOrdinal >= 0)
                     {
-                        item.version = reader.IsDBNull(versionOrdinal) ? ((long?) null) : (reader.GetValue(versionOrdinal) as long?);
+                        item.version = reader.IsDBNull(versionOrdinal) ? null : (reader.GetValue(versionOrdinal) as long?);
                     }
                     if (compressedSizeOrdinal >= 0)
                     {
-                        item.compressedSize = reader.IsDBNull(compressedSizeOrdinal) ? ((long?) null) : (reader.GetValue(compressedSizeOrdinal) as long?);
+                        item.compressedSize = reader.IsDBNull(compressedSizeOrdinal) ? null : (reader.GetValue(compressedSizeOrdinal) as long?);
                     }
                     if (indexOrdinal >= 0)
                     {
-                        item.index = reader.IsDBNull(indexOrdinal) ? ((long?) null) : (reader.GetValue(indexOrdinal) as long?);
+                        item.index = reader.IsDBNull(indexOrdinal) ? null : (reader.GetValue(indexOrdinal) as long?);
                     }
                     if (assetIdOrdinal >= 0)
                     {
-                        item.assetId = reader.IsDBNull(assetIdOrdinal) ? ((long?) null) : (reader.GetValue(assetIdOrdinal) as long?);
+                        item.assetId = reader.IsDBNull(assetIdOrdinal) ? null : (reader.GetValue(assetIdOrdinal) as long?);
                     }
                     if (assetReferenceOrdinal >= 0)
                     {
-                        item.assetReference = reader.IsDBNull(assetReferenceOrdinal) ? ((long?) null) : (reader.GetValue(assetReferenceOrdinal) as long?);
+                        item.assetReference = reader.IsDBNull(assetReferenceOrdinal) ? null : (reader.GetValue(assetReferenceOrdinal) as long?);
                     }
                     if (captureDateOrdinal >= 0)
                     {
-                        item.captureDate = reader.IsDBNull(captureDateOrdinal) ? ((long?) null) : (reader.GetValue(captureDateOrdinal) as long?);
+                        item.captureDate = reader.IsDBNull(captureDateOrdinal) ? null : (reader.GetValue(captureDateOrdinal) as long?);
                     }
                     if (modificationDateOrdinal >= 0)
                     {
-                        item.modificationDate = reader.IsDBNull(modificationDateOrdinal) ? ((long?) null) : (reader.GetValue(modificationDateOrdinal) as long?);
+                        item.modificationDate = reader.IsDBNull(modificationDateOrdinal) ? null : (reader.GetValue(modificationDateOrdinal) as long?);
                     }
                     if (fileNameOrdinal >= 0)
                     {

@@ -68,30 +68,30 @@ namespace PhotoLibrary {
 					// The "as long?" yields null both for SQL NULL and for a value of any other
 					// stored type, so a REAL or TEXT value here reads as null rather than failing.
 					if (entityIdOrdinal >= 0)
-						row.entityId = reader.IsDBNull(entityIdOrdinal)?((long?)null):(reader.GetValue(entityIdOrdinal) as long?);
+						row.entityId = reader.IsDBNull(entityIdOrdinal)?null:(reader.GetValue(entityIdOrdinal) as long?);
 					
 					if (optimisticLockOrdinal >= 0)
-						row.optimisticLock = reader.IsDBNull(optimisticLockOrdinal)?((long?)null):(reader.GetValue(optimisticLockOrdinal) as long?);
+						row.optimisticLock = reader.IsDBNull(optimisticLockOrdinal)?null:(reader.GetValue(optimisticLockOrdinal) as long?);
 					
 					if (compressedSizeOrdinal >= 0)
-						row.compressedSize = reader.IsDBNull(compressedSizeOrdinal)?((long?)null):(reader.GetValue(compressedSizeOrdinal) as long?);
+						row.compressedSize = reader.IsDBNull(compressedSizeOrdinal)?null:(reader.GetValue(compressedSizeOrdinal) as long?);
 					
 					if (indexOrdinal >= 0)
-						row.index = reader.IsDBNull(indexOrdinal)?((long?)null):(reader.GetValue(indexOrdinal) as long?);
+						row.index = reader.IsDBNull(indexOrdinal)?null:(reader.GetValue(indexOrdinal) as long?);
 					
 					if (assetIdOrdinal >= 0)
-						row.assetId = reader.IsDBNull(assetIdOrdinal)?((long?)null):(reader.GetValue(assetIdOrdinal) as long?);
+						row.assetId = reader.IsDBNull(assetIdOrdinal)?null:(reader.GetValue(assetIdOrdinal) as long?);
 					
 					if (asset23IdOrdinal >= 0)
-						row.asset23Id = reader.IsDBNull(asset23IdOrdinal)?((long?)null):(reader.GetValue(asset23IdOrdinal) as long?);
+						row.asset23Id = reader.IsDBNull(asset23IdOrdinal)?null:(reader.GetValue(asset23IdOrdinal) as long?);
 					
 					// Kept as the raw integer from the column. No conversion to a date is applied
 					// here.
 					if (captureDateOrdinal >= 0)
-						row.captureDate = reader.IsDBNull(captureDateOrdinal)?((long?)null):(reader.GetValue(captureDateOrdinal) as long?);
+						row.captureDate = reader.IsDBNull(captureDateOrdinal)?null:(reader.GetValue(captureDateOrdinal) as long?);
 					
 					if (modificationDateOrdinal >= 0)
-						row.modificationDate = reader.IsDBNull(modificationDateOrdinal)?((long?)null):(reader.GetValue(modificationDateOrdinal) as long?);
+						row.modificationDate = reader.IsDBNull(modificationDateOrdinal)?null:(reader.GetValue(modificationDateOrdinal) as long?);
 					
 					// Non-string values come back as null through "as string", the same as SQL
 					// NULL.

@@ -81,28 +81,28 @@ namespace PhotoLibrary
                         file.primaryKey = (long)reader.GetValue(primaryKeyOrdinal);
 
                     if (entityOrdinal >= 0)
-                        file.entityId = reader.IsDBNull(entityOrdinal) ? (long?)null : reader.GetValue(entityOrdinal) as long?;
+                        file.entityId = reader.IsDBNull(entityOrdinal) ? null : reader.GetValue(entityOrdinal) as long?;
 
                     if (optionOrdinal >= 0)
-                        file.optionId = reader.IsDBNull(optionOrdinal) ? (long?)null : reader.GetValue(optionOrdinal) as long?;
+                        file.optionId = reader.IsDBNull(optionOrdinal) ? null : reader.GetValue(optionOrdinal) as long?;
 
                     if (compressedSizeOrdinal >= 0)
-                        file.compressedSize = reader.IsDBNull(compressedSizeOrdinal) ? (long?)null : reader.GetValue(compressedSizeOrdinal) as long?;
+                        file.compressedSize = reader.IsDBNull(compressedSizeOrdinal) ? null : reader.GetValue(compressedSizeOrdinal) as long?;
 
                     if (indexOrdinal >= 0)
-                        file.index = reader.IsDBNull(indexOrdinal) ? (long?)null : reader.GetValue(indexOrdinal) as long?;
+                        file.index = reader.IsDBNull(indexOrdinal) ? null : reader.GetValue(indexOrdinal) as long?;
 
                     if (assetOrdinal >= 0)
-                        file.assetId = reader.IsDBNull(assetOrdinal) ? (long?)null : reader.GetValue(assetOrdinal) as long?;
+                        file.assetId = reader.IsDBNull(assetOrdinal) ? null : reader.GetValue(assetOrdinal) as long?;
 
                     if (relatedAssetOrdinal >= 0)
-                        file.relatedAssetId = reader.IsDBNull(relatedAssetOrdinal) ? (long?)null : reader.GetValue(relatedAssetOrdinal) as long?;
+                        file.relatedAssetId = reader.IsDBNull(relatedAssetOrdinal) ? null : reader.GetValue(relatedAssetOrdinal) as long?;
 
                     if (captureDateOrdinal >= 0)
-                        file.captureDate = reader.IsDBNull(captureDateOrdinal) ? (long?)null : reader.GetValue(captureDateOrdinal) as long?;
+                        file.captureDate = reader.IsDBNull(captureDateOrdinal) ? null : reader.GetValue(captureDateOrdinal) as long?;
 
                     if (modificationDateOrdinal >= 0)
-                        file.modificationDate = reader.IsDBNull(modificationDateOrdinal) ? (long?)null : reader.GetValue(modificationDateOrdinal) as long?;
+                        file.modificationDate = reader.IsDBNull(modificationDateOrdinal) ? null : reader.GetValue(modificationDateOrdinal) as long?;
 
                     // Text columns follow the same rule: a non-string value is read as null rather
                     // than converted.

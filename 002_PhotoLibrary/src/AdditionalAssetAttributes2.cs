@@ -153,102 +153,102 @@ namespace PhotoLibrary {
 		}
 
 		/// <summary>
-		/// Gets the value of the 'Z_PK' colun.
+		/// Gets the value of the 'Z_PK' column.
 		/// </summary>
 		internal long PrimaryKey { get { return this.primaryKey; } }
 
 		/// <summary>
-		/// Gets the value of the 'Z_ENT' colun.
+		/// Gets the value of the 'Z_ENT' column.
 		/// </summary>
 		internal long? EntityId { get { return this.entityId; } }
 
 		/// <summary>
-		/// Gets the value of the 'Z_OPT' colun.
+		/// Gets the value of the 'Z_OPT' column.
 		/// </summary>
 		internal long? OptimisticLock { get { return this.optimisticLock; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZEMBEDDEDTHUMBNAILHEIGHT' colun.
+		/// Gets the value of the 'ZEMBEDDEDTHUMBNAILHEIGHT' column.
 		/// </summary>
 		internal long? EmbeddedThumbnailHeight { get { return this.embeddedThumbnailHeight; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZEMBEDDEDTHUMBNAILLENGTH' colun.
+		/// Gets the value of the 'ZEMBEDDEDTHUMBNAILLENGTH' column.
 		/// </summary>
 		internal long? EmbeddedThumbnailLength { get { return this.embeddedThumbnailLength; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZEMBEDDEDTHUMBNAILOFFSET' colun.
+		/// Gets the value of the 'ZEMBEDDEDTHUMBNAILOFFSET' column.
 		/// </summary>
 		internal long? EmbeddedThumbnailOffset { get { return this.embeddedThumbnailOffset; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZEMBEDDEDTHUMBNAILWIDTH' colun.
+		/// Gets the value of the 'ZEMBEDDEDTHUMBNAILWIDTH' column.
 		/// </summary>
 		internal long? EmbeddedThumbnailWidth { get { return this.embeddedThumbnailWidth; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZHIGHDYNAMICRANGETYPE' colun.
+		/// Gets the value of the 'ZHIGHDYNAMICRANGETYPE' column.
 		/// </summary>
 		internal long? HighDynamicRangeType { get { return this.highDynamicRangeType; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZORIGINALFILESIZE' colun.
+		/// Gets the value of the 'ZORIGINALFILESIZE' column.
 		/// </summary>
 		internal long? OriginalFileSize { get { return this.originalFileSize; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZORIGINALHEIGHT' colun.
+		/// Gets the value of the 'ZORIGINALHEIGHT' column.
 		/// </summary>
 		internal long? OriginalHeight { get { return this.originalHeight; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZORIGINALORIENTATION' colun.
+		/// Gets the value of the 'ZORIGINALORIENTATION' column.
 		/// </summary>
 		internal long? OriginalOrientation { get { return this.originalOrientation; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZORIGINALWIDTH' colun.
+		/// Gets the value of the 'ZORIGINALWIDTH' column.
 		/// </summary>
 		internal long? OriginalWidth { get { return this.originalWidth; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZASSET' colun.
+		/// Gets the value of the 'ZASSET' column.
 		/// </summary>
 		internal long? AssetId { get { return this.assetId; } }
 
 		/// <summary>
-		/// Gets the value of the 'Z11_ASSET' colun.
+		/// Gets the value of the 'Z11_ASSET' column.
 		/// </summary>
 		internal long? Asset11Id { get { return this.asset11Id; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZDURATION' colun.
+		/// Gets the value of the 'ZDURATION' column.
 		/// </summary>
 		internal double? Duration { get { return this.duration; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZCREATORBUNDLEID' colun.
+		/// Gets the value of the 'ZCREATORBUNDLEID' column.
 		/// </summary>
 		internal string CreatorBundleId { get { return this.creatorBundleId; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZORIGINALFILENAME' colun.
+		/// Gets the value of the 'ZORIGINALFILENAME' column.
 		/// </summary>
 		internal string OriginalFileName { get { return this.originalFileName; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZORIGINALPATH' colun.
+		/// Gets the value of the 'ZORIGINALPATH' column.
 		/// </summary>
 		internal string OriginalPath { get { return this.originalPath; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZIMPORTSESSIONID' colun.
+		/// Gets the value of the 'ZIMPORTSESSIONID' column.
 		/// </summary>
 		internal byte[] ImportSessionId { get { return this.importSessionId; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZORIGINALASSETSUUID' colun.
+		/// Gets the value of the 'ZORIGINALASSETSUUID' column.
 		/// </summary>
 		internal byte[] OriginalAssetsUuid { get { return this.originalAssetsUuid; } }
 	} // AdditionalAssetAttributes2

@@ -50,17 +50,17 @@ namespace PhotoLibrary {
 		}
 
 		/// <summary>
-		/// Gets the value of the 'Z_11ALBUMS' colun.
+		/// Gets the value of the 'Z_11ALBUMS' column.
 		/// </summary>
 		internal long AlbumId { get { return this.albumId; } }
 
 		/// <summary>
-		/// Gets the value of the 'Z_17ASSETS' colun.
+		/// Gets the value of the 'Z_17ASSETS' column.
 		/// </summary>
 		internal long AssetId { get { return this.assetId; } }
 
 		/// <summary>
-		/// Gets the value of the 'Z_FOK_17ASSETS' colun.
+		/// Gets the value of the 'Z_FOK_17ASSETS' column.
 		/// </summary>
 		internal long? AssetOrder { get { return this.assetOrder; } }
 	} // AlbumAssetLink4

@@ -51,17 +51,17 @@ namespace PhotoLibrary {
 		}
 
 		/// <summary>
-		/// Gets the value of the 'Z_10ALBUMS' colun.
+		/// Gets the value of the 'Z_10ALBUMS' column.
 		/// </summary>
 		internal long AlbumId { get { return this.albumId; } }
 
 		/// <summary>
-		/// Gets the value of the 'Z_3ALBUMLISTS' colun.
+		/// Gets the value of the 'Z_3ALBUMLISTS' column.
 		/// </summary>
 		internal long AlbumListId { get { return this.albumListId; } }
 
 		/// <summary>
-		/// Gets the value of the 'Z_FOK_10ALBUMS' colun.
+		/// Gets the value of the 'Z_FOK_10ALBUMS' column.
 		/// </summary>
 		internal long? AlbumOrder { get { return this.albumOrder; } }
 	} // AlbumListAlbumLink

@@ -114,62 +114,62 @@ namespace PhotoLibrary {
 		}
 
 		/// <summary>
-		/// Gets the value of the 'Z_PK' colun.
+		/// Gets the value of the 'Z_PK' column.
 		/// </summary>
 		internal long PrimaryKey { get { return this.primaryKey; } }
 
 		/// <summary>
-		/// Gets the value of the 'Z_ENT' colun.
+		/// Gets the value of the 'Z_ENT' column.
 		/// </summary>
 		internal long? EntityId { get { return this.entityId; } }
 
 		/// <summary>
-		/// Gets the value of the 'Z_OPT' colun.
+		/// Gets the value of the 'Z_OPT' column.
 		/// </summary>
 		internal long? OptimisticLock { get { return this.optimisticLock; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZCOMPRESSEDSIZE' colun.
+		/// Gets the value of the 'ZCOMPRESSEDSIZE' column.
 		/// </summary>
 		internal long? CompressedSize { get { return this.compressedSize; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZINDEX' colun.
+		/// Gets the value of the 'ZINDEX' column.
 		/// </summary>
 		internal long? Index { get { return this.index; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZASSET' colun.
+		/// Gets the value of the 'ZASSET' column.
 		/// </summary>
 		internal long? AssetId { get { return this.assetId; } }
 
 		/// <summary>
-		/// Gets the value of the 'Z23_ASSET' colun.
+		/// Gets the value of the 'Z23_ASSET' column.
 		/// </summary>
 		internal long? Asset23Id { get { return this.asset23Id; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZCAPTUREDATE' colun.
+		/// Gets the value of the 'ZCAPTUREDATE' column.
 		/// </summary>
 		internal long? CaptureDate { get { return this.captureDate; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZMODIFICATIONDATE' colun.
+		/// Gets the value of the 'ZMODIFICATIONDATE' column.
 		/// </summary>
 		internal long? ModificationDate { get { return this.modificationDate; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZFILENAME' colun.
+		/// Gets the value of the 'ZFILENAME' column.
 		/// </summary>
 		internal string FileName { get { return this.fileName; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZORIGINALFILENAME' colun.
+		/// Gets the value of the 'ZORIGINALFILENAME' column.
 		/// </summary>
 		internal string OriginalFileName { get { return this.originalFileName; } }
 
 		/// <summary>
-		/// Gets the value of the 'ZUNIFORMTYPEIDENTIFIER' colun.
+		/// Gets the value of the 'ZUNIFORMTYPEIDENTIFIER' column.
 		/// </summary>
 		internal string UniformTypeIdentifier { get { return this.uniformTypeIdentifier; } }
 	} // SidecarFile3

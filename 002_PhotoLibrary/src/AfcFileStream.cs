@@ -143,11 +143,11 @@ CoreFoundationNative.ReleaseCFObject(cfPath);
 }
 return stream;
 }
-public bool ImportFrom(Stream stream, int bufferSize = 4096, bool resetPosition = false) {
-return client.DownloadFile(this, stream, bufferSize, resetPosition, null);
+public bool ImportFrom(Stream stream, int bufferSize = 4096, bool closeStream = false) {
+return client.DownloadFile(this, stream, bufferSize, closeStream, null);
 }
-public bool ExportTo(Stream stream, int bufferSize = 4096, bool resetPosition = true) {
-return client.UploadFile(this, stream, bufferSize, resetPosition, null);
+public bool ExportTo(Stream stream, int bufferSize = 4096, bool closeStream = true) {
+return client.UploadFile(this, stream, bufferSize, closeStream, null);
 }
 /// <summary>
 /// The file's content as a Stream positioned at its start: the device file is read whole into

@@ -163,7 +163,6 @@ namespace PhotoLibrary
         /// </summary>
         string ReadActivationPublicKey()
         {
-            // The key read here is ActivationPublicKey, and its result is stored in activationPublicKey.
             if (this.activationPublicKey == null)
             {
                 string value = null;
@@ -184,8 +183,6 @@ namespace PhotoLibrary
 
         string ReadActivationStateAcknowledged()
         {
-            // The key read here is ActivationStateAcknowledged, and its result is stored in
-            // activationStateAcknowledged.
             if (this.activationStateAcknowledged == null)
             {
                 string value = null;
@@ -203,8 +200,6 @@ namespace PhotoLibrary
 
         string ReadBasebandSerialNumber()
         {
-            // The key read here is BasebandSerialNumber, and its result is stored in
-            // basebandSerialNumber.
             if (this.basebandSerialNumber == null)
             {
                 string value = null;
@@ -222,7 +217,6 @@ namespace PhotoLibrary
 
         string ReadDeviceCertificate()
         {
-            // The key read here is DeviceCertificate, and its result is stored in deviceCertificate.
             if (this.deviceCertificate == null)
             {
                 string value = null;
@@ -240,7 +234,6 @@ namespace PhotoLibrary
 
         string ReadDevicePublicKey()
         {
-            // The key read here is DevicePublicKey, and its result is stored in devicePublicKey.
             if (this.devicePublicKey == null)
             {
                 string value = null;
@@ -258,7 +251,6 @@ namespace PhotoLibrary
 
         string ReadDieID()
         {
-            // The key read here is DieID, and its result is stored in dieID.
             if (this.dieID == null)
             {
                 string value = null;
@@ -276,7 +268,6 @@ namespace PhotoLibrary
 
         string ReadHostAttached()
         {
-            // The key read here is HostAttached, and its result is stored in hostAttached.
             if (this.hostAttached == null)
             {
                 string value = null;
@@ -294,8 +285,6 @@ namespace PhotoLibrary
 
         string ReadIMLockdownEverRegisteredKey()
         {
-            // The key read here is IMLockdownEverRegisteredKey, and its result is stored in
-            // imLockdownEverRegisteredKey.
             if (this.imLockdownEverRegisteredKey == null)
             {
                 string value = null;
@@ -313,8 +302,6 @@ namespace PhotoLibrary
 
         string ReadITunesHasConnected()
         {
-            // The key read here is iTunesHasConnected, and its result is stored in
-            // iTunesHasConnected.
             if (this.iTunesHasConnected == null)
             {
                 string value = null;
@@ -332,7 +319,6 @@ namespace PhotoLibrary
 
         string ReadPasswordProtected()
         {
-            // The key read here is PasswordProtected, and its result is stored in passwordProtected.
             if (this.passwordProtected == null)
             {
                 string value = null;
@@ -350,7 +336,6 @@ namespace PhotoLibrary
 
         string ReadProductionSOC()
         {
-            // The key read here is ProductionSOC, and its result is stored in productionSOC.
             if (this.productionSOC == null)
             {
                 string value = null;
@@ -368,7 +353,6 @@ namespace PhotoLibrary
 
         string ReadProtocolVersion()
         {
-            // The key read here is ProtocolVersion, and its result is stored in protocolVersion.
             if (this.protocolVersion == null)
             {
                 string value = null;
@@ -386,8 +370,6 @@ namespace PhotoLibrary
 
         string ReadProximitySensorCalibration()
         {
-            // The key read here is ProximitySensorCalibration, and its result is stored in
-            // proximitySensorCalibration.
             if (this.proximitySensorCalibration == null)
             {
                 string value = null;
@@ -405,8 +387,6 @@ namespace PhotoLibrary
 
         string ReadSBLockdownEverRegisteredKey()
         {
-            // The key read here is SBLockdownEverRegisteredKey, and its result is stored in
-            // sbLockdownEverRegisteredKey.
             if (this.sbLockdownEverRegisteredKey == null)
             {
                 string value = null;
@@ -424,7 +404,6 @@ namespace PhotoLibrary
 
         string ReadSoftwareBehavior()
         {
-            // The key read here is SoftwareBehavior, and its result is stored in softwareBehavior.
             if (this.softwareBehavior == null)
             {
                 string value = null;
@@ -442,7 +421,6 @@ namespace PhotoLibrary
 
         string ReadSupportedDeviceFamilies()
         {
-            // The key read here is SupportedDeviceFamilies, and its result is stored in supportedDeviceFamilies.
             if (this.supportedDeviceFamilies == null)
             {
                 string value = null;
@@ -460,7 +438,6 @@ namespace PhotoLibrary
 
         string ReadTelephonyCapability()
         {
-            // The key read here is TelephonyCapability, and its result is stored in telephonyCapability.
             if (this.telephonyCapability == null)
             {
                 string value = null;
@@ -478,7 +455,6 @@ namespace PhotoLibrary
 
         string ReadTimeIntervalSince1970()
         {
-            // The key read here is TimeIntervalSince1970, and its result is stored in timeIntervalSince1970.
             if (this.timeIntervalSince1970 == null)
             {
                 string value = null;
@@ -496,7 +472,6 @@ namespace PhotoLibrary
 
         string ReadTimeZoneOffsetFromUTC()
         {
-            // The key read here is TimeZoneOffsetFromUTC, and its result is stored in timeZoneOffsetFromUTC.
             if (this.timeZoneOffsetFromUTC == null)
             {
                 string value = null;
@@ -515,7 +490,6 @@ namespace PhotoLibrary
 
         string ReadTrustedHostAttached()
         {
-            // The key read here is TrustedHostAttached, and its result is stored in trustedHostAttached.
             if (this.trustedHostAttached == null)
             {
                 string value = null;
@@ -533,7 +507,6 @@ namespace PhotoLibrary
 
         string ReadUniqueChipID()
         {
-            // The key read here is UniqueChipID, and its result is stored in uniqueChipID.
             if (this.uniqueChipID == null)
             {
                 string value = null;
@@ -551,7 +524,6 @@ namespace PhotoLibrary
 
         string ReadUseActivityURL()
         {
-            // The key read here is UseActivityURL, and its result is stored in useActivityURL.
             if (this.useActivityURL == null)
             {
                 string value = null;
@@ -569,7 +541,6 @@ namespace PhotoLibrary
 
         string ReadUseRaptorCerts()
         {
-            // The key read here is UseRaptorCerts, and its result is stored in useRaptorCerts.
             if (this.useRaptorCerts == null)
             {
                 string value = null;
